@@ -3,12 +3,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
-using Android.Content;
-using Android.Icu.Util;
-using Android.Views.InputMethods;
 using App_Telemetria.Classes;
-using App_Telemetria.Fields;
-using App_Telemetria.Pages.NewTelemetry;
 using App_Telemetria.Pages.TermosUso;
 using DewCore.Xamarin.Localization;
 using Newtonsoft.Json;
@@ -17,11 +12,8 @@ using Plugin.XSnack;
 using RestSharp;
 using Xamarin.Forms;
 using App_Telemetria.Pages.TabbedPageBottom;
-using App_Telemetria.Fields.FieldsBreakSchedule;
 using Xamarin.Forms.Xaml;
-using Xamarin.Forms.Internals;
 using System.Net.Http;
-using Xamarin.Forms.PlatformConfiguration;
 
 namespace App_Telemetria.Pages
 {
@@ -30,7 +22,7 @@ namespace App_Telemetria.Pages
     {
         private bool recoveryPassBtn;
 
-        private string address = "https://api.fleet-data.example:3000";
+        private string address = App.Address;
 
         public Login()
         {

@@ -18,7 +18,7 @@ namespace App_Telemetria.Pages
         private TopperData topper;
         private APIAccess api_access;
         private AlertsData _alertData;
-        private string address = "https://api.fleet-service.example:3000";
+        private string address = App.Address;
         private string startDate;
         private string endDate;
         private bool datePickerchange = false;

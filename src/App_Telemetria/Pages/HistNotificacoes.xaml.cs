@@ -22,7 +22,7 @@ namespace App_Telemetria.Pages
 		int idMaquina;
 		object idDispositivo;
 		object tipo;
-		string address = "https://api-telemetria-app-prd.example:3000";
+		string address = App.Address;
 		ArrayList myAL = new ArrayList();
 		NotificationData notificationHist;
 		ArrayList highListL = new ArrayList(), elevatedListL = new ArrayList(), regularListL = new ArrayList();

@@ -13,7 +13,7 @@ namespace App_Telemetria.Pages
 {
 	public partial class MapasTrabalho : ContentPage
 	{
-        string address = "https://api-telemetry.example:3000";
+        string address = App.Address;
 
         APIAccess api_access;
 

@@ -29,7 +29,7 @@ namespace App_Telemetria.Pages {
 
         int atuador;
         private Maquina maquina;
-        string address = "https://api-telemetry.example:3000";
+        string address = App.Address;
         private JobInfosData jobinfos;
         private JobInformationData jobInformation;
         private WeatherSensor weather_sensors;

@@ -7,7 +7,6 @@ using Newtonsoft.Json.Linq;
 using Plugin.XSnack;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 using Localization = DewCore.Xamarin.Localization._;
 

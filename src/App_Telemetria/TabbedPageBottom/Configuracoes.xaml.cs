@@ -24,7 +24,7 @@ namespace App_Telemetria.TabbedPageBottom
         public bool events_toggled = false;
         bool easterEggBool = false;
         private readonly Classes.APIAccess api_access;
-        string address = "https://api.example:3000";
+        string address = App.Address;
 
         private List<DeviceConfig> _deviceSettings = new List<DeviceConfig>();
         public Configuracoes(Classes.Token token, Classes.User user, APIAccess api_access)

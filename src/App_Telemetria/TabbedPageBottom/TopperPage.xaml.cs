@@ -10,7 +10,6 @@ using static Xamarin.Forms.Device;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using static Xamarin.Essentials.Permissions;
 
 namespace App_Telemetria.Pages.TabbedPageBottom
 {
@@ -24,7 +23,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom
         TopperData listToppers;
         APIAccess api_access;
         TopperData topperv2;
-        string address = "https://api.fleet-monitor.example:3000";
+        string address = App.Address;
         List<TopperData> allListToppers = new List<TopperData>();
 
         DateTime dt_atual = DateTime.Now;

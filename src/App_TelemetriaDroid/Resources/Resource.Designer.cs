@@ -7,7 +7,6 @@ namespace App_Telemetria.Droid {
 	///  Conta com todos recursos com referências (Id).
 	///   Não edite isso diretamente!
 	/// </summary>
-	[System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.1.0.5")]
 	public partial class Resource {
 		static Resource() {
 			global::Android.Runtime.ResourceIdManager.UpdateIdValues();

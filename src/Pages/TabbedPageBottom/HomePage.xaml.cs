@@ -18,7 +18,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class HomePage : ContentPage
 	{
-		private string address = "https://api.telemetry.example:3000"; //PROD
+		private string address = App.Address; //PROD
 		string format_dt;
 		string myDate1;
 		string myDateend1;

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using App_Telemetria.Abstractions;
 using App_Telemetria.Classes;
 using Newtonsoft.Json;
 using Plugin.Messaging;
@@ -13,7 +12,6 @@ using RestSharp;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
-using static App_Telemetria.Classes.Enumerations;
 
 namespace App_Telemetria.Pages
 {
@@ -369,6 +367,10 @@ namespace App_Telemetria.Pages
                                 SprayPressure.IsVisible = false;
                                 SprayPressureLabel.IsVisible = false;
                             }
+
+                            //qualidade da aplicação pela estação meteorológica
+                            weather_sensors = _mac.WeatherSensor;
+                            if (atuador == 2) { QualidadeDistribuicao(weather_sensors); } else { QualidadeAplicacao(weather_sensors); }
 
                             //coordenadas
                             var localizacao = maquina.Localizacao;

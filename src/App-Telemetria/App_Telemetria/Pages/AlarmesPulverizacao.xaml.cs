@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
-using App_Telemetria.Services.Navegation;
-using App_Telemetria.Control;
 using App_Telemetria.Classes;
 
 using DewCore.Xamarin.Localization;
@@ -23,7 +21,7 @@ namespace App_Telemetria.Pages
 
         TopperData topper;
 
-        String address = "https://alerts-api.example:3000";
+        String address = App.Address;
         object idHardware;
         int idMaquina;
         object idDispositivo;

@@ -11,7 +11,7 @@ namespace App_Telemetria.Pages
     {
         string idUsuario;
         APIAccess api_access;
-        string address = "https://api.telemetria.example:3000";
+        string address = App.Address;
         public AlterarSenha(User user, APIAccess api_access)
         {
             InitializeComponent();

@@ -23,7 +23,7 @@ namespace App_Telemetria.Pages
         List<Caminhos> listaCaminhos;
         Caminhos caminhosMaquina;
         private double latitude, longitude = 0;
-        string address = "https://api.telemetria.example:3000";
+        string address = App.Address;
         private string caminho_status_maq, img_pin, status_maq;
         User user;
         APIAccess api_access;

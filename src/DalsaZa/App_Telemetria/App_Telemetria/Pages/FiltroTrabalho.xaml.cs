@@ -21,7 +21,7 @@ namespace App_Telemetria.Pages
         string dt_fim;
         object idHardware;
         TopperData topper;
-        string address = "https://api.telemetry-app.example:3000";
+        string address = App.Address;
 
         public FiltroTrabalho(Maquina maquina, JobDates interval_dates, object idHardware, APIAccess api_access, TopperData topper)
         {

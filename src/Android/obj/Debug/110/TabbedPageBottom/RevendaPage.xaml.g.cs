@@ -13,7 +13,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom {
         
         private global::App_Telemetria.Classes.APIAccess api_access;
         
-        private string address = "https://api.telemetry-app.example:3000";
+        private string address = App.Address;
         
         private global::System.Collections.Generic.List<global::App_Telemetria.Classes.ResaleData> resaleData = new global::System.Collections.Generic.List<global::App_Telemetria.Classes.ResaleData>();
 

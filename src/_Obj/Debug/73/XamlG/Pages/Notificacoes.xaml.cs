@@ -17,7 +17,7 @@ namespace App_Telemetria.Pages
 
         DeviceMachineNotification notificationMac;
 
-        string address = "https://api-telemetria.example:3000";
+        string address = App.Address;
         string idHardware;
         int idMaquina;
         object idDispositivo;
