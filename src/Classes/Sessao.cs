@@ -68,15 +68,9 @@ namespace App_Telemetria.Classes
         public string os { get; set; }
     }
 
-    //enviado no PUT /v2/putUserConfig/
-    public class UserConfig
+    //enviado no PUT /v2/putUserConfig/ (os mesmos campos do Token)
+    public class UserConfig : Token
     {
-        public string IdUser { get; set; }
-        public string TokenUser { get; set; }
-        public string Telemetria_Id { get; set; }
-        public string Os { get; set; }
-        public string Notificacoes_Ativa { get; set; }
-        public string Eventos_Ativo { get; set; }
     }
 
     //resposta do /v2/getUserConfig
