@@ -68,6 +68,7 @@ namespace App_Telemetria.TabbedPageBottom
                     Notificacoes_Ativa = Qtdesw,
                     Eventos_Ativo = token.Eventos_Ativo
                 };
+                token.Notificacoes_Ativa = Qtdesw;
                 GetRefreshedConfig(userConfig);
             }
 
@@ -97,6 +98,7 @@ namespace App_Telemetria.TabbedPageBottom
                     Notificacoes_Ativa = token.Notificacoes_Ativa,
                     Eventos_Ativo = Qtdesw
                 };
+                token.Eventos_Ativo = Qtdesw;
                 GetRefreshedConfig(userConfig);
             }
 
