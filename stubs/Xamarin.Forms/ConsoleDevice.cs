@@ -405,7 +405,7 @@ namespace Xamarin.Forms
                 case Label label:
                     var text = label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
                     Keys(node, text);
-                    content = Q(text);
+                    content = Q(text) + (Colour(label.TextColor) is string cor ? " " + cor : ""); // a cor do texto, quando diz algo
                     break;
                 case InputView input: // Entry, Editor, SearchBar
                     bool password = input is Entry entry && entry.IsPassword;
