@@ -167,8 +167,6 @@ namespace App_Telemetria.Pages
 
                             waitActivityIndicator.IsRunning = false;
 
-                            verificaLembrarme(user2);
-
                             if (user2.Ativo == "0")
                             {
                                 await DisplayAlert(
@@ -192,6 +190,8 @@ namespace App_Telemetria.Pages
                                 await Navigation.PopToRootAsync();
                                 continue;
                             }
+
+                            verificaLembrarme(user2);
 
                             LoginHist(user2);
 
