@@ -130,14 +130,9 @@ namespace TelemetriaApi
                         {
                             ["Id_Hardware"] = m["Id_Hardware"], ["Id_Maquina"] = (int)m["Id_Maquina"], ["Apelido"] = m["Apelido"], ["Dispositivo"] = dispositivo
                         };
-                        int total = 0;
                         foreach (var tipo in new[] { "Temperatura", "Oleo_Hidraulico", "Velocidade", "Transpasse", "Horas_Maquina" })
-                        {
-                            int c = hoje.Count(n => (string)n["Tipo"] == tipo);
-                            linha[tipo] = c;
-                            total += c;
-                        }
-                        if (total > 0) linhas.Add(linha);
+                            linha[tipo] = hoje.Count(n => (string)n["Tipo"] == tipo);
+                        linhas.Add(linha);
                     }
                     return Ok(linhas);
                 }

@@ -32,12 +32,10 @@ namespace App_Telemetria.Tests
                     && (n["Id_Dispositivo"] == null || (string)n["Id_Dispositivo"] == eu) && Store.Data(n["Criacao"]).Date == DateTime.Today).ToList();
         }
 
-        // máquinas do João com notificação hoje, na ordem dos blocos do Início
+        // um bloco por máquina do João, na ordem do Início
         static List<JObject> Blocos(Telefone t)
         {
-            List<JObject> maquinas;
-            lock (t.Dados.Sync) maquinas = t.Dados.MaquinasDoUsuario("7").ToList();
-            return maquinas.Where(m => Tipos.Any(k => Hoje(t, m, k[1]).Count > 0)).ToList();
+            lock (t.Dados.Sync) return t.Dados.MaquinasDoUsuario("7").ToList();
         }
 
         // o resumo na tela confere com as notificações de hoje guardadas no backend
@@ -148,7 +146,6 @@ namespace App_Telemetria.Tests
                     ["Id_Dispositivo"] = OneSignal.Default.DeviceState.userId, ["Criacao"] = DateTime.Now.ToString(Store.Iso, CultureInfo.InvariantCulture) });
             }
             var tela = t.Do("tap Refresh_Notifications_btn");
-            Assert.Contains("Label \"Plantadeira 03\"", tela);
             Assert.Contains("Label txtResumoDiario \"Notificações do dia " + Data + "\"", tela);
             ConfereResumo(t, tela);
         }
