@@ -18,6 +18,8 @@ namespace OneSignalSDK.Xamarin.Core
     public class OneSignalSDKInternal
     {
         static readonly object trava = new object();
+        // Os campos do DeviceState, sem diferença de caixa (arquivos gravados antes têm "UserId" e "PushToken").
+        static readonly JsonSerializerOptions opcoes = new JsonSerializerOptions { IncludeFields = true, PropertyNameCaseInsensitive = true };
 
         // Lido da pasta de dados a cada acesso: a pasta pode mudar entre dois starts do app no mesmo processo.
         public DeviceState DeviceState
@@ -32,9 +34,9 @@ namespace OneSignalSDK.Xamarin.Core
                     {
                         try
                         {
-                            var salvo = JsonSerializer.Deserialize<Inscricao>(File.ReadAllText(arquivo));
-                            if (salvo != null && !string.IsNullOrEmpty(salvo.UserId) && !string.IsNullOrEmpty(salvo.PushToken))
-                                return new DeviceState { userId = salvo.UserId, pushToken = salvo.PushToken };
+                            var salvo = JsonSerializer.Deserialize<DeviceState>(File.ReadAllText(arquivo), opcoes);
+                            if (salvo != null && !string.IsNullOrEmpty(salvo.userId) && !string.IsNullOrEmpty(salvo.pushToken))
+                                return salvo;
                         }
                         catch (JsonException)
                         {
@@ -42,22 +44,16 @@ namespace OneSignalSDK.Xamarin.Core
                         }
                     }
 
-                    var nova = new Inscricao
+                    var nova = new DeviceState
                     {
-                        UserId = Guid.NewGuid().ToString(),
-                        PushToken = Convert.ToHexString(RandomNumberGenerator.GetBytes(32)).ToLowerInvariant()
+                        userId = Guid.NewGuid().ToString(),
+                        pushToken = Convert.ToHexString(RandomNumberGenerator.GetBytes(32)).ToLowerInvariant()
                     };
                     Directory.CreateDirectory(pasta);
-                    File.WriteAllText(arquivo, JsonSerializer.Serialize(nova));
-                    return new DeviceState { userId = nova.UserId, pushToken = nova.PushToken };
+                    File.WriteAllText(arquivo, JsonSerializer.Serialize(nova, opcoes));
+                    return nova;
                 }
             }
-        }
-
-        class Inscricao
-        {
-            public string UserId { get; set; }
-            public string PushToken { get; set; }
         }
     }
 

@@ -15,11 +15,11 @@ namespace Plugin.XSnack
 
         sealed class SnackDoDispositivo : IXSnack
         {
-            public bool ShowMessage(string message, int duration = 3, string actionText = null, ICommand actionCommand = null)
+            public bool ShowMessage(string message, int duration, string actionText, ICommand actionCommand)
             {
                 if (ConsoleDevice.Current == null)
                     return false;
-                ConsoleDevice.Message("snack: " + message + (string.IsNullOrEmpty(actionText) ? "" : " [" + actionText + "]"));
+                ConsoleDevice.Message("snack: " + message);
                 return true;
             }
         }

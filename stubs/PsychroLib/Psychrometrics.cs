@@ -5,7 +5,6 @@ namespace PsychroLib
 {
     public enum UnitSystem
     {
-        IP,
         SI
     }
 
@@ -20,10 +19,9 @@ namespace PsychroLib
         const double Tolerancia = 0.001;         // °C
         const int MaxIteracoes = 100;
 
+        // O app usa só o SI (°C, Pa).
         public Psychrometrics(UnitSystem unitSystem)
         {
-            if (unitSystem != UnitSystem.SI)
-                throw new NotSupportedException("Only UnitSystem.SI is available in this stand-in.");
         }
 
         // Temperatura de bulbo úmido (°C) a partir da temperatura de bulbo seco (°C), umidade relativa [0, 1] e pressão (Pa).

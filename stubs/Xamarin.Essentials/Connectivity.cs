@@ -8,7 +8,6 @@ namespace Xamarin.Essentials
 {
     public enum NetworkAccess
     {
-        Unknown,
         None,
         Internet
     }

@@ -3,9 +3,7 @@ namespace Xamarin.Essentials
 {
     public enum DeviceType
     {
-        Unknown,
-        Physical,
-        Virtual
+        Physical
     }
 
     public static class DeviceInfo

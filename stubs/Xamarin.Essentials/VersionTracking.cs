@@ -10,16 +10,9 @@ namespace Xamarin.Essentials
         {
             get
             {
-                var assembly = Xamarin.Forms.Application.Current?.GetType().Assembly ?? Assembly.GetEntryAssembly();
-                if (assembly == null)
-                    return string.Empty;
-                var versao = assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion;
-                if (!string.IsNullOrEmpty(versao))
-                {
-                    int mais = versao.IndexOf('+'); // sem o sufixo do commit
-                    return mais >= 0 ? versao.Substring(0, mais) : versao;
-                }
-                return assembly.GetName().Version?.ToString() ?? string.Empty;
+                var versao = Xamarin.Forms.Application.Current.GetType().Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion;
+                int mais = versao.IndexOf('+'); // sem o sufixo do commit
+                return mais >= 0 ? versao.Substring(0, mais) : versao;
             }
         }
     }
