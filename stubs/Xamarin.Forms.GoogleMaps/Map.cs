@@ -32,12 +32,9 @@ namespace Xamarin.Forms.GoogleMaps
         }
 
         // O toque num pin do mapa (comando "pin X n" do dispositivo).
-        public bool SendPinClicked(Pin pin)
+        public void SendPinClicked(Pin pin)
         {
-            if (pin == null || !Pins.Contains(pin))
-                return false;
             pin.SendClicked();
-            return true;
         }
 
         // O que o mapa mostra, um item por linha.
@@ -56,14 +53,6 @@ namespace Xamarin.Forms.GoogleMaps
             if (region != null)
                 texto.Append('\n').Append("region ").Append(region);
             return texto.ToString();
-        }
-
-        internal static string Hex(Color color)
-        {
-            if (color.IsDefault)
-                return "default";
-            string Byte(double v) => ((int)Math.Round(Math.Clamp(v, 0, 1) * 255)).ToString("X2");
-            return "#" + (color.A < 1 ? Byte(color.A) : "") + Byte(color.R) + Byte(color.G) + Byte(color.B);
         }
 
         internal static string Number(double value)

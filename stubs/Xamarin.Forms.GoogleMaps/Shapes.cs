@@ -15,7 +15,7 @@ namespace Xamarin.Forms.GoogleMaps
 
         public override string ToString()
         {
-            return "polyline " + Positions.Count + " points stroke " + Map.Hex(StrokeColor) + " width " + Map.Number(StrokeWidth);
+            return "polyline " + Positions.Count + " points stroke " + StrokeColor + " width " + Map.Number(StrokeWidth);
         }
     }
 
@@ -31,8 +31,8 @@ namespace Xamarin.Forms.GoogleMaps
 
         public override string ToString()
         {
-            return "polygon " + Positions.Count + " points stroke " + Map.Hex(StrokeColor) + " width " + Map.Number(StrokeWidth)
-                + " fill " + Map.Hex(FillColor);
+            return "polygon " + Positions.Count + " points stroke " + StrokeColor + " width " + Map.Number(StrokeWidth)
+                + " fill " + FillColor;
         }
     }
 
@@ -50,8 +50,8 @@ namespace Xamarin.Forms.GoogleMaps
 
         public override string ToString()
         {
-            return "circle at " + Center + " radius " + Radius + " stroke " + Map.Hex(StrokeColor) + " width " + Map.Number(StrokeWidth)
-                + " fill " + Map.Hex(FillColor);
+            return "circle at " + Center + " radius " + Radius + " stroke " + StrokeColor + " width " + Map.Number(StrokeWidth)
+                + " fill " + FillColor;
         }
     }
 }

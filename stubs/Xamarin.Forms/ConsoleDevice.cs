@@ -56,8 +56,6 @@ namespace Xamarin.Forms
             Current = this;
         }
 
-        public bool Ended => ended;
-
         public void Start(Func<Application> createApp)
         {
             ui = new UiThread(Crashed);
@@ -260,7 +258,6 @@ namespace Xamarin.Forms
             {
                 case "tap":
                     if (target is Button button) { button.SendClicked(); return null; }
-                    if (target is ImageButton imageButton) { imageButton.SendClicked(); return null; }
                     if (target is ToolbarItem toolbarItem) { toolbarItem.SendClicked(); return null; }
                     for (var n = node; n != null; n = n.Parent)
                         if (n.Target is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
@@ -290,7 +287,7 @@ namespace Xamarin.Forms
                     return null;
                 case "pick":
                     if (!(target is Picker picker)) return $"\"{x}\" is not a picker";
-                    if (index < 0 || index >= PickerItems(picker).Count) return $"\"{x}\" has no item {index}";
+                    if (index < 0 || index >= picker.Items.Count) return $"\"{x}\" has no item {index}";
                     picker.SelectedIndex = index;
                     return null;
                 case "date":
@@ -382,8 +379,8 @@ namespace Xamarin.Forms
         static Node ToolbarNode(ToolbarItem item)
         {
             var node = new Node { Target = item };
-            Keys(node, XName(item), item.AutomationId, item.Text);
-            node.Line = Line("ToolbarItem", XName(item) ?? item.AutomationId, Q(item.Text), false);
+            Keys(node, item.StyleId, item.AutomationId, item.Text);
+            node.Line = Line("ToolbarItem", item.StyleId ?? item.AutomationId, Q(item.Text), false);
             return node;
         }
 
@@ -393,7 +390,7 @@ namespace Xamarin.Forms
                 return;
             var node = new Node { Target = view, Parent = parent, Disabled = !view.IsEnabled || parent != null && parent.Disabled };
             nodes.Add(node);
-            string name = XName(view), id = view.AutomationId;
+            string name = view.StyleId, id = view.AutomationId;
             Keys(node, name, id);
             string ids = name != null && id != null && id != name ? $"{name} [{id}]" : name ?? id;
             string content = null;
@@ -433,7 +430,7 @@ namespace Xamarin.Forms
                     content = checkBox.IsChecked ? "[x]" : "[ ]";
                     break;
                 case Picker picker:
-                    var texts = PickerItems(picker);
+                    var texts = picker.Items;
                     int selected = picker.SelectedIndex;
                     content = (selected >= 0 && selected < texts.Count ? Q(texts[selected]) + " " : "")
                         + "(" + string.Join(" | ", texts.Select((t, i) => (i == selected ? ">" : "") + i + " " + t)) + ")";
@@ -469,9 +466,6 @@ namespace Xamarin.Forms
                 case Frame frame:
                     children = new[] { frame.Content };
                     break;
-                case ContentView contentView:
-                    children = new[] { contentView.Content };
-                    break;
                 case Grid grid: // na ordem da tela: linha, depois coluna
                     children = grid.Children.OrderBy(Grid.GetRow).ThenBy(Grid.GetColumn);
                     break;
@@ -480,8 +474,6 @@ namespace Xamarin.Forms
                     break;
                 default: // views of other assemblies (the map): their ToString, one item a line
                     more = view.ToString().Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).ToList();
-                    if (more.Count == 1 && more[0] == view.GetType().ToString())
-                        more.Clear();
                     break;
             }
             if (children != null)
@@ -503,20 +495,10 @@ namespace Xamarin.Forms
 
         static void Keys(Node node, params string[] keys) => node.Keys.AddRange(keys.Where(k => !string.IsNullOrEmpty(k)).Select(k => k.Trim()));
 
-        static List<string> PickerItems(Picker picker) =>
-            picker.ItemsSource != null ? picker.ItemsSource.Cast<object>().Select(o => o?.ToString() ?? "").ToList() : picker.Items.ToList();
-
         static string FileName(ImageSource source) => (source as FileImageSource)?.File;
 
         // A colour worth saying: not the default, not transparent, not a grey (white, black and greys are the page itself).
-        static string Colour(Color c)
-        {
-            if (c.IsDefault || c.A == 0 || (c.R == c.G && c.G == c.B))
-                return null;
-            return "#" + string.Concat(new[] { c.R, c.G, c.B }.Select(v => ((int)Math.Round(v * 255)).ToString("X2")));
-        }
-
-        static string XName(Element element) => element.StyleId; // TODO: ajustar ao escopo de nomes do modelo
+        static string Colour(Color c) => c.IsDefault || c.A == 0 || (c.R == c.G && c.G == c.B) ? null : c.ToString();
 
         static string Q(string text) => "\"" + text + "\"";
 

@@ -121,7 +121,6 @@ namespace Xamarin.Forms
 
     public class VisualElement : Element
     {
-        static VisualElement focused;
         bool isVisible = true, isEnabled = true;
         Color backgroundColor = Color.Default;
         double widthRequest = -1, heightRequest = -1;
@@ -132,15 +131,8 @@ namespace Xamarin.Forms
         public double WidthRequest { get => widthRequest; set => Set(ref widthRequest, value); }
         public double HeightRequest { get => heightRequest; set => Set(ref heightRequest, value); }
 
-        public bool IsFocused => focused == this;
-
-        public bool Focus()
-        {
-            if (!IsVisible || !IsEnabled)
-                return false;
-            focused = this;
-            return true;
-        }
+        // Sem teclado na tela: só diz se o elemento pode receber o foco.
+        public bool Focus() => IsVisible && IsEnabled;
     }
 
     public class View : VisualElement
@@ -159,16 +151,16 @@ namespace Xamarin.Forms
         public IList<IGestureRecognizer> GestureRecognizers { get; }
     }
 
-    // Lista de filhos que mantém o Parent (e daí o BindingContext herdado) dos elementos que guarda.
+    // Lista de filhos que mantém o Parent (e daí o BindingContext herdado) dos elementos que guarda; added: avisa cada inclusão.
     internal class ElementCollection<T> : Collection<T>
     {
         readonly Element owner;
-        readonly Action changed;
+        readonly Action added;
 
-        public ElementCollection(Element owner, Action changed = null)
+        public ElementCollection(Element owner, Action added = null)
         {
             this.owner = owner;
-            this.changed = changed;
+            this.added = added;
         }
 
         protected override void InsertItem(int index, T item)
@@ -176,45 +168,21 @@ namespace Xamarin.Forms
             base.InsertItem(index, item);
             if (item is Element element)
                 element.Parent = owner;
-            changed?.Invoke();
-        }
-
-        protected override void SetItem(int index, T item)
-        {
-            Release(this[index]);
-            base.SetItem(index, item);
-            if (item is Element element)
-                element.Parent = owner;
-            changed?.Invoke();
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            Release(this[index]);
-            base.RemoveItem(index);
-            changed?.Invoke();
+            added?.Invoke();
         }
 
         protected override void ClearItems()
         {
             foreach (var item in this)
-                Release(item);
+                if (item is Element element && element.Parent == owner)
+                    element.Parent = null;
             base.ClearItems();
-            changed?.Invoke();
-        }
-
-        void Release(T item)
-        {
-            if (item is Element element && element.Parent == owner)
-                element.Parent = null;
         }
     }
 
     public interface IGestureRecognizer { }
 
-    public class GestureRecognizer : Element, IGestureRecognizer { }
-
-    public class TapGestureRecognizer : GestureRecognizer
+    public class TapGestureRecognizer : Element, IGestureRecognizer
     {
         readonly Action<View, object> tappedCallback;
 

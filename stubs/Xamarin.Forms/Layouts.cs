@@ -53,8 +53,6 @@ namespace Xamarin.Forms
         public static void SetColumnSpan(BindableObject bindable, int value) => bindable.AttachedValues["Grid.ColumnSpan"] = value;
         public static int GetRow(BindableObject bindable) => bindable.GetAttached("Grid.Row", 0);
         public static int GetColumn(BindableObject bindable) => bindable.GetAttached("Grid.Column", 0);
-        public static int GetRowSpan(BindableObject bindable) => bindable.GetAttached("Grid.RowSpan", 1);
-        public static int GetColumnSpan(BindableObject bindable) => bindable.GetAttached("Grid.ColumnSpan", 1);
 
         public interface IGridList<T> : IList<T> where T : View
         {
@@ -96,23 +94,14 @@ namespace Xamarin.Forms
     public sealed class ColumnDefinitionCollection : List<ColumnDefinition> { }
 
     [ContentProperty("Content")]
-    public class ContentView : Layout
+    public class Frame : Layout
     {
         View content;
-
-        public View Content { get => content; set => SetChild(ref content, value); }
-    }
-
-    public class Frame : ContentView
-    {
         Color borderColor = Color.Default;
         bool hasShadow = true;
         float cornerRadius = -1;
 
-        public Frame()
-        {
-            Padding = 20;
-        }
+        public View Content { get => content; set => SetChild(ref content, value); }
 
         [Obsolete("OutlineColor is obsolete as of version 3.0.0. Please use BorderColor instead.")]
         public Color OutlineColor { get => borderColor; set => Set(ref borderColor, value); }

@@ -15,7 +15,7 @@ namespace Xamarin.Forms
             Current = this;
         }
 
-        public static Application Current { get; set; }
+        public static Application Current { get; private set; }
 
         // A página trocada some da tela, a nova aparece.
         public Page MainPage
@@ -228,11 +228,7 @@ namespace Xamarin.Forms
 
         public TabbedPage()
         {
-            Children = new ElementCollection<Page>(this, () =>
-            {
-                if (currentPage == null || !Children.Contains(currentPage))
-                    CurrentPage = Children.FirstOrDefault();
-            });
+            Children = new ElementCollection<Page>(this, () => CurrentPage ??= Children[0]);
         }
 
         public IList<Page> Children { get; }

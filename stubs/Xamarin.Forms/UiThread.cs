@@ -45,8 +45,6 @@ namespace Xamarin.Forms
             thread.Start();
         }
 
-        internal bool IsCurrentThread => Thread.CurrentThread == thread;
-
         public override void Post(SendOrPostCallback d, object state)
         {
             if (stopped)
@@ -56,33 +54,24 @@ namespace Xamarin.Forms
             queue.Add((d, state));
         }
 
-        // Runs d on the UI thread and waits; an exception thrown by d is rethrown to the caller.
-        public override void Send(SendOrPostCallback d, object state)
+        // From the device thread: runs action on the UI thread and waits; an exception thrown by action is rethrown to the caller.
+        internal void Send(Action action)
         {
-            if (IsCurrentThread)
-            {
-                d(state);
-                return;
-            }
             ExceptionDispatchInfo error = null;
             using (var done = new ManualResetEventSlim())
             {
-                Post(s =>
+                Post(_ =>
                 {
-                    try { d(s); }
+                    try { action(); }
                     catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
                     finally { done.Set(); }
-                }, state);
+                }, null);
                 while (!done.Wait(100))
                     if (stopped)
                         throw new InvalidOperationException("The app has ended: its UI thread no longer runs.");
             }
             error?.Throw();
         }
-
-        internal void Send(Action action) => Send(_ => action(), null);
-
-        public override SynchronizationContext CreateCopy() => this;
 
         public override void OperationStarted()
         {

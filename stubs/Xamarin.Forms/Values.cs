@@ -48,7 +48,7 @@ namespace Xamarin.Forms
         public override string ToString()
         {
             if (isDefault)
-                return "Default";
+                return "default";
             int Byte(double v) => (int)Math.Round(v * 255);
             var rgb = $"{Byte(R):X2}{Byte(G):X2}{Byte(B):X2}";
             return A >= 1 ? "#" + rgb : $"#{Byte(A):X2}{rgb}";
@@ -113,27 +113,22 @@ namespace Xamarin.Forms
 
     public enum NamedSize { Default, Micro, Small, Medium, Large }
     public enum TextAlignment { Start, Center, End }
-    [Flags] public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
+    [Flags] public enum FontAttributes { Bold = 1, Italic = 2 }
     public enum StackOrientation { Vertical, Horizontal }
-    public enum Aspect { AspectFit, AspectFill, Fill }
-    public enum ToolbarItemOrder { Default, Primary, Secondary }
+    public enum Aspect { AspectFill }
+    public enum ToolbarItemOrder { Primary }
 
     public sealed class Keyboard
     {
-        readonly string name;
-        Keyboard(string name) { this.name = name; }
+        Keyboard() { }
 
-        public static Keyboard Default { get; } = new Keyboard("Default");
-        public static Keyboard Chat { get; } = new Keyboard("Chat");
-        public static Keyboard Email { get; } = new Keyboard("Email");
-
-        public override string ToString() => name;
+        public static Keyboard Chat { get; } = new Keyboard();
+        public static Keyboard Email { get; } = new Keyboard();
     }
 
     public abstract class ImageSource
     {
-        public static ImageSource FromFile(string file) => new FileImageSource { File = file };
-        public static implicit operator ImageSource(string source) => source == null ? null : FromFile(source);
+        public static implicit operator ImageSource(string source) => (FileImageSource)source;
     }
 
     public sealed class FileImageSource : ImageSource
@@ -143,35 +138,17 @@ namespace Xamarin.Forms
         public override string ToString() => File;
     }
 
-    public class ToggledEventArgs : EventArgs
-    {
-        public ToggledEventArgs(bool value) { Value = value; }
-        public bool Value { get; }
-    }
-
-    public class CheckedChangedEventArgs : EventArgs
-    {
-        public CheckedChangedEventArgs(bool value) { Value = value; }
-        public bool Value { get; }
-    }
+    public class ToggledEventArgs : EventArgs { }
 
     public class TextChangedEventArgs : EventArgs
     {
-        public TextChangedEventArgs(string oldTextValue, string newTextValue)
-        {
-            OldTextValue = oldTextValue; NewTextValue = newTextValue;
-        }
-        public string OldTextValue { get; }
+        public TextChangedEventArgs(string newTextValue) { NewTextValue = newTextValue; }
         public string NewTextValue { get; }
     }
 
     public class ItemTappedEventArgs : EventArgs
     {
-        public ItemTappedEventArgs(object group, object item)
-        {
-            Group = group; Item = item;
-        }
-        public object Group { get; }
+        public ItemTappedEventArgs(object item) { Item = item; }
         public object Item { get; }
     }
 }

@@ -6,7 +6,6 @@ using System.Collections.ObjectModel;
 
 namespace Xamarin.Forms
 {
-    [ContentProperty("Text")]
     public class Label : View
     {
         string text;
@@ -63,10 +62,6 @@ namespace Xamarin.Forms
         ImageSource source;
 
         public ImageSource Source { get => source; set => Set(ref source, value); }
-
-        public event EventHandler Clicked;
-
-        internal void SendClicked() => Clicked?.Invoke(this, EventArgs.Empty);
     }
 
     public class BoxView : View
@@ -110,7 +105,7 @@ namespace Xamarin.Forms
     public class InputView : View
     {
         string text, placeholder;
-        Keyboard keyboard = Keyboard.Default;
+        Keyboard keyboard;
         Color textColor = Color.Default;
         double fontSize;
 
@@ -124,9 +119,8 @@ namespace Xamarin.Forms
             get => text;
             set
             {
-                var old = text;
                 if (Set(ref text, value))
-                    TextChanged?.Invoke(this, new TextChangedEventArgs(old, value));
+                    TextChanged?.Invoke(this, new TextChangedEventArgs(value));
             }
         }
 
@@ -160,7 +154,7 @@ namespace Xamarin.Forms
         public bool IsToggled
         {
             get => isToggled;
-            set { if (Set(ref isToggled, value)) Toggled?.Invoke(this, new ToggledEventArgs(value)); }
+            set { if (Set(ref isToggled, value)) Toggled?.Invoke(this, new ToggledEventArgs()); }
         }
 
         public event EventHandler<ToggledEventArgs> Toggled;
@@ -170,13 +164,7 @@ namespace Xamarin.Forms
     {
         bool isChecked;
 
-        public bool IsChecked
-        {
-            get => isChecked;
-            set { if (Set(ref isChecked, value)) CheckedChanged?.Invoke(this, new CheckedChangedEventArgs(value)); }
-        }
-
-        public event EventHandler<CheckedChangedEventArgs> CheckedChanged;
+        public bool IsChecked { get => isChecked; set => Set(ref isChecked, value); }
     }
 
     public class DatePicker : View
@@ -291,7 +279,7 @@ namespace Xamarin.Forms
                 views.Add(cell.View);
             }
             foreach (var old in renderedItems)
-                if (old.Parent is Cell cell)
+                if (old.Parent is ViewCell cell)
                     cell.Parent = null;
             renderedItems = views;
         }
@@ -299,7 +287,7 @@ namespace Xamarin.Forms
         internal void SendItemTapped(object item)
         {
             SelectedItem = item;
-            ItemTapped?.Invoke(this, new ItemTappedEventArgs(null, item));
+            ItemTapped?.Invoke(this, new ItemTappedEventArgs(item));
         }
 
         internal void SendRefreshing()
@@ -311,10 +299,8 @@ namespace Xamarin.Forms
         }
     }
 
-    public abstract class Cell : Element { }
-
     [ContentProperty("View")]
-    public class ViewCell : Cell
+    public class ViewCell : Element
     {
         View view;
 
