@@ -19,7 +19,6 @@ namespace Xamarin.Forms.Xaml
 
         readonly string file;
         readonly object root;   // dona dos métodos dos eventos (também dentro dos modelos)
-        readonly Assembly local;
         Dictionary<string, object> names;
         List<Action> deferred;  // x:Reference: resolvidas quando todos os nomes existem
 
@@ -27,7 +26,6 @@ namespace Xamarin.Forms.Xaml
         {
             this.file = file;
             this.root = root;
-            local = root.GetType().Assembly;
         }
 
         public void LoadRoot(XElement element)
@@ -69,8 +67,6 @@ namespace Xamarin.Forms.Xaml
                 return new DataTemplate(() => new XamlLoader(file, root).LoadTemplate(content[0]));
             }
             var type = ResolveType(element.Name, element);
-            if (element.Name.Namespace == X)
-                return XamlValues.FromString(element.Value.Trim(), type, type, null);   // <x:String>texto</x:String>
             object instance;
             try { instance = Activator.CreateInstance(type); }
             catch (Exception e) { throw Error(element, $"cannot create {type.FullName}: {e.Message}", e); }
@@ -100,8 +96,6 @@ namespace Xamarin.Forms.Xaml
                 else
                     content.Add(Build(child));
             }
-            if (!element.HasElements && !string.IsNullOrWhiteSpace(element.Value))
-                content.Add(element.Value.Trim());
             if (content.Count == 0)
                 return;
             var contentProperty = target.GetType().GetCustomAttribute<ContentPropertyAttribute>(true);
@@ -189,8 +183,7 @@ namespace Xamarin.Forms.Xaml
         void SetAttached(object target, XAttribute attribute)
         {
             var parts = attribute.Name.LocalName.Split('.');
-            var ns = attribute.Name.Namespace == XNamespace.None ? attribute.Parent.GetDefaultNamespace() : attribute.Name.Namespace;
-            var owner = ResolveType(ns + parts[0], attribute);
+            var owner = ResolveType(attribute.Parent.GetDefaultNamespace() + parts[0], attribute);
             var setter = owner.GetMethod("Set" + parts[1], BindingFlags.Public | BindingFlags.Static);
             if (parts.Length != 2 || setter == null || setter.GetParameters().Length != 2 || !setter.GetParameters()[0].ParameterType.IsInstanceOfType(target))
                 throw Error(attribute, $"{owner.Name} has no attached property {parts.Last()} for {target.GetType().Name}");
@@ -201,9 +194,9 @@ namespace Xamarin.Forms.Xaml
         void SetProperty(object target, PropertyInfo property, XAttribute attribute)
         {
             var text = attribute.Value;
-            if (!text.StartsWith("{") || text.StartsWith("{}"))
+            if (!text.StartsWith("{"))
             {
-                property.SetValue(target, XamlValues.FromString(text.StartsWith("{}") ? text.Substring(2) : text, property.PropertyType, target.GetType(), property.Name));
+                property.SetValue(target, XamlValues.FromString(text, property.PropertyType, target.GetType(), property.Name));
                 return;
             }
             var value = ProvideValue(text, attribute);
@@ -233,19 +226,18 @@ namespace Xamarin.Forms.Xaml
                 use(value);
         }
 
-        // Clicked="metodo": o método (mesmo privado) da raiz, com o tipo de delegate do evento.
+        // Clicked="metodo": o método (mesmo privado) da classe da raiz, com o tipo de delegate do evento.
         void Wire(object target, EventInfo ev, string handler)
         {
-            for (var type = root.GetType(); type != null; type = type.BaseType)
-                foreach (var method in type.GetMethods(Instance | BindingFlags.NonPublic).Where(m => m.Name == handler))
+            foreach (var method in root.GetType().GetMethods(Instance | BindingFlags.NonPublic).Where(m => m.Name == handler))
+            {
+                var callback = Delegate.CreateDelegate(ev.EventHandlerType, root, method, false);
+                if (callback != null)
                 {
-                    var callback = Delegate.CreateDelegate(ev.EventHandlerType, root, method, false);
-                    if (callback != null)
-                    {
-                        ev.AddEventHandler(target, callback);
-                        return;
-                    }
+                    ev.AddEventHandler(target, callback);
+                    return;
                 }
+            }
             throw Bad($"{root.GetType().FullName} has no method {handler} fitting the event {ev.Name} ({ev.EventHandlerType.Name})");
         }
 
@@ -266,18 +258,14 @@ namespace Xamarin.Forms.Xaml
                     if (key == null || key == "Path")
                         binding.Path = value;
                     else if (key == "Source")
-                        binding.Source = value.StartsWith("{") ? ProvideValue(value, where) : value;
+                        binding.Source = ProvideValue(value, where);
                     else
                         throw Bad($"Binding has no {key} here");
                 }
                 return binding;
             }
 
-            var prefix = typeName.Contains(':') ? typeName.Split(':')[0] : "";
-            var local = typeName.Substring(prefix.Length == 0 ? 0 : prefix.Length + 1);
-            var ns = prefix.Length == 0 ? element.GetDefaultNamespace() : element.GetNamespaceOfPrefix(prefix)
-                ?? throw Bad($"unknown prefix {prefix}");
-            var type = TryResolveType(ns + (local + "Extension")) ?? ResolveType(ns + local, where);
+            var type = ResolveTypeName(typeName, element);
             if (!typeof(IMarkupExtension).IsAssignableFrom(type))
                 throw Bad($"{type.FullName} is not a markup extension");
             var extension = (IMarkupExtension)Activator.CreateInstance(type);
@@ -286,8 +274,7 @@ namespace Xamarin.Forms.Xaml
                 var property = key == null ? null : FindProperty(type, key);
                 if (property == null || !property.CanWrite)
                     throw Bad($"{type.Name} has no property {key ?? "(positional)"}");
-                var argument = value.StartsWith("{") ? ProvideValue(value, where) : value;
-                property.SetValue(extension, XamlValues.Convert(argument, property.PropertyType, type, key));
+                property.SetValue(extension, XamlValues.FromString(value, property.PropertyType, type, key));
             }
             return extension.ProvideValue(NoServices.Instance);
         }
@@ -306,14 +293,11 @@ namespace Xamarin.Forms.Xaml
                     throw Error(on, "OnPlatform holds only <On> elements");
                 foreach (var attribute in on.Attributes().Where(a => a.Name != "Platform" && a.Name != "Value"))
                     throw Error(attribute, $"On has no {attribute.Name.LocalName}");
-                var platforms = ((string)on.Attribute("Platform") ?? "").Split(',').Select(p => p.Trim());
-                if (!platforms.Contains(Device.RuntimePlatform))
+                if ((string)on.Attribute("Platform") != Device.RuntimePlatform)
                     continue;
                 try
                 {
-                    var value = (string)on.Attribute("Value");
-                    result = value != null ? XamlValues.FromString(value, type, type, null)
-                        : XamlValues.Convert(Build(on.Elements().Single()), type, type, null);
+                    result = XamlValues.FromString((string)on.Attribute("Value") ?? throw Bad("On needs a Value"), type, type, null);
                 }
                 catch (Exception e) when (!(e is XamlParseException))
                 {
@@ -332,28 +316,21 @@ namespace Xamarin.Forms.Xaml
             return ResolveType(ns + parts.Last(), element);
         }
 
+        // O namespace do Xamarin.Forms ou clr-namespace:N;assembly=A.
         Type ResolveType(XName name, XObject where)
-            => TryResolveType(name) ?? throw Error(where, $"type {name.LocalName} not found in {name.NamespaceName}");
-
-        static readonly Dictionary<string, Type> xamlTypes = new Dictionary<string, Type>
         {
-            ["String"] = typeof(string), ["Double"] = typeof(double), ["Int32"] = typeof(int), ["Boolean"] = typeof(bool),
-        };
-
-        Type TryResolveType(XName name)
-        {
+            Type type = null;
             var ns = name.NamespaceName;
             if (name.Namespace == Forms)
-                return typeof(Element).Assembly.GetType("Xamarin.Forms." + name.LocalName);
-            if (name.Namespace == X)
-                return xamlTypes.TryGetValue(name.LocalName, out var type) ? type : null;
-            if (!ns.StartsWith("clr-namespace:"))
-                return null;
-            // clr-namespace:N;assembly=A (sem assembly: o do app, que é quem chama o loader)
-            var parts = ns.Substring("clr-namespace:".Length).Split(';');
-            var assemblyName = parts.Skip(1).Select(p => p.Trim()).FirstOrDefault(p => p.StartsWith("assembly="))?.Substring("assembly=".Length);
-            var assembly = assemblyName != null ? Assembly.Load(new AssemblyName(assemblyName)) : local;
-            return assembly.GetType(parts[0].Trim() + "." + name.LocalName);
+                type = typeof(Element).Assembly.GetType("Xamarin.Forms." + name.LocalName);
+            else if (ns.StartsWith("clr-namespace:"))
+            {
+                var parts = ns.Substring("clr-namespace:".Length).Split(';');
+                var assemblyName = parts.Skip(1).Select(p => p.Trim()).FirstOrDefault(p => p.StartsWith("assembly="))?.Substring("assembly=".Length);
+                if (assemblyName != null)
+                    type = Assembly.Load(new AssemblyName(assemblyName)).GetType(parts[0].Trim() + "." + name.LocalName);
+            }
+            return type ?? throw Error(where, $"type {name.LocalName} not found in {ns}");
         }
 
         // A propriedade mais derivada com o nome (Grid.Children esconde Layout<View>.Children).

@@ -13,7 +13,7 @@ namespace Xamarin.Forms.Xaml
     {
         static readonly CultureInfo Invariant = CultureInfo.InvariantCulture;
 
-        // Valor vindo de extensão ou {Binding}: texto passa pelos conversores, o resto por conversão implícita ou numérica.
+        // Valor vindo de extensão, elemento ou {Binding}: do tipo da propriedade, ou texto que passa pelos conversores.
         public static object Convert(object value, Type type, Type targetType, string property)
         {
             if (value == null)
@@ -22,20 +22,14 @@ namespace Xamarin.Forms.Xaml
                 return value;
             if (value is string text)
                 return FromString(text, type, targetType, property);
-            if (type == typeof(string))
-                return value.ToString();
-            var implicitOperator = type.GetMethods(BindingFlags.Public | BindingFlags.Static)
-                .FirstOrDefault(m => m.Name == "op_Implicit" && m.ReturnType == type && m.GetParameters()[0].ParameterType.IsInstanceOfType(value));
-            if (implicitOperator != null)
-                return implicitOperator.Invoke(null, new[] { value });
-            return System.Convert.ChangeType(value, type, Invariant);
+            throw new FormatException($"cannot convert a {value.GetType().Name} to {type.Name}");
         }
 
         // Os conversores de tipo do XAML.
         public static object FromString(string text, Type type, Type targetType, string property)
         {
             var s = text.Trim();
-            if (type == typeof(string) || type == typeof(object))
+            if (type == typeof(string))
                 return text;
             if (type.IsEnum)
                 return Enum.Parse(type, s, true);
@@ -43,12 +37,8 @@ namespace Xamarin.Forms.Xaml
                 return bool.Parse(s);
             if (type == typeof(double) && property == "FontSize" && Enum.TryParse<NamedSize>(s, out var namedSize) && !char.IsDigit(s[0]))
                 return Device.GetNamedSize(namedSize, targetType);
-            if (type.IsPrimitive || type == typeof(decimal))
+            if (type.IsPrimitive)
                 return System.Convert.ChangeType(s, type, Invariant);
-            if (type == typeof(DateTime))
-                return DateTime.Parse(s, Invariant);
-            if (type == typeof(TimeSpan))
-                return TimeSpan.Parse(s, Invariant);
             if (type == typeof(Color))
                 return ToColor(s);
             if (type == typeof(Thickness))
@@ -74,9 +64,6 @@ namespace Xamarin.Forms.Xaml
                 var color = Color.FromHex(s);
                 return !color.IsDefault ? color : throw new FormatException($"\"{s}\" is not a colour");
             }
-            var named = typeof(Color).GetProperty(s, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase);
-            if (named != null && named.PropertyType == typeof(Color))
-                return (Color)named.GetValue(null);
             var known = System.Drawing.Color.FromName(s);
             if (!known.IsKnownColor)
                 throw new FormatException($"\"{s}\" is not a colour");
@@ -123,26 +110,24 @@ namespace Xamarin.Forms.Xaml
             var arguments = new List<(string, string)>();
             if (nameEnd < 0)
                 return (type, arguments);
-            foreach (var part in SplitTopLevel(s.Substring(nameEnd + 1), ','))
+            foreach (var part in SplitTopLevel(s.Substring(nameEnd + 1)))
             {
-                var eq = IndexOfTopLevel(part, '=');
+                var eq = part.IndexOf('=');   // Chave=valor: o primeiro '=' é o da Chave (um valor {...} vem depois dele)
                 var key = eq < 0 ? null : part.Substring(0, eq).Trim();
-                var value = (eq < 0 ? part : part.Substring(eq + 1)).Trim();
-                if (value.Length >= 2 && value[0] == '\'' && value[value.Length - 1] == '\'')
-                    value = value.Substring(1, value.Length - 2);
-                arguments.Add((key, value));
+                arguments.Add((key, (eq < 0 ? part : part.Substring(eq + 1)).Trim()));
             }
             return (type, arguments);
         }
 
-        static IEnumerable<string> SplitTopLevel(string s, char separator)
+        // Separa nas vírgulas fora de {...}.
+        static IEnumerable<string> SplitTopLevel(string s)
         {
             int depth = 0, start = 0;
             for (var i = 0; i < s.Length; i++)
             {
                 if (s[i] == '{') depth++;
                 else if (s[i] == '}') depth--;
-                else if (s[i] == separator && depth == 0)
+                else if (s[i] == ',' && depth == 0)
                 {
                     yield return s.Substring(start, i - start);
                     start = i + 1;
@@ -150,18 +135,6 @@ namespace Xamarin.Forms.Xaml
             }
             if (s.Substring(start).Trim().Length > 0)
                 yield return s.Substring(start);
-        }
-
-        static int IndexOfTopLevel(string s, char c)
-        {
-            var depth = 0;
-            for (var i = 0; i < s.Length; i++)
-            {
-                if (s[i] == '{') depth++;
-                else if (s[i] == '}') depth--;
-                else if (s[i] == c && depth == 0) return i;
-            }
-            return -1;
         }
     }
 
