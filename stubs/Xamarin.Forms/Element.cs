@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 
 namespace Xamarin.Forms
 {
-    // Propriedades simples que avisam quando mudam (as ligações {Binding} e x:Reference seguem por aqui).
+    // O contexto das ligações {Binding}, as propriedades anexas e o aviso de mudança (que uma ligação com x:Reference segue).
     public abstract class BindableObject : INotifyPropertyChanged
     {
         object bindingContext;
@@ -44,15 +44,13 @@ namespace Xamarin.Forms
                     binding.Apply();
         }
 
-        internal void OnPropertyChanged([CallerMemberName] string propertyName = null)
-            => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-
+        // Para as propriedades que reagem a uma mudança: false quando o valor é o mesmo.
         internal bool Set<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
         {
             if (EqualityComparer<T>.Default.Equals(field, value))
                 return false;
             field = value;
-            OnPropertyChanged(propertyName);
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
             return true;
         }
 
@@ -83,12 +81,11 @@ namespace Xamarin.Forms
                     value.children.Add(this);
                     InheritBindingContext(value.BindingContext);
                 }
-                OnPropertyChanged();
             }
         }
 
         // Para Content/View: o antigo filho sai da árvore, o novo entra.
-        internal void SetChild<T>(ref T field, T value, [CallerMemberName] string propertyName = null) where T : Element
+        internal void SetChild<T>(ref T field, T value) where T : Element
         {
             if (field == value)
                 return;
@@ -97,7 +94,6 @@ namespace Xamarin.Forms
             field = value;
             if (value != null)
                 value.Parent = this;
-            OnPropertyChanged(propertyName);
         }
 
         internal override void OnBindingContextChanged()
@@ -121,15 +117,11 @@ namespace Xamarin.Forms
 
     public class VisualElement : Element
     {
-        bool isVisible = true, isEnabled = true;
-        Color backgroundColor = Color.Default;
-        double widthRequest = -1, heightRequest = -1;
-
-        public bool IsVisible { get => isVisible; set => Set(ref isVisible, value); }
-        public bool IsEnabled { get => isEnabled; set => Set(ref isEnabled, value); }
-        public Color BackgroundColor { get => backgroundColor; set => Set(ref backgroundColor, value); }
-        public double WidthRequest { get => widthRequest; set => Set(ref widthRequest, value); }
-        public double HeightRequest { get => heightRequest; set => Set(ref heightRequest, value); }
+        public bool IsVisible { get; set; } = true;
+        public bool IsEnabled { get; set; } = true;
+        public Color BackgroundColor { get; set; } = Color.Default;
+        public double WidthRequest { get; set; }
+        public double HeightRequest { get; set; }
 
         // Sem teclado na tela: só diz se o elemento pode receber o foco.
         public bool Focus() => IsVisible && IsEnabled;
@@ -137,17 +129,14 @@ namespace Xamarin.Forms
 
     public class View : VisualElement
     {
-        Thickness margin;
-        LayoutOptions horizontalOptions = LayoutOptions.Fill, verticalOptions = LayoutOptions.Fill;
-
         public View()
         {
             GestureRecognizers = new ElementCollection<IGestureRecognizer>(this);
         }
 
-        public Thickness Margin { get => margin; set => Set(ref margin, value); }
-        public LayoutOptions HorizontalOptions { get => horizontalOptions; set => Set(ref horizontalOptions, value); }
-        public LayoutOptions VerticalOptions { get => verticalOptions; set => Set(ref verticalOptions, value); }
+        public Thickness Margin { get; set; }
+        public LayoutOptions HorizontalOptions { get; set; }
+        public LayoutOptions VerticalOptions { get; set; }
         public IList<IGestureRecognizer> GestureRecognizers { get; }
     }
 
@@ -227,7 +216,7 @@ namespace Xamarin.Forms
                 case NamedSize.Small: return 14;
                 case NamedSize.Medium: return 17;
                 case NamedSize.Large: return 22;
-                default: return typeof(InputView).IsAssignableFrom(targetElementType) ? 18 : 14;
+                default: return 14;
             }
         }
 

@@ -6,9 +6,7 @@ namespace Xamarin.Forms
 {
     public abstract class Layout : View
     {
-        Thickness padding;
-
-        public Thickness Padding { get => padding; set => Set(ref padding, value); }
+        public Thickness Padding { get; set; }
     }
 
     [ContentProperty("Children")]
@@ -26,19 +24,14 @@ namespace Xamarin.Forms
 
     public class StackLayout : Layout<View>
     {
-        StackOrientation orientation;
-        double spacing = 6;
-
-        public StackOrientation Orientation { get => orientation; set => Set(ref orientation, value); }
-        public double Spacing { get => spacing; set => Set(ref spacing, value); }
+        public StackOrientation Orientation { get; set; }
+        public double Spacing { get; set; }
     }
 
     public class Grid : Layout<View>
     {
-        double rowSpacing = 6, columnSpacing = 6;
-
-        public double RowSpacing { get => rowSpacing; set => Set(ref rowSpacing, value); }
-        public double ColumnSpacing { get => columnSpacing; set => Set(ref columnSpacing, value); }
+        public double RowSpacing { get; set; }
+        public double ColumnSpacing { get; set; }
         public RowDefinitionCollection RowDefinitions { get; } = new RowDefinitionCollection();
         public ColumnDefinitionCollection ColumnDefinitions { get; } = new ColumnDefinitionCollection();
 
@@ -97,17 +90,14 @@ namespace Xamarin.Forms
     public class Frame : Layout
     {
         View content;
-        Color borderColor = Color.Default;
-        bool hasShadow = true;
-        float cornerRadius = -1;
 
         public View Content { get => content; set => SetChild(ref content, value); }
 
         [Obsolete("OutlineColor is obsolete as of version 3.0.0. Please use BorderColor instead.")]
-        public Color OutlineColor { get => borderColor; set => Set(ref borderColor, value); }
+        public Color OutlineColor { get; set; }
 
-        public bool HasShadow { get => hasShadow; set => Set(ref hasShadow, value); }
-        public float CornerRadius { get => cornerRadius; set => Set(ref cornerRadius, value); }
+        public bool HasShadow { get; set; }
+        public float CornerRadius { get; set; }
     }
 
     [ContentProperty("Content")]

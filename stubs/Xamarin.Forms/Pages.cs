@@ -35,9 +35,6 @@ namespace Xamarin.Forms
 
     public class Page : VisualElement
     {
-        string title;
-        FileImageSource icon;
-        ImageSource iconImageSource;
         bool hasAppeared;
 
         public Page()
@@ -45,12 +42,12 @@ namespace Xamarin.Forms
             ToolbarItems = new ElementCollection<ToolbarItem>(this);
         }
 
-        public string Title { get => title; set => Set(ref title, value); }
+        public string Title { get; set; }
 
         [Obsolete("Icon is obsolete as of 4.0.0. Please use IconImageSource instead.")]
-        public FileImageSource Icon { get => icon; set => Set(ref icon, value); }
+        public FileImageSource Icon { get; set; }
 
-        public ImageSource IconImageSource { get => iconImageSource; set => Set(ref iconImageSource, value); }
+        public ImageSource IconImageSource { get; set; }
 
         public IList<ToolbarItem> ToolbarItems { get; }
 
@@ -125,15 +122,14 @@ namespace Xamarin.Forms
     public class NavigationPage : Page, INavigation
     {
         readonly List<Page> stack = new List<Page>();
-        Color barBackgroundColor = Color.Default, barTextColor = Color.Default;
 
         public NavigationPage(Page root)
         {
             Add(stack.Count, root);
         }
 
-        public Color BarBackgroundColor { get => barBackgroundColor; set => Set(ref barBackgroundColor, value); }
-        public Color BarTextColor { get => barTextColor; set => Set(ref barTextColor, value); }
+        public Color BarBackgroundColor { get; set; }
+        public Color BarTextColor { get; set; }
 
         public Page CurrentPage => stack.LastOrDefault();
         public IReadOnlyList<Page> NavigationStack => stack.ToArray();
@@ -255,11 +251,8 @@ namespace Xamarin.Forms
 
     public class ToolbarItem : Element
     {
-        string text;
-        ToolbarItemOrder order;
-
-        public string Text { get => text; set => Set(ref text, value); }
-        public ToolbarItemOrder Order { get => order; set => Set(ref order, value); }
+        public string Text { get; set; }
+        public ToolbarItemOrder Order { get; set; }
 
         public event EventHandler Clicked;
 

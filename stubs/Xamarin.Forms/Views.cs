@@ -8,31 +8,13 @@ namespace Xamarin.Forms
 {
     public class Label : View
     {
-        string text;
-        FormattedString formattedText;
-        Color textColor = Color.Default;
-        double fontSize = Device.GetNamedSize(NamedSize.Default, typeof(Label));
-        FontAttributes fontAttributes;
-        TextAlignment horizontalTextAlignment, verticalTextAlignment;
-
-        // Text e FormattedText excluem-se, como no framework.
-        public string Text
-        {
-            get => text;
-            set { if (Set(ref text, value) && value != null) FormattedText = null; }
-        }
-
-        public FormattedString FormattedText
-        {
-            get => formattedText;
-            set { if (Set(ref formattedText, value) && value != null) Text = null; }
-        }
-
-        public Color TextColor { get => textColor; set => Set(ref textColor, value); }
-        public double FontSize { get => fontSize; set => Set(ref fontSize, value); }
-        public FontAttributes FontAttributes { get => fontAttributes; set => Set(ref fontAttributes, value); }
-        public TextAlignment HorizontalTextAlignment { get => horizontalTextAlignment; set => Set(ref horizontalTextAlignment, value); }
-        public TextAlignment VerticalTextAlignment { get => verticalTextAlignment; set => Set(ref verticalTextAlignment, value); }
+        public string Text { get; set; }
+        public FormattedString FormattedText { get; set; }
+        public Color TextColor { get; set; } = Color.Default;
+        public double FontSize { get; set; }
+        public FontAttributes FontAttributes { get; set; }
+        public TextAlignment HorizontalTextAlignment { get; set; }
+        public TextAlignment VerticalTextAlignment { get; set; }
     }
 
     public class FormattedString
@@ -50,51 +32,36 @@ namespace Xamarin.Forms
 
     public class Image : View
     {
-        ImageSource source;
-        Aspect aspect;
-
-        public ImageSource Source { get => source; set => Set(ref source, value); }
-        public Aspect Aspect { get => aspect; set => Set(ref aspect, value); }
+        public ImageSource Source { get; set; }
+        public Aspect Aspect { get; set; }
     }
 
     public class ImageButton : View
     {
-        ImageSource source;
-
-        public ImageSource Source { get => source; set => Set(ref source, value); }
+        public ImageSource Source { get; set; }
     }
 
     public class BoxView : View
     {
-        Color color = Color.Default;
-
-        public Color Color { get => color; set => Set(ref color, value); }
+        public Color Color { get; set; } = Color.Default;
     }
 
     public class Button : View
     {
-        string text;
-        Color textColor = Color.Default;
-        double fontSize = Device.GetNamedSize(NamedSize.Default, typeof(Button));
-        FontAttributes fontAttributes;
-        double borderWidth = -1;
-        int borderRadius = 5;
-        ImageSource imageSource;
-
-        public string Text { get => text; set => Set(ref text, value); }
-        public Color TextColor { get => textColor; set => Set(ref textColor, value); }
-        public double FontSize { get => fontSize; set => Set(ref fontSize, value); }
-        public FontAttributes FontAttributes { get => fontAttributes; set => Set(ref fontAttributes, value); }
-        public double BorderWidth { get => borderWidth; set => Set(ref borderWidth, value); }
+        public string Text { get; set; }
+        public Color TextColor { get; set; }
+        public double FontSize { get; set; }
+        public FontAttributes FontAttributes { get; set; }
+        public double BorderWidth { get; set; }
 
         [Obsolete("BorderRadius is obsolete as of 2.5.0. Please use CornerRadius instead.")]
-        public int BorderRadius { get => borderRadius; set => Set(ref borderRadius, value); }
+        public int BorderRadius { get; set; }
 
-        public ImageSource ImageSource { get => imageSource; set => Set(ref imageSource, value); }
+        public ImageSource ImageSource { get; set; }
 
         // O antigo Image é o mesmo que ImageSource.
         [Obsolete("Image is obsolete as of 4.0.0. Please use ImageSource instead.")]
-        public FileImageSource Image { get => imageSource as FileImageSource; set => ImageSource = value; }
+        public FileImageSource Image { get => ImageSource as FileImageSource; set => ImageSource = value; }
 
         public event EventHandler Clicked;
 
@@ -104,15 +71,7 @@ namespace Xamarin.Forms
     // Entry, Editor e SearchBar: texto digitado, com TextChanged a cada mudança.
     public class InputView : View
     {
-        string text, placeholder;
-        Keyboard keyboard;
-        Color textColor = Color.Default;
-        double fontSize;
-
-        public InputView()
-        {
-            fontSize = Device.GetNamedSize(NamedSize.Default, GetType());
-        }
+        string text;
 
         public string Text
         {
@@ -124,19 +83,17 @@ namespace Xamarin.Forms
             }
         }
 
-        public string Placeholder { get => placeholder; set => Set(ref placeholder, value); }
-        public Keyboard Keyboard { get => keyboard; set => Set(ref keyboard, value); }
-        public Color TextColor { get => textColor; set => Set(ref textColor, value); }
-        public double FontSize { get => fontSize; set => Set(ref fontSize, value); }
+        public string Placeholder { get; set; }
+        public Keyboard Keyboard { get; set; }
+        public Color TextColor { get; set; }
+        public double FontSize { get; set; }
 
         public event EventHandler<TextChangedEventArgs> TextChanged;
     }
 
     public class Entry : InputView
     {
-        bool isPassword;
-
-        public bool IsPassword { get => isPassword; set => Set(ref isPassword, value); }
+        public bool IsPassword { get; set; }
 
         public event EventHandler Completed;
 
@@ -162,23 +119,19 @@ namespace Xamarin.Forms
 
     public class CheckBox : View
     {
-        bool isChecked;
-
-        public bool IsChecked { get => isChecked; set => Set(ref isChecked, value); }
+        public bool IsChecked { get; set; }
     }
 
     public class DatePicker : View
     {
         DateTime date = DateTime.Today;
 
-        public DateTime Date { get => date; set => Set(ref date, value.Date); }
+        public DateTime Date { get => date; set => date = value.Date; }
     }
 
     public class TimePicker : View
     {
-        TimeSpan time;
-
-        public TimeSpan Time { get => time; set => Set(ref time, value); }
+        public TimeSpan Time { get; set; }
     }
 
     public class Picker : View
@@ -227,6 +180,7 @@ namespace Xamarin.Forms
         public event EventHandler SelectedIndexChanged;
     }
 
+    // IsRunning avisa quando muda: há vistas ligadas a ele ({Binding Source={x:Reference ...}, Path=IsRunning}).
     public class ActivityIndicator : View
     {
         bool isRunning;
@@ -237,9 +191,6 @@ namespace Xamarin.Forms
     public class ListView : View
     {
         IEnumerable itemsSource;
-        DataTemplate itemTemplate;
-        object selectedItem;
-        bool hasUnevenRows, isPullToRefreshEnabled, isRefreshing;
         IReadOnlyList<View> renderedItems = new View[0];
 
         public IEnumerable ItemsSource
@@ -248,23 +199,18 @@ namespace Xamarin.Forms
             set { if (Set(ref itemsSource, value)) Render(); }
         }
 
-        public DataTemplate ItemTemplate
-        {
-            get => itemTemplate;
-            set { if (Set(ref itemTemplate, value)) Render(); }
-        }
-
-        public object SelectedItem { get => selectedItem; set => Set(ref selectedItem, value); }
-        public bool HasUnevenRows { get => hasUnevenRows; set => Set(ref hasUnevenRows, value); }
-        public bool IsPullToRefreshEnabled { get => isPullToRefreshEnabled; set => Set(ref isPullToRefreshEnabled, value); }
-        public bool IsRefreshing { get => isRefreshing; set => Set(ref isRefreshing, value); }
+        public DataTemplate ItemTemplate { get; set; }
+        public object SelectedItem { get; set; }
+        public bool HasUnevenRows { get; set; }
+        public bool IsPullToRefreshEnabled { get; set; }
+        public bool IsRefreshing { get; set; }
 
         public event EventHandler<ItemTappedEventArgs> ItemTapped;
         public event EventHandler Refreshing;
 
         public void EndRefresh() => IsRefreshing = false;
 
-        // Uma vista do modelo por item, com o item como BindingContext (sem modelo: o texto do item).
+        // Uma célula do modelo (o XAML dá o ItemTemplate antes do código dar os itens) por item, com o item como BindingContext.
         internal IReadOnlyList<View> RenderedItems => renderedItems;
 
         void Render()
@@ -272,8 +218,7 @@ namespace Xamarin.Forms
             var views = new List<View>();
             foreach (var item in itemsSource ?? new object[0])
             {
-                var content = itemTemplate?.CreateContent();
-                var cell = content as ViewCell ?? new ViewCell { View = content as View ?? new Label { Text = item?.ToString() } };
+                var cell = (ViewCell)ItemTemplate.CreateContent();
                 cell.BindingContext = item;
                 cell.Parent = this;
                 views.Add(cell.View);

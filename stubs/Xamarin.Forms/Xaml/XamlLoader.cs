@@ -140,7 +140,7 @@ namespace Xamarin.Forms.Xaml
                     throw Bad($"{property.Name} takes one value, not {values.Count}");
                 if (!property.CanWrite)
                     throw Bad($"{property.Name} is read-only");
-                property.SetValue(target, XamlValues.Convert(values[0], property.PropertyType, target.GetType(), property.Name));
+                property.SetValue(target, XamlValues.Convert(values[0], property.PropertyType, property.Name));
             }
             catch (Exception e) when (!(e is XamlParseException))
             {
@@ -188,7 +188,7 @@ namespace Xamarin.Forms.Xaml
             if (parts.Length != 2 || setter == null || setter.GetParameters().Length != 2 || !setter.GetParameters()[0].ParameterType.IsInstanceOfType(target))
                 throw Error(attribute, $"{owner.Name} has no attached property {parts.Last()} for {target.GetType().Name}");
             var valueType = setter.GetParameters()[1].ParameterType;
-            setter.Invoke(null, new[] { target, XamlValues.FromString(attribute.Value, valueType, target.GetType(), parts[1]) });
+            setter.Invoke(null, new[] { target, XamlValues.FromString(attribute.Value, valueType, parts[1]) });
         }
 
         void SetProperty(object target, PropertyInfo property, XAttribute attribute)
@@ -196,7 +196,7 @@ namespace Xamarin.Forms.Xaml
             var text = attribute.Value;
             if (!text.StartsWith("{"))
             {
-                property.SetValue(target, XamlValues.FromString(text, property.PropertyType, target.GetType(), property.Name));
+                property.SetValue(target, XamlValues.FromString(text, property.PropertyType, property.Name));
                 return;
             }
             var value = ProvideValue(text, attribute);
@@ -214,7 +214,7 @@ namespace Xamarin.Forms.Xaml
                     WhenResolved(binding.Source, source => xamlBinding.Follow(source));
             }
             else
-                WhenResolved(value, resolved => property.SetValue(target, XamlValues.Convert(resolved, property.PropertyType, target.GetType(), property.Name)));
+                WhenResolved(value, resolved => property.SetValue(target, XamlValues.Convert(resolved, property.PropertyType, property.Name)));
         }
 
         void WhenResolved(object value, Action<object> use)
@@ -274,7 +274,7 @@ namespace Xamarin.Forms.Xaml
                 var property = key == null ? null : FindProperty(type, key);
                 if (property == null || !property.CanWrite)
                     throw Bad($"{type.Name} has no property {key ?? "(positional)"}");
-                property.SetValue(extension, XamlValues.FromString(value, property.PropertyType, type, key));
+                property.SetValue(extension, XamlValues.FromString(value, property.PropertyType, key));
             }
             return extension.ProvideValue(NoServices.Instance);
         }
@@ -297,7 +297,7 @@ namespace Xamarin.Forms.Xaml
                     continue;
                 try
                 {
-                    result = XamlValues.FromString((string)on.Attribute("Value") ?? throw Bad("On needs a Value"), type, type, null);
+                    result = XamlValues.FromString((string)on.Attribute("Value") ?? throw Bad("On needs a Value"), type, null);
                 }
                 catch (Exception e) when (!(e is XamlParseException))
                 {

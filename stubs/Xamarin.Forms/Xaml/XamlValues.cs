@@ -14,19 +14,19 @@ namespace Xamarin.Forms.Xaml
         static readonly CultureInfo Invariant = CultureInfo.InvariantCulture;
 
         // Valor vindo de extensão, elemento ou {Binding}: do tipo da propriedade, ou texto que passa pelos conversores.
-        public static object Convert(object value, Type type, Type targetType, string property)
+        public static object Convert(object value, Type type, string property)
         {
             if (value == null)
                 return type.IsValueType ? Activator.CreateInstance(type) : null;
             if (type.IsInstanceOfType(value))
                 return value;
             if (value is string text)
-                return FromString(text, type, targetType, property);
+                return FromString(text, type, property);
             throw new FormatException($"cannot convert a {value.GetType().Name} to {type.Name}");
         }
 
         // Os conversores de tipo do XAML.
-        public static object FromString(string text, Type type, Type targetType, string property)
+        public static object FromString(string text, Type type, string property)
         {
             var s = text.Trim();
             if (type == typeof(string))
@@ -36,7 +36,7 @@ namespace Xamarin.Forms.Xaml
             if (type == typeof(bool))
                 return bool.Parse(s);
             if (type == typeof(double) && property == "FontSize" && Enum.TryParse<NamedSize>(s, out var namedSize) && !char.IsDigit(s[0]))
-                return Device.GetNamedSize(namedSize, targetType);
+                return Device.GetNamedSize(namedSize, null);
             if (type.IsPrimitive)
                 return System.Convert.ChangeType(s, type, Invariant);
             if (type == typeof(Color))
@@ -177,7 +177,7 @@ namespace Xamarin.Forms.Xaml
                 if (value == null)
                     break;
             }
-            property.SetValue(target, XamlValues.Convert(value, property.PropertyType, target.GetType(), property.Name));
+            property.SetValue(target, XamlValues.Convert(value, property.PropertyType, property.Name));
         }
     }
 }
