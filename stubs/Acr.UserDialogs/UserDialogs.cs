@@ -9,7 +9,7 @@ namespace Acr.UserDialogs
 
     public interface IUserDialogs
     {
-        IProgressDialog Loading(string title = null);
+        IProgressDialog Loading(string title);
     }
 
     public static class UserDialogs
@@ -18,15 +18,15 @@ namespace Acr.UserDialogs
 
         sealed class DialogosDoDispositivo : IUserDialogs
         {
-            public IProgressDialog Loading(string title = null)
+            public IProgressDialog Loading(string title)
             {
-                return new Carregando(Xamarin.Forms.ConsoleDevice.ShowLoading(title ?? string.Empty));
+                return new Carregando(Xamarin.Forms.ConsoleDevice.ShowLoading(title));
             }
         }
 
         sealed class Carregando : IProgressDialog
         {
-            IDisposable naTela;
+            readonly IDisposable naTela;
 
             public Carregando(IDisposable naTela)
             {
@@ -35,8 +35,7 @@ namespace Acr.UserDialogs
 
             public void Dispose()
             {
-                naTela?.Dispose();
-                naTela = null;
+                naTela.Dispose();
             }
         }
     }

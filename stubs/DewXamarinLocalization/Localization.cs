@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json;
 
 namespace DewCore.Xamarin.Localization
@@ -55,9 +54,7 @@ namespace DewCore.Xamarin.Localization
         static Dictionary<string, string> Carregar(string idioma)
         {
             string sufixo = ".Localized." + idioma + ".json";
-            var app = global::Xamarin.Forms.Application.Current?.GetType().Assembly;
-            var assemblies = new[] { app }.Concat(AppDomain.CurrentDomain.GetAssemblies()).Where(a => a != null && !a.IsDynamic).Distinct();
-            foreach (var assembly in assemblies)
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic))
             {
                 string nome = assembly.GetManifestResourceNames().FirstOrDefault(n => n.EndsWith(sufixo, StringComparison.OrdinalIgnoreCase));
                 if (nome == null)

@@ -9,7 +9,7 @@ namespace Plugin.Messaging
     {
         bool CanMakePhoneCall { get; }
 
-        void MakePhoneCall(string number, string name = null);
+        void MakePhoneCall(string number, string name);
     }
 
     public interface IEmailMessage
@@ -49,11 +49,11 @@ namespace Plugin.Messaging
 
             public bool CanSendEmail => true;
 
-            public void MakePhoneCall(string number, string name = null)
+            public void MakePhoneCall(string number, string name)
             {
                 if (string.IsNullOrWhiteSpace(number))
                     throw new ArgumentNullException(nameof(number));
-                ConsoleDevice.Message("call: " + number + (string.IsNullOrEmpty(name) ? "" : " (" + name + ")"));
+                ConsoleDevice.Message("call: " + number + " (" + name + ")");
             }
 
             public void SendEmail(IEmailMessage email)

@@ -1,5 +1,4 @@
 // Stand-in for Xamarin.Forms.GoogleMaps: the package is not served here and there is no map to draw; the map keeps what the app puts on it and describes it to the console device.
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
@@ -26,9 +25,9 @@ namespace Xamarin.Forms.GoogleMaps
 
         public IList<Circle> Circles { get; } = new List<Circle>();
 
-        public void MoveToRegion(MapSpan mapSpan, bool animate = true)
+        public void MoveToRegion(MapSpan mapSpan, bool animate)
         {
-            region = mapSpan ?? throw new ArgumentNullException(nameof(mapSpan));
+            region = mapSpan;
         }
 
         // O toque num pin do mapa (comando "pin X n" do dispositivo).
