@@ -18,8 +18,7 @@ namespace OneSignalSDK.Xamarin.Core
     public class OneSignalSDKInternal
     {
         static readonly object trava = new object();
-        // Os campos do DeviceState, sem diferença de caixa (arquivos gravados antes têm "UserId" e "PushToken").
-        static readonly JsonSerializerOptions opcoes = new JsonSerializerOptions { IncludeFields = true, PropertyNameCaseInsensitive = true };
+        static readonly JsonSerializerOptions opcoes = new JsonSerializerOptions { IncludeFields = true };   // os campos do DeviceState
 
         // Lido da pasta de dados a cada acesso: a pasta pode mudar entre dois starts do app no mesmo processo.
         public DeviceState DeviceState
