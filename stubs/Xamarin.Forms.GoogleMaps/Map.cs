@@ -1,5 +1,4 @@
 // Stand-in for Xamarin.Forms.GoogleMaps: the package is not served here and there is no map to draw; the map keeps what the app puts on it and describes it to the console device.
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
@@ -26,18 +25,15 @@ namespace Xamarin.Forms.GoogleMaps
 
         public IList<Circle> Circles { get; } = new List<Circle>();
 
-        public void MoveToRegion(MapSpan mapSpan, bool animate = true)
+        public void MoveToRegion(MapSpan mapSpan, bool animate)
         {
-            region = mapSpan ?? throw new ArgumentNullException(nameof(mapSpan));
+            region = mapSpan;
         }
 
         // O toque num pin do mapa (comando "pin X n" do dispositivo).
-        public bool SendPinClicked(Pin pin)
+        public void SendPinClicked(Pin pin)
         {
-            if (pin == null || !Pins.Contains(pin))
-                return false;
             pin.SendClicked();
-            return true;
         }
 
         // O que o mapa mostra, um item por linha.
@@ -56,14 +52,6 @@ namespace Xamarin.Forms.GoogleMaps
             if (region != null)
                 texto.Append('\n').Append("region ").Append(region);
             return texto.ToString();
-        }
-
-        internal static string Hex(Color color)
-        {
-            if (color.IsDefault)
-                return "default";
-            string Byte(double v) => ((int)Math.Round(Math.Clamp(v, 0, 1) * 255)).ToString("X2");
-            return "#" + (color.A < 1 ? Byte(color.A) : "") + Byte(color.R) + Byte(color.G) + Byte(color.B);
         }
 
         internal static string Number(double value)

@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 
 namespace Xamarin.Forms
 {
-    // Propriedades simples que avisam quando mudam (as ligações {Binding} e x:Reference seguem por aqui).
+    // O contexto das ligações {Binding}, as propriedades anexas e o aviso de mudança (que uma ligação com x:Reference segue).
     public abstract class BindableObject : INotifyPropertyChanged
     {
         object bindingContext;
@@ -44,15 +44,13 @@ namespace Xamarin.Forms
                     binding.Apply();
         }
 
-        internal void OnPropertyChanged([CallerMemberName] string propertyName = null)
-            => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-
+        // Para as propriedades que reagem a uma mudança: false quando o valor é o mesmo.
         internal bool Set<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
         {
             if (EqualityComparer<T>.Default.Equals(field, value))
                 return false;
             field = value;
-            OnPropertyChanged(propertyName);
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
             return true;
         }
 
@@ -83,12 +81,11 @@ namespace Xamarin.Forms
                     value.children.Add(this);
                     InheritBindingContext(value.BindingContext);
                 }
-                OnPropertyChanged();
             }
         }
 
         // Para Content/View: o antigo filho sai da árvore, o novo entra.
-        internal void SetChild<T>(ref T field, T value, [CallerMemberName] string propertyName = null) where T : Element
+        internal void SetChild<T>(ref T field, T value) where T : Element
         {
             if (field == value)
                 return;
@@ -97,7 +94,6 @@ namespace Xamarin.Forms
             field = value;
             if (value != null)
                 value.Parent = this;
-            OnPropertyChanged(propertyName);
         }
 
         internal override void OnBindingContextChanged()
@@ -121,54 +117,39 @@ namespace Xamarin.Forms
 
     public class VisualElement : Element
     {
-        static VisualElement focused;
-        bool isVisible = true, isEnabled = true;
-        Color backgroundColor = Color.Default;
-        double widthRequest = -1, heightRequest = -1;
+        public bool IsVisible { get; set; } = true;
+        public bool IsEnabled { get; set; } = true;
+        public Color BackgroundColor { get; set; } = Color.Default;
+        public double WidthRequest { get; set; }
+        public double HeightRequest { get; set; }
 
-        public bool IsVisible { get => isVisible; set => Set(ref isVisible, value); }
-        public bool IsEnabled { get => isEnabled; set => Set(ref isEnabled, value); }
-        public Color BackgroundColor { get => backgroundColor; set => Set(ref backgroundColor, value); }
-        public double WidthRequest { get => widthRequest; set => Set(ref widthRequest, value); }
-        public double HeightRequest { get => heightRequest; set => Set(ref heightRequest, value); }
-
-        public bool IsFocused => focused == this;
-
-        public bool Focus()
-        {
-            if (!IsVisible || !IsEnabled)
-                return false;
-            focused = this;
-            return true;
-        }
+        // Sem teclado na tela: só diz se o elemento pode receber o foco.
+        public bool Focus() => IsVisible && IsEnabled;
     }
 
     public class View : VisualElement
     {
-        Thickness margin;
-        LayoutOptions horizontalOptions = LayoutOptions.Fill, verticalOptions = LayoutOptions.Fill;
-
         public View()
         {
             GestureRecognizers = new ElementCollection<IGestureRecognizer>(this);
         }
 
-        public Thickness Margin { get => margin; set => Set(ref margin, value); }
-        public LayoutOptions HorizontalOptions { get => horizontalOptions; set => Set(ref horizontalOptions, value); }
-        public LayoutOptions VerticalOptions { get => verticalOptions; set => Set(ref verticalOptions, value); }
+        public Thickness Margin { get; set; }
+        public LayoutOptions HorizontalOptions { get; set; }
+        public LayoutOptions VerticalOptions { get; set; }
         public IList<IGestureRecognizer> GestureRecognizers { get; }
     }
 
-    // Lista de filhos que mantém o Parent (e daí o BindingContext herdado) dos elementos que guarda.
+    // Lista de filhos que mantém o Parent (e daí o BindingContext herdado) dos elementos que guarda; added: avisa cada inclusão.
     internal class ElementCollection<T> : Collection<T>
     {
         readonly Element owner;
-        readonly Action changed;
+        readonly Action added;
 
-        public ElementCollection(Element owner, Action changed = null)
+        public ElementCollection(Element owner, Action added = null)
         {
             this.owner = owner;
-            this.changed = changed;
+            this.added = added;
         }
 
         protected override void InsertItem(int index, T item)
@@ -176,45 +157,21 @@ namespace Xamarin.Forms
             base.InsertItem(index, item);
             if (item is Element element)
                 element.Parent = owner;
-            changed?.Invoke();
-        }
-
-        protected override void SetItem(int index, T item)
-        {
-            Release(this[index]);
-            base.SetItem(index, item);
-            if (item is Element element)
-                element.Parent = owner;
-            changed?.Invoke();
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            Release(this[index]);
-            base.RemoveItem(index);
-            changed?.Invoke();
+            added?.Invoke();
         }
 
         protected override void ClearItems()
         {
             foreach (var item in this)
-                Release(item);
+                if (item is Element element && element.Parent == owner)
+                    element.Parent = null;
             base.ClearItems();
-            changed?.Invoke();
-        }
-
-        void Release(T item)
-        {
-            if (item is Element element && element.Parent == owner)
-                element.Parent = null;
         }
     }
 
     public interface IGestureRecognizer { }
 
-    public class GestureRecognizer : Element, IGestureRecognizer { }
-
-    public class TapGestureRecognizer : GestureRecognizer
+    public class TapGestureRecognizer : Element, IGestureRecognizer
     {
         readonly Action<View, object> tappedCallback;
 
@@ -259,7 +216,7 @@ namespace Xamarin.Forms
                 case NamedSize.Small: return 14;
                 case NamedSize.Medium: return 17;
                 case NamedSize.Large: return 22;
-                default: return typeof(InputView).IsAssignableFrom(targetElementType) ? 18 : 14;
+                default: return 14;
             }
         }
 
