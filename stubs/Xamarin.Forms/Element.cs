@@ -123,8 +123,17 @@ namespace Xamarin.Forms
         public double WidthRequest { get; set; }
         public double HeightRequest { get; set; }
 
-        // Sem teclado na tela: só diz se o elemento pode receber o foco.
-        public bool Focus() => IsVisible && IsEnabled;
+        static VisualElement focused;
+
+        public bool IsFocused => focused == this;
+
+        public bool Focus()
+        {
+            if (!IsVisible || !IsEnabled)
+                return false;
+            focused = this;
+            return true;
+        }
     }
 
     public class View : VisualElement
