@@ -12,9 +12,7 @@ namespace App_Telemetria.Tests
         // tela da máquina 12 "Pulverizador 01" (atuador 4): os botões de alarmes aparecem
         static void AbrirPulverizador(Telefone t)
         {
-            t.Entrar("joao.silva", "soja2024");
-            t.Do("tab 1");
-            Assert.Contains("StackLayout stkAlarmePulv", t.Do("item listTopper 0"));
+            Assert.Contains("StackLayout stkAlarmePulv", t.Maquina(0));
         }
 
         // parâmetros de alarme guardados para este aparelho (o id do OneSignal é aleatório)

@@ -11,9 +11,7 @@ namespace App_Telemetria.Tests
         // tela da máquina 12 "Pulverizador 01" de joao.silva
         static void AbrirPulverizador(Telefone t, bool lembrar = false)
         {
-            t.Entrar("joao.silva", "soja2024", lembrar);
-            t.Do("tab 1");
-            Assert.Contains("Label apelidoLabel \"Pulverizador 01\"", t.Do("item listTopper 0"));
+            Assert.Contains("Label apelidoLabel \"Pulverizador 01\"", t.Maquina(0, lembrar));
         }
 
         // hora gravada do n-ésimo ponto do caminho da máquina 12 no dia

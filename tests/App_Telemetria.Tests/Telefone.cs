@@ -52,6 +52,14 @@ namespace App_Telemetria.Tests
             return Do("tap loginButton");
         }
 
+        // joao.silva abre a máquina n da sua lista
+        public string Maquina(int item, bool lembrar = false)
+        {
+            Entrar("joao.silva", "soja2024", lembrar);
+            Do("tab 1");
+            return Do("item listTopper " + item);
+        }
+
         public Store Dados => Api.Services.GetRequiredService<Store>();
 
         public void Dispose()

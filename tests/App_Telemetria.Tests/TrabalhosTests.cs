@@ -23,9 +23,7 @@ namespace App_Telemetria.Tests
         // da máquina (item da lista) até os trabalhos do período escolhido
         static string Trabalhos(Telefone t, int maquina, int periodo)
         {
-            t.Entrar("joao.silva", "soja2024");
-            t.Do("tab 1");
-            t.Do("item listTopper " + maquina);
+            t.Maquina(maquina);
             t.Do("pick jobPicker " + periodo);
             return t.Do("tap btnJob");
         }
