@@ -2,6 +2,7 @@ using System;
 using App_Telemetria.Classes;
 using App_Telemetria.Pages;
 using App_Telemetria.Pages.TabbedPageBottom;
+using App_Telemetria.Pages.TermosUso;
 using Xamarin.Forms;
 
 namespace App_Telemetria
@@ -25,6 +26,11 @@ namespace App_Telemetria
             if (user == null)
             {
                 MainPage = new NavigationPage(new Login());
+            }
+            else if (user.Aceito == "N")
+            {
+                //termos ainda não aceitos: pede o aceite, como o Login
+                MainPage = new NavigationPage(new AceiteTermos(user));
             }
             else
             {

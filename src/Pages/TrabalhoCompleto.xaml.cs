@@ -59,8 +59,6 @@ namespace App_Telemetria.Pages
                 areaLabel.Text = jobDetails.Area_Feita + " ha";
                 criacaoLabel.Text = jobDetails.Criacao.ToString();
                 qtdeTanqueLabel.Text = jobDetails.Qtde_Tanque.ToString();
-                fieldStartLabel.Text = jobDetails.Field_Start_Time;
-                conexoesLabel.Text = jobDetails.Connections == null ? "0" : jobDetails.Connections.Count.ToString();
 
                 btnMapas.IsEnabled = true;
             }

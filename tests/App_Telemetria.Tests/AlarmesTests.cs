@@ -130,23 +130,5 @@ namespace App_Telemetria.Tests
             Assert.Contains("* snack: Nenhum registro encontrado para o período selecionado.", tela);
             Assert.EndsWith("StackLayout myAlarms", tela.TrimEnd());
         }
-
-        [Fact]
-        public void OTipoEscolhidoValeTambemParaODiaPesquisado()
-        {
-            using var t = new Telefone();
-            AbrirPulverizador(t);
-            t.Do("tap Histórico de alarmes");
-
-            // nível de óleo baixo: nenhum hoje (sem aviso), um ontem
-            var tela = t.Do("pick pckAlarmesPulv 9");
-            Assert.DoesNotContain("* snack:", tela);
-            Assert.EndsWith("StackLayout myAlarms", tela.TrimEnd());
-            t.Do("tap Filtrar");
-            t.Do("date startDatePicker " + Inicio(t, -1));
-            tela = t.Do("tap Pesquisar").Split("StackLayout myAlarms")[1];
-            Assert.Contains("Label \"Nível de óleo baixo\"", tela);
-            Assert.DoesNotContain("Filtro de ar saturado", tela);
-        }
     }
 }

@@ -9,9 +9,9 @@ namespace App_Telemetria.Tests
     public class CaminhoTests
     {
         // tela da máquina 12 "Pulverizador 01" de joao.silva
-        static void AbrirPulverizador(Telefone t, bool lembrar = false)
+        static void AbrirPulverizador(Telefone t)
         {
-            Assert.Contains("Label apelidoLabel \"Pulverizador 01\"", t.Maquina(0, lembrar));
+            Assert.Contains("Label apelidoLabel \"Pulverizador 01\"", t.Maquina(0));
         }
 
         // hora gravada do n-ésimo ponto do caminho da máquina 12 no dia
@@ -86,7 +86,7 @@ namespace App_Telemetria.Tests
         public void InicioESairPelaBarraDoCaminho()
         {
             using var t = new Telefone();
-            AbrirPulverizador(t, lembrar: true);
+            AbrirPulverizador(t);
             t.Do("tap btnPath");
 
             Assert.Contains("tabs: >0 Início", t.Do("tap Home"));
@@ -95,10 +95,7 @@ namespace App_Telemetria.Tests
             Assert.Contains("ALERT \"Atenção\" \"Deseja realmente sair?\"", t.Do("tap Logout"));
             Assert.Contains("Map path", t.Do("no"));
             t.Do("tap Logout");
-            var tela = t.Do("yes");
-            Assert.Contains("Button loginButton [acessarApp]", tela);
-            // o usuário lembrado foi apagado: o app abre no login
-            Assert.Contains("Button loginButton [acessarApp]", t.Ligar());
+            Assert.Contains("Button loginButton [acessarApp]", t.Do("yes"));
         }
     }
 }

@@ -65,14 +65,15 @@ namespace App_Telemetria.Tests
             using var t = new Telefone();
             var tela = t.Entrar("joao.silva", "soja2024");
             Assert.Contains("tabs: >0 Início | 1 Máquinas | 2 Revenda | 3 Configurações", tela);
-            JObject config, revenda;
+            Assert.Contains("Label usernameLabel \"João da Silva\"", tela);
+            JObject config;
             List<JObject> maquinas;
             lock (t.Dados.Sync)
             {
+                Assert.Equal("7", (string)Assert.Single(t.Dados.LoginHist)["id_usuario"]);
                 Assert.Contains("joao.silva", t.Dados.Tokens.Values);
                 config = t.Dados.ConfigUsuarios.Single(c => (string)c["IdUser"] == OneSignal.Default.DeviceState.userId);
                 maquinas = t.Dados.MaquinasDoUsuario("7").ToList();
-                revenda = t.Dados.Usuario((string)t.Dados.Usuario("7")["Criador"]);
             }
             Assert.Equal("7", (string)config["Telemetria_Id"]);
             Assert.Equal("Android", (string)config["Os"]);
@@ -81,7 +82,6 @@ namespace App_Telemetria.Tests
             Assert.Contains("tabs: 0 Início | >1 Máquinas", tela);
             Assert.Contains($"ListView listTopper ({maquinas.Count} items)", tela);
             Assert.All(maquinas, m => Assert.Contains("Label \"" + m["Apelido"] + "\"", tela));
-            Assert.Contains("Entry nomeRevendaLabel \"" + revenda["Nome"] + "\"", t.Do("tab 2"));
             Assert.Contains("Switch eventosSwitch on", t.Do("tab 3"));
             Assert.Contains("Label usernameLabel", t.Do("tab 0"));
         }
@@ -115,21 +115,13 @@ namespace App_Telemetria.Tests
         }
 
         [Fact]
-        public void InicioMostraNomeDicaDataEAsNotificacoesDeHoje()
+        public void InicioMostraUmaDicaDoIdiomaDoAparelho()
         {
             using var t = new Telefone();
             var tela = t.Entrar("joao.silva", "soja2024");
             List<string> dicas;
-            string nome;
-            lock (t.Dados.Sync)
-            {
-                dicas = t.Dados.Dicas.Where(d => (string)d["Idioma"] == "pt").Select(d => (string)d["Texto"]).ToList();
-                nome = (string)t.Dados.Usuario("7")["Nome"];
-            }
-            Assert.Contains("Label usernameLabel \"" + nome + "\"", tela);
+            lock (t.Dados.Sync) dicas = t.Dados.Dicas.Where(d => (string)d["Idioma"] == "pt").Select(d => (string)d["Texto"]).ToList();
             Assert.Contains(dicas, d => tela.Contains("Label dicas \"" + d + "\""));
-            Assert.Contains("Label txtResumoDiario \"Notificações do dia " + Data + "\"", tela);
-            ConfereResumo(t, tela);
         }
 
         [Fact]

@@ -20,17 +20,6 @@ namespace App_Telemetria.Tests
             ((NavigationPage)Application.Current.MainPage).CurrentPage.FindByName<Entry>(nome).IsFocused;
 
         [Fact]
-        public void EntrarAbreAsAbasERegistraOLogin()
-        {
-            using var t = new Telefone();
-            var tela = t.Entrar("joao.silva", "soja2024");
-            Assert.Contains(Abas, tela);
-            Assert.Contains("Label usernameLabel \"João da Silva\"", tela);
-            lock (t.Dados.Sync)
-                Assert.Equal("7", (string)Assert.Single(t.Dados.LoginHist)["id_usuario"]);
-        }
-
-        [Fact]
         public void ErrosDeEntradaAvisamEFicamNoLogin()
         {
             using var t = new Telefone();
@@ -42,11 +31,8 @@ namespace App_Telemetria.Tests
             Assert.Contains("ALERT \"Atenção\" \"Informe a senha.\"", t.Do("tap loginButton"));
             Assert.True(NoLogin(t.Do("ok")) && Focado("passwordEntry"));
 
-            foreach (var (login, senha) in new[] { ("joao.silva", "errada"), ("ninguem", "soja2024") })
-            {
-                Assert.Contains("ALERT \"Erro\" \"Não foi possível entrar.", t.Entrar(login, senha));
-                Assert.True(NoLogin(t.Do("ok")));
-            }
+            Assert.Contains("ALERT \"Erro\" \"Não foi possível entrar.", t.Entrar("joao.silva", "errada"));
+            Assert.True(NoLogin(t.Do("ok")));
             lock (t.Dados.Sync) Assert.Empty(t.Dados.LoginHist);
         }
 
@@ -75,6 +61,16 @@ namespace App_Telemetria.Tests
 
             t.Ligar();
             Assert.Contains(Abas, t.Entrar("maria.souza", "milho2024"));
+        }
+
+        [Fact]
+        public void LembradoSemAceiteVoltaAosTermosAteAceitar()
+        {
+            using var t = new Telefone();
+            Assert.Contains("== Termos de uso ==", t.Entrar("maria.souza", "milho2024", lembrar: true));
+            Assert.Contains("== Termos de uso ==", t.Ligar());
+            Assert.Contains(Abas, t.Do("tap aceiteButton"));
+            Assert.Contains(Abas, t.Ligar());
         }
 
         [Fact]

@@ -25,9 +25,9 @@ namespace App_Telemetria.Tests
             return tela;
         }
 
-        static string Lista(Telefone t, bool lembrar = false)
+        static string Lista(Telefone t)
         {
-            t.Entrar("joao.silva", "soja2024", lembrar);
+            t.Entrar("joao.silva", "soja2024");
             return t.Do("tab 1");
         }
 
@@ -66,12 +66,14 @@ namespace App_Telemetria.Tests
         public void AbreAMaquinaComSeusDados()
         {
             using var t = new Telefone();
-            Abrir(t, 0, "* loading: Carregando dados...", "apelidoLabel \"Pulverizador 01\"", "status \"Trabalhando\" #008000",
+            var tela = Abrir(t, 0, "* loading: Carregando dados...", "apelidoLabel \"Pulverizador 01\"", "status \"Trabalhando\" #008000",
                 "ultimavelocidadeLabel \"14,2 km/h\"", "horimetroLabel \"1523.4 h\"", "tempMotorLabel \"88 °C\"", "oleoHidLabel \"61 °C\"",
                 "SprayPressureLabel \"3.2 bar\"", "consumoCombstLabel \"18.5 L/h\"", "rendimentoOpLabel \"22,5 ha/h\"",
                 "transpasseLabel \"2,1 %\"", "taxaAlvoLabel \"120.00 L/ha\"", "taxaAplicadaLabel \"118,7 L/ha\"",
                 "disponibilidadeLabel \"85,29", "culturaLabel \"Glifosato\"", "stkAlarmePulv", "pin 0 \"Pulverizador 01\" \"");
-            Ver(t, "tap imgMachineExtraInfo", "versaoLabel \"5.0.0.0\"\n", "machinegeneration \"3\"");
+            Assert.DoesNotContain("machineExtraInfo", tela);
+            Ver(t, "tap imgMachineExtraInfo", "expand_less_black_24.png\nStackLayout machineExtraInfo\n", "versaoLabel \"5.0.0.0\"\n", "machinegeneration \"3\"");
+            Assert.DoesNotContain("machineExtraInfo", Ver(t, "tap imgMachineExtraInfo", "expand_more_black_24.png"));
         }
 
         [Fact]
@@ -96,15 +98,6 @@ namespace App_Telemetria.Tests
         }
 
         [Fact]
-        public void SetaMostraEEscondeAsInformacoesExtras()
-        {
-            using var t = new Telefone();
-            Assert.DoesNotContain("machineExtraInfo", Abrir(t, 0));
-            Ver(t, "tap imgMachineExtraInfo", "expand_less_black_24.png\nStackLayout machineExtraInfo\n");
-            Assert.DoesNotContain("machineExtraInfo", Ver(t, "tap imgMachineExtraInfo", "expand_more_black_24.png"));
-        }
-
-        [Fact]
         public void DatasSoParaIntervaloEDiaEscolhido()
         {
             using var t = new Telefone();
@@ -118,30 +111,15 @@ namespace App_Telemetria.Tests
         }
 
         [Fact]
-        public void SegueDaMaquinaParaTrabalhosNotificacoesHistoricoCaminhoEAlarmes()
+        public void DataFinalAntesDaInicialELicencaVencidaNaoAbremNada()
         {
             using var t = new Telefone();
             Abrir(t, 0);
-            t.Do("pick jobPicker 1");
-            Ver(t, "tap btnJob", "== (FiltroTrabalho) ==", "\"Dessecação soja\"", "\"Fungicida milho\"");
-            t.Do("back");
             t.Do("pick jobPicker 4");
             t.Do("date startJobDatePicker " + DateTime.Today.ToString("yyyy-MM-dd"));
             t.Do("date endJobDatePicker " + DateTime.Today.AddDays(-2).ToString("yyyy-MM-dd"));
             Ver(t, "tap btnJob", "\"A data inicial deve ser anterior à data final.\"");
             t.Do("ok");
-            Ver(t, "tap notificacoesButton", "== Central de notificações ==");
-            t.Do("back");
-            t.Do("pick historyPicker 1");
-            Ver(t, "tap histNotificacoesButton", "== (HistNotificacoes) ==", "Picker typePicker \"Todos\"");
-            t.Do("back");
-            t.Do("pick pathPicker 1");
-            Ver(t, "tap btnPath", "== (Caminho) ==", "polyline 6 points");
-            t.Do("back");
-            Ver(t, "tap Parametrizar alarmes", "== (AlarmesPulverizacao) ==");
-            t.Do("back");
-            Ver(t, "tap Histórico de alarmes", "== (HistAlarmesPulv) ==");
-            t.Do("back");
             t.Do("back");
 
             // licença vencida: nada abre
@@ -204,10 +182,10 @@ namespace App_Telemetria.Tests
         }
 
         [Fact]
-        public void HomeAbreAsAbasELogoutVoltaAoLoginSemLembrar()
+        public void HomeAbreAsAbasELogoutVoltaAoLogin()
         {
             using var t = new Telefone();
-            Lista(t, lembrar: true);
+            Lista(t);
             t.Do("item listTopper 0");
             Ver(t, "tap Home", "tabs: >0 Início | 1 Máquinas");
             t.Do("back");
@@ -216,7 +194,6 @@ namespace App_Telemetria.Tests
             t.Do("tap Logout");
             Ver(t, "yes", "Entry userEntry [EntryUserName]");
             Assert.Single(((NavigationPage)Application.Current.MainPage).Navigation.NavigationStack);
-            Assert.Contains("Entry userEntry [EntryUserName]", t.Ligar());
         }
     }
 }

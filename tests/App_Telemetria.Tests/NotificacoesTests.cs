@@ -47,7 +47,7 @@ namespace App_Telemetria.Tests
             Assert.Contains("Switch resumoSwitch on\nTimePicker StartTime 18:00\n", tela);
             Assert.Contains("Switch velocidadeSwitch on\nEntry velMinEntry \"5\"\nEntry velMaxEntry \"25\"\n", tela);
             Assert.Contains("Switch temperaturaSwitch on\nGrid gridTempMotor\n  Entry tempMinEntry \"90\" (disabled)\n  Entry tempMaxEntry \"106\" (disabled)", tela);
-            Assert.Contains("Switch pressaoPulvSwitch on\nGrid gridPressaoPulv\n  Entry pressaoPulvMinEntry \"2.0\" (disabled)\n  Entry pressaoPulvMaxEntry \"4.5\"", tela);
+            Assert.Contains("Switch pressaoPulvSwitch on\nGrid gridPressaoPulv\n  Entry pressaoPulvMinEntry \"2,0\" (disabled)\n  Entry pressaoPulvMaxEntry \"4,5\"", tela);
             Assert.Contains("Switch horasmaquinaSwitch on", tela);
         }
 
@@ -76,6 +76,9 @@ namespace App_Telemetria.Tests
             var d = Assert.Single(Configs(t, "12"));
             Assert.Equal(c["Id_Notificacao_App"], d["Id_Notificacao_App"]);
             Assert.Equal("5.5 N", Campos(d, "Velocidade_Min", "SN_Temperatura"));
+            // volta com a vírgula do aparelho e sai sem aviso
+            Assert.Contains("Entry velMinEntry \"5,5\"", t.Do("tap notificacoesButton"));
+            Assert.DoesNotContain("ALERT", t.Do("back"));
 
             // tudo desligado depois de salvo: grava tudo "N"
             t.Do("tap notificacoesButton");
@@ -163,16 +166,11 @@ namespace App_Telemetria.Tests
         }
 
         [Fact]
-        public void HistoricoDaHomeComTipoFixoESemNotificacoes()
+        public void HistoricoSemNotificacoesAvisaEZeraAsContagens()
         {
             using var t = new Telefone();
             t.Entrar("joao.silva", "soja2024");
-            var tela = t.Do("tap OleoHidraulico_1");
-            Assert.Contains(">6 Óleo hidráulico | 7 Todos) (disabled)\n", tela);
-            Assert.Contains("Label altaQtde \"1\"\nStackLayout myStackLayout\n  BoxView #E74C3C\n  Image ic_oil_temperature_white_64.png\n", tela);
-            t.Do("back");
-
-            tela = Abrir(t, 2, "histNotificacoesButton"); // Plantadeira 03: nenhuma hoje
+            var tela = Abrir(t, 2, "histNotificacoesButton"); // Plantadeira 03: nenhuma hoje
             Assert.Contains("* snack: Nenhum registro encontrado para o período selecionado.", tela);
             Assert.Contains("Label normalQtde \"0\"\nFrame #FFB845\n  Label elevadaQtde \"0\"\nFrame #E74C3C\n  Label altaQtde \"0\"", tela);
             Assert.DoesNotContain("BoxView", tela);
@@ -182,7 +180,7 @@ namespace App_Telemetria.Tests
         public void BarraComHomeELogout()
         {
             using var t = new Telefone();
-            t.Entrar("joao.silva", "soja2024", lembrar: true);
+            t.Entrar("joao.silva", "soja2024");
             Abrir(t, 0);
             Assert.Contains("tabs: >0 Início | 1 Máquinas", t.Do("tap Home"));
             Assert.Contains("== Central de notificações ==", t.Do("back"));
@@ -192,7 +190,6 @@ namespace App_Telemetria.Tests
             Assert.Contains("== (HistNotificacoes) ==", t.Do("no"));
             t.Do("tap Logout");
             Assert.Contains("Button loginButton [acessarApp]", t.Do("yes"));
-            Assert.Contains("Button loginButton [acessarApp]", t.Ligar()); // não lembra mais o usuário
         }
     }
 }

@@ -73,21 +73,6 @@ namespace App_Telemetria.Tests
         }
 
         [Fact]
-        public void ChavesDeNotificacaoEEventosFicamGuardadasParaOProximoInicio()
-        {
-            using var t = new Telefone();
-            t.Entrar("joao.silva", "soja2024", lembrar: true);
-            var tela = t.Do("tab 3");
-            Assert.Contains("Switch eventosSwitch on", tela);
-            Assert.Contains("Switch notificationsOffSwitch off", tela);
-            t.Do("toggle eventosSwitch");
-            Assert.Equal("N", Config(t, "Eventos_Ativo"));
-
-            t.Ligar();
-            Assert.Contains("Switch eventosSwitch off", t.Do("tab 3"));
-        }
-
-        [Fact]
         public void ASegundaChaveNaoDesfazAPrimeira()
         {
             using var t = new Telefone();

@@ -53,9 +53,9 @@ namespace App_Telemetria.Tests
         }
 
         // joao.silva abre a máquina n da sua lista
-        public string Maquina(int item, bool lembrar = false)
+        public string Maquina(int item)
         {
-            Entrar("joao.silva", "soja2024", lembrar);
+            Entrar("joao.silva", "soja2024");
             Do("tab 1");
             return Do("item listTopper " + item);
         }

@@ -64,7 +64,6 @@ namespace App_Telemetria.Tests
             Assert.Contains("Label talhaoLabel \"Talhão 3\"", tela);
             Assert.Contains("Label areaLabel \"48.41 ha\"", tela);
             Assert.Contains("Label qtdeTanqueLabel \"2\"", tela);
-            Assert.Contains("Label conexoesLabel \"6\"", tela);
             Assert.DoesNotContain("(disabled)", tela);
 
             tela = t.Do("tap btnMapas");

@@ -45,6 +45,15 @@ namespace App_Telemetria.Pages.TermosUso
             user.Aceito = "S";
             user.Data_Hora_Aceite = data_hora_aceite;
 
+            //usuário lembrado fica guardado já com o aceite
+            using (var db = new DataAccess())
+            {
+                if (db.First<User>()?.Id_Usuario == user.Id_Usuario)
+                {
+                    db.Inserir(user);
+                }
+            }
+
             //abas no lugar desta página, como depois de um login normal
             Navigation.InsertPageBefore(new TabbedPageMain(user), this);
             await Navigation.PopAsync();

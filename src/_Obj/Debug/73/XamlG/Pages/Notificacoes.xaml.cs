@@ -5,6 +5,7 @@ using OneSignalSDK.Xamarin;
 using Plugin.XSnack;
 using RestSharp;
 using System;
+using System.Globalization;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -384,8 +385,8 @@ namespace App_Telemetria.Pages
                     if (deviceMachineNot.SN_Velocidade == "S")
                     {
                         velocidadeSwitch.IsToggled = true;
-                        velMinEntry.Text = deviceMachineNot.Velocidade_Min;
-                        velMaxEntry.Text = deviceMachineNot.Velocidade_Max;
+                        velMinEntry.Text = deviceMachineNot.Velocidade_Min?.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+                        velMaxEntry.Text = deviceMachineNot.Velocidade_Max?.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                     }
                     if (deviceMachineNot.SN_Temperatura == "S")
                     {
@@ -405,14 +406,14 @@ namespace App_Telemetria.Pages
                     {
                         pressaoPulvSwitch.IsToggled = true;
 
-                        pressaoPulvMinEntry.Text = deviceMachineNot.Pressao_Pulv_Min;
-                        pressaoPulvMaxEntry.Text = deviceMachineNot.Pressao_Pulv_Max;
+                        pressaoPulvMinEntry.Text = deviceMachineNot.Pressao_Pulv_Min?.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+                        pressaoPulvMaxEntry.Text = deviceMachineNot.Pressao_Pulv_Max?.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                     }
                     if (deviceMachineNot.SN_Transpasse == "S")
                     {
                         transpasseSwitch.IsToggled = true;
-                        transpMinEntry.Text = deviceMachineNot.Transpasse_Min;
-                        transpMaxEntry.Text = deviceMachineNot.Transpasse_Max;
+                        transpMinEntry.Text = deviceMachineNot.Transpasse_Min?.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+                        transpMaxEntry.Text = deviceMachineNot.Transpasse_Max?.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                     }
                     if (deviceMachineNot.Horas_Maquina == "S")
                     {
