@@ -298,9 +298,10 @@ namespace App_Telemetria.Pages
             {
                  try {
                     var client = new RestClient(this.address + "/v1/getLogin/" + this.entryUser.Text + "/");
-                    client.Timeout = -1;
+                    client.Timeout = 10000;
                     var request = new RestRequest(Method.GET);
-                    IRestResponse response = client.Execute(request);
+                    IRestResponse response = await client.ExecuteAsync(request);
+                    if (response.ErrorException != null) throw response.ErrorException;
 
                     var statusContent = Convert.ToString(response.Content);
 

@@ -124,6 +124,13 @@ namespace App_Telemetria.Tests
             var temp = Regex.Match(saida.ToString(), @"temporary password for joao\.silva \(.*\): (\S+)").Groups[1].Value;
             Assert.NotEmpty(temp);
             Assert.Contains(Abas, t.Entrar("joao.silva", temp));
+
+            // backend que não responde: a tela segue viva e, esgotado o tempo, avisa o erro em vez do sucesso
+            App.Address = Telefone.Mudo();
+            t.Ligar();
+            t.Do("tap recuperarSenha");
+            t.Do("type entryUser joao.silva");
+            Assert.Contains("ALERT \"Erro\" \"Não foi possível enviar a senha temporária.", t.Do("tap forgotPassword"));
         }
 
         [Fact]

@@ -4,6 +4,9 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using TelemetriaApi;
@@ -38,11 +41,29 @@ namespace App_Telemetria.Tests
         {
             var saida = new StringWriter();
             device = new ConsoleDevice(saida);
-            device.Start(() => new App());
+            if (!Task.Run(() => device.Start(() => new App())).Wait(TimeSpan.FromSeconds(60)))
+                throw new TimeoutException("o App não abriu");
             return Tela = saida.ToString();
         }
 
-        public string Do(string comando) => Tela = device.Do(comando);
+        // a UI travada (uma chamada que bloqueia a thread da UI) falha o teste em vez de pendurá-lo
+        public string Do(string comando)
+        {
+            var feito = Task.Run(() => device.Do(comando));
+            if (!feito.Wait(TimeSpan.FromSeconds(60)))
+                throw new TimeoutException("a UI não respondeu a: " + comando);
+            return Tela = feito.Result;
+        }
+
+        // um backend que aceita a conexão e nunca responde (lento ou travado)
+        static readonly System.Collections.Generic.List<TcpListener> mudos = new System.Collections.Generic.List<TcpListener>();
+        public static string Mudo()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            lock (mudos) mudos.Add(l);
+            return "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port;
+        }
 
         public string Entrar(string login, string senha, bool lembrar = false)
         {
