@@ -206,7 +206,7 @@ namespace App_Telemetria.Pages
                         }
                     }
                 }
-                else if (result.Contains("error"))
+                else
                 {
                     await DisplayAlert(
                         _.GetString("Error"),

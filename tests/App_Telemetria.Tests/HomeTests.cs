@@ -112,6 +112,10 @@ namespace App_Telemetria.Tests
             Assert.DoesNotContain("Image Velocidade_0", t.Do("tap Refresh_Notifications_btn"));
             Assert.Contains("ListView listTopper (0 items)", t.Do("tab 1"));
             Assert.Contains("Entry nomeRevendaLabel placeholder \"\"", t.Do("tab 2"));
+
+            // backend que não responde: esgotado o tempo, as abas abrem vazias como sem os tokens
+            App.Address = Telefone.Mudo();
+            Assert.Contains("tabs: >0 Início | 1 Máquinas | 2 Revenda | 3 Configurações", t.Ligar());
         }
 
         [Fact]
@@ -128,6 +132,9 @@ namespace App_Telemetria.Tests
         public void RecarregarRefazOResumoComOQueOBackendTemAgora()
         {
             using var t = new Telefone();
+            bool calado = false;
+            App.Address = t.Mudo(c => calado);
+            t.Ligar();
             ConfereResumo(t, t.Entrar("joao.silva", "soja2024"));
             lock (t.Dados.Sync)
             {
@@ -140,6 +147,13 @@ namespace App_Telemetria.Tests
             var tela = t.Do("tap Refresh_Notifications_btn");
             Assert.Contains("Label txtResumoDiario \"Notificações do dia " + Data + "\"", tela);
             ConfereResumo(t, tela);
+
+            // backend que não responde: a tela segue viva e, esgotado o tempo, fica sem o resumo, sem fechar o app
+            calado = true;
+            tela = t.Do("tap Refresh_Notifications_btn");
+            Assert.Contains("tabs: >0 Início", tela);
+            Assert.DoesNotContain("Image Velocidade_0", tela);
+            Assert.DoesNotContain("app crashed", tela);
         }
 
         [Fact]

@@ -77,7 +77,15 @@ namespace App_Telemetria.Tests
         public void AceiteRecusadoPeloBackendAvisaEFicaNosTermos()
         {
             using var t = new Telefone();
+            bool calado = false;
+            App.Address = t.Mudo(c => calado);
+            t.Ligar();
             t.Entrar("maria.souza", "milho2024");
+            // backend que não responde: esgotado o tempo, o mesmo aviso
+            calado = true;
+            Assert.Contains("ALERT \"Erro\" \"Ocorreu um erro inesperado.", t.Do("tap aceiteButton"));
+            t.Do("ok");
+            calado = false;
             lock (t.Dados.Sync) t.Dados.Usuarios.RemoveAll(u => (string)u["Login"] == "maria.souza");
             Assert.Contains("ALERT \"Erro\" \"Ocorreu um erro inesperado.", t.Do("tap aceiteButton"));
             var tela = t.Do("ok");

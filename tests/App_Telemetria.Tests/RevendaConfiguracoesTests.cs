@@ -41,6 +41,17 @@ namespace App_Telemetria.Tests
             Assert.Contains("ALERT \"Atenção\" \"Não foi possível carregar os dados da revenda.\"", t.Entrar("ana.costa", "cafe2024"));
             t.Do("ok");
             Assert.Contains("Entry nomeRevendaLabel placeholder \"\"", t.Do("tab 2"));
+            // sem os dados da revenda, e-mail e ligação avisam em vez de fechar o app
+            t.Do("tap SendEmail");
+            Assert.Contains("ALERT \"Atenção\" \"Não foi possível carregar os dados da revenda.\"", t.Do("yes"));
+            t.Do("ok");
+            t.Do("tap PhoneCall");
+            Assert.Contains("ALERT \"Atenção\" \"A revenda não possui telefone cadastrado.\"", t.Do("yes"));
+
+            // a revenda não responde: esgotado o tempo, o mesmo aviso
+            App.Address = t.Mudo(c => c.StartsWith("/v2/getRevendas"));
+            t.Ligar();
+            Assert.Contains("ALERT \"Atenção\" \"Não foi possível carregar os dados da revenda.\"", t.Entrar("joao.silva", "soja2024"));
         }
 
         [Fact]
@@ -89,6 +100,14 @@ namespace App_Telemetria.Tests
             var tela = t.Do("tab 3");
             Assert.Contains("Switch eventosSwitch on", tela);
             Assert.Contains("Switch notificationsOffSwitch on", tela);
+
+            // backend que não responde: esgotado o tempo, avisa o erro
+            bool calado = false;
+            App.Address = t.Mudo(c => calado);
+            t.Ligar();
+            t.Do("tab 3");
+            calado = true;
+            Assert.Contains("ALERT \"Atenção\" \"Não foi possível carregar ou salvar as configurações deste dispositivo.\"", t.Do("toggle eventosSwitch"));
         }
 
         [Fact]
@@ -135,7 +154,10 @@ namespace App_Telemetria.Tests
         public void AlterarSenhaRecusaCamposVaziosDiferentesCurtosESenhaAtualErrada()
         {
             using var t = new Telefone();
-            t.Entrar("joao.silva", "soja2024");
+            bool calado = false;
+            App.Address = t.Mudo(c => calado);
+            t.Ligar();
+            t.Entrar("joao.silva", "soja2024", lembrar: true);
             t.Do("tab 3");
             t.Do("tap trocarSenha");
             string Alerta() { var a = t.Do("tap \"Alterar senha\"").Split('\n').Single(l => l.StartsWith("ALERT")).Trim(); t.Do("ok"); return a; }
@@ -154,6 +176,24 @@ namespace App_Telemetria.Tests
             Assert.Equal("ALERT \"Erro\" \"A senha atual está incorreta.\" [ok: Tentar novamente]", Alerta());
             Assert.True(SenhaConfere(t, "soja2024"));
             Assert.Contains("== Alterar senha ==", t.Tela);
+
+            // backend que não responde: esgotado o tempo, avisa o erro em vez do sucesso e não esquece o usuário
+            t.Do("type oldPassword soja2024");
+            calado = true;
+            Assert.Equal("ALERT \"Erro\" \"Ocorreu um erro inesperado. Tente novamente mais tarde.\" [ok: OK]", Alerta());
+            Assert.Contains("== Alterar senha ==", t.Tela);
+            calado = false;
+            Assert.Contains("tabs: >0 Início", t.Ligar());
+
+            // tokens recusados (a senha mudou em outro lugar): avisa o erro em vez de fechar o app
+            lock (t.Dados.Sync) t.Dados.NovaSenha(t.Dados.Usuario("7"), "outra2025");
+            t.Ligar();
+            t.Do("tab 3");
+            t.Do("tap trocarSenha");
+            t.Do("type oldPassword outra2025");
+            t.Do("type newPassword abcde");
+            t.Do("type confirmPassword abcde");
+            Assert.Equal("ALERT \"Erro\" \"Ocorreu um erro inesperado. Tente novamente mais tarde.\" [ok: OK]", Alerta());
         }
 
         [Fact]

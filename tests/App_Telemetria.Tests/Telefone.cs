@@ -1,14 +1,20 @@
 // Um telefone de teste: o backend stand-in numa porta livre, uma pasta de dados própria, pt-BR,
 // e o App real no dispositivo de console (a mesma camada de comandos que o host/ usa).
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
 using TelemetriaApi;
 using Xamarin.Forms;
 using Xunit;
@@ -22,6 +28,7 @@ namespace App_Telemetria.Tests
         public readonly WebApplication Api;
         public readonly string Pasta;
         ConsoleDevice device;
+        WebApplication repasse;
 
         public string Tela { get; private set; }
 
@@ -65,6 +72,30 @@ namespace App_Telemetria.Tests
             return "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port;
         }
 
+        // o backend por um repasse: as chamadas cujo caminho 'calar' escolhe (no momento da chamada) ficam sem resposta
+        public string Mudo(Func<string, bool> calar)
+        {
+            var b = WebApplication.CreateBuilder();
+            b.Logging.ClearProviders();
+            b.WebHost.UseUrls("http://127.0.0.1:0");
+            repasse = b.Build();
+            var http = new HttpClient { BaseAddress = new Uri(Api.Urls.First()) };
+            repasse.Run(async c =>
+            {
+                if (calar(c.Request.Path.Value)) { await Task.Delay(Timeout.Infinite, c.RequestAborted); return; }
+                var pedido = new HttpRequestMessage(new HttpMethod(c.Request.Method), c.Request.Path.ToUriComponent()) { Content = new StreamContent(c.Request.Body) };
+                foreach (var h in c.Request.Headers)
+                    if (!pedido.Headers.TryAddWithoutValidation(h.Key, (IEnumerable<string>)h.Value))
+                        pedido.Content.Headers.TryAddWithoutValidation(h.Key, (IEnumerable<string>)h.Value);
+                var resposta = await http.SendAsync(pedido);
+                c.Response.StatusCode = (int)resposta.StatusCode;
+                c.Response.ContentType = resposta.Content.Headers.ContentType?.ToString();
+                await resposta.Content.CopyToAsync(c.Response.Body);
+            });
+            repasse.StartAsync().Wait();
+            return repasse.Urls.First();
+        }
+
         public string Entrar(string login, string senha, bool lembrar = false)
         {
             Do("type userEntry " + login);
@@ -86,6 +117,7 @@ namespace App_Telemetria.Tests
         public void Dispose()
         {
             Api.StopAsync().Wait();
+            repasse?.StopAsync(new CancellationTokenSource(1000).Token).Wait();
             Directory.Delete(Pasta, true);
         }
     }

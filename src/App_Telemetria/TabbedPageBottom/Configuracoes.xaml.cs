@@ -131,10 +131,10 @@ namespace App_Telemetria.TabbedPageBottom
             string data_hora_logout = aDate.ToString("yyyy-MM-dd HH':'mm':'ss");
             var jsonRequestString = "{\"login\" : \"" + user.Login + "\" , \"data_hora_logout\" : \"" + data_hora_logout + "\"}";
             var client = new RestClient(address + "/v1/logoutAppHist/");
-            client.Timeout = -1;
+            client.Timeout = 10000;
             var request = new RestRequest(Method.PUT);
             request.AddJsonBody(jsonRequestString);
-            IRestResponse response = client.Execute(request);
+            IRestResponse response = await client.ExecuteAsync(request);
 
 
         }
@@ -157,7 +157,7 @@ namespace App_Telemetria.TabbedPageBottom
             try
             {
                 var client = new RestClient(address + "/v2/getUserConfig/" + tokenRequest.id + "/" + tokenRequest.token + "/" + tokenRequest.os+"/");
-                client.Timeout = -1;
+                client.Timeout = 10000;
                 var request = new RestRequest(Method.GET);
                 
                 request.AddHeader("x-access-token", api_access.X_access_token);
@@ -165,7 +165,7 @@ namespace App_Telemetria.TabbedPageBottom
                 request.AddHeader("x-access-token-client", api_access.x_access_token_client);
 
                 request.AddParameter("text/plain", "", ParameterType.RequestBody);
-                IRestResponse response = client.Execute(request);
+                IRestResponse response = await client.ExecuteAsync(request);
                 
 
                 List<DeviceSettings> _settings = JsonConvert.DeserializeObject<List<DeviceSettings>>(response.Content);
@@ -225,7 +225,7 @@ namespace App_Telemetria.TabbedPageBottom
             {
                 
                 var client = new RestClient(address + "/v2/putUserConfig/");
-                client.Timeout = -1;
+                client.Timeout = 10000;
                 var request = new RestRequest(Method.PUT);
                 request.AddHeader("x-access-token", api_access.X_access_token);
                 request.AddHeader("refresh_Token", api_access.refresh_Token);
@@ -234,7 +234,8 @@ namespace App_Telemetria.TabbedPageBottom
 
 
                 request.AddJsonBody(json);
-                IRestResponse response = client.Execute(request);
+                IRestResponse response = await client.ExecuteAsync(request);
+                if (response.ErrorException != null) throw response.ErrorException;
 
 
             }
@@ -258,7 +259,7 @@ namespace App_Telemetria.TabbedPageBottom
             try
             {
                 var client = new RestClient(address + "/v2/getUserConfig/" + tokenRequest.id + "/" + tokenRequest.token + "/" + tokenRequest.os + "/");
-                client.Timeout = -1;
+                client.Timeout = 10000;
                 var request = new RestRequest(Method.GET);
 
                 request.AddHeader("x-access-token", api_access.X_access_token);
@@ -266,7 +267,7 @@ namespace App_Telemetria.TabbedPageBottom
                 request.AddHeader("x-access-token-client", api_access.x_access_token_client);
                 request.AddParameter("text/plain", "", ParameterType.RequestBody);
 
-                IRestResponse response = client.Execute(request);
+                IRestResponse response = await client.ExecuteAsync(request);
 
                 List<DeviceSettings> _settings = JsonConvert.DeserializeObject<List<DeviceSettings>>(response.Content);
                 _deviceSettings = _settings[0].data;

@@ -98,7 +98,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom
 
 		}
 
-		void GetTips()
+		async void GetTips()
 		{
 			string lang = "";
 			if (cul.Contains("en"))
@@ -121,13 +121,13 @@ namespace App_Telemetria.Pages.TabbedPageBottom
 			{
 				var client = new RestClient(this.address + "/v3/getDicas/"+ lang );
 				
-				client.Timeout = -1;
+				client.Timeout = 10000;
 				var request = new RestRequest(Method.GET);
 				request.AddHeader("x-access-token", this.api_access.X_access_token);
 				request.AddHeader("refresh_Token", this.api_access.refresh_Token);
 				request.AddHeader("x-access-token-client", this.api_access.x_access_token_client);
 				request.AddParameter("text/plain", "", ParameterType.RequestBody);
-				IRestResponse response = client.Execute(request);
+				IRestResponse response = await client.ExecuteAsync(request);
 				List<Tips> dica = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Tips>>(response.Content);
 				
 				this.dicas.Text = dica[0].data.Texto;
@@ -150,17 +150,20 @@ namespace App_Telemetria.Pages.TabbedPageBottom
 				token = this.token.IdUser
 			};
 			var client = new RestClient(this.address + "/v2/getDeviceNotificationsResume/" + homeRequest.id + "/" + homeRequest.token + "/");
-			client.Timeout = -1;
+			client.Timeout = 10000;
 			var request = new RestRequest(Method.GET);
 			request.AddHeader("x-access-token", this.api_access.X_access_token);
 			request.AddHeader("refresh_Token", this.api_access.refresh_Token);
 			request.AddHeader("x-access-token-client", this.api_access.x_access_token_client);
 			request.AddParameter("text/plain", "", ParameterType.RequestBody);
-			IRestResponse response = client.Execute(request);
+			IRestResponse response = await client.ExecuteAsync(request);
+			//dois recarregamentos seguidos: só a última resposta fica na tela
+			listNotifications.Clear();
+			myDailyAlarms.Children.Clear();
 
 			string statusContent = response.Content.ToString();
 
-			if (statusContent.Contains("error"))
+			if (!response.IsSuccessful || statusContent.Contains("error"))
 			{
 				Console.WriteLine("Sem notificações");
 				return;

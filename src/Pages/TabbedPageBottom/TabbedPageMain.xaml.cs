@@ -50,7 +50,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom
             {
                 string jsonRequestString = JsonConvert.SerializeObject(new { login = user.Login, pass = user.Secret });
                 var client = new RestClient(address + "/v1/authenticate/");
-                client.Timeout = -1;
+                client.Timeout = 10000;
                 var request = new RestRequest(Method.POST);
                 request.AddJsonBody(jsonRequestString);
                 IRestResponse response = client.Execute(request);
@@ -81,7 +81,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom
             try
             {
                 var client = new RestClient(address + "/v2/getUserConfig/" + token.Telemetria_Id + "/" + token.IdUser + "/" + token.Os + "/");
-                client.Timeout = -1;
+                client.Timeout = 10000;
                 var request = new RestRequest(Method.GET);
                 request.AddHeader("x-access-token", api_access.X_access_token);
                 request.AddHeader("refresh_Token", api_access.refresh_Token);
@@ -105,7 +105,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom
             try
             {
                 var client = new RestClient(address + "/v4/getTopper/" + user.Id_Usuario);
-                client.Timeout = -1;
+                client.Timeout = 10000;
                 var request = new RestRequest(Method.GET);
                 request.AddHeader("x-access-token", api_access.X_access_token);
                 request.AddHeader("refresh_Token", api_access.refresh_Token);

@@ -30,10 +30,10 @@ namespace App_Telemetria.Pages.TermosUso
 
             //usuário ainda não tem os tokens da API: sem cabeçalhos, como o login
             var client = new RestClient(address + "/v1/putAceite/");
-            client.Timeout = -1;
+            client.Timeout = 10000;
             var request = new RestRequest(Method.PUT);
             request.AddJsonBody(jsonRequestString);
-            IRestResponse response = client.Execute(request);
+            IRestResponse response = await client.ExecuteAsync(request);
 
             if (!response.IsSuccessful || response.Content.Contains("error"))
             {

@@ -43,24 +43,29 @@ namespace App_Telemetria.Pages
             {
                 await DisplayAlert(_.GetString("Error"), _.GetString("PasswordInfo"), _.GetString("ConfirmWarning"));
             }
+            else if (api_access == null)
+            {
+                //sem os tokens da API (recusados ao abrir as abas) a troca não pode ser pedida
+                await DisplayAlert(_.GetString("Error"), _.GetString("UnexpectedError"), _.GetString("ConfirmWarning"));
+            }
             else
             {
                 string jsonRequestString = JsonConvert.SerializeObject(new { senhaAtual, novaSenha, idUsuario });
                 var client = new RestClient(address + "/v2/updatePassword/");
-                client.Timeout = -1;
+                client.Timeout = 10000;
                 var request = new RestRequest(Method.PUT);
                 request.AddHeader("x-access-token", api_access.X_access_token);
                 request.AddHeader("refresh_Token", api_access.refresh_Token);
                 request.AddHeader("x-access-token-client", api_access.x_access_token_client);
                 request.AddJsonBody(jsonRequestString);
-                IRestResponse response = client.Execute(request);
+                IRestResponse response = await client.ExecuteAsync(request);
 
                 var statusContent = response.Content;
                 if (statusContent.Contains("error"))
                 {
                     await DisplayAlert(_.GetString("Error"), _.GetString("InvalidCurrentPassword"), _.GetString("TryAgain"));
                 }
-                else if (statusContent.Contains("Cannot GET"))
+                else if (!response.IsSuccessful || statusContent.Contains("Cannot GET"))
                 {
                     await DisplayAlert(_.GetString("Error"), _.GetString("UnexpectedError"), _.GetString("ConfirmWarning"));
                 }

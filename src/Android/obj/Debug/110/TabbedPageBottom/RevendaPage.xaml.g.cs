@@ -39,7 +39,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom {
                 var phoneDialer = Plugin.Messaging.CrossMessaging.Current.PhoneDialer;
                 if (phoneDialer.CanMakePhoneCall)
                 {
-                    if ( resaleData.Count == 0 || string.IsNullOrEmpty(resaleData[0].Telefone) ){
+                    if ( resaleData == null || resaleData.Count == 0 || string.IsNullOrEmpty(resaleData[0].Telefone) ){
                         await DisplayAlert( DewCore.Xamarin.Localization._.GetString ("Attention"), DewCore.Xamarin.Localization._.GetString ("ResalesPhoneNumberAlert"), DewCore.Xamarin.Localization._.GetString ("ConfirmWarning"));
                     }
                     else {
@@ -62,7 +62,12 @@ namespace App_Telemetria.Pages.TabbedPageBottom {
                 Plugin.XSnack.CrossXSnack.Current.ShowMessage( DewCore.Xamarin.Localization._.GetString ("OpeningMail"), Convert.ToInt32(Math.Round(4d)), null, null);
 
                 var emailMessenger = Plugin.Messaging.CrossMessaging.Current.EmailMessenger;
-                if (emailMessenger.CanSendEmail)
+                // Sem os dados da revenda (sem acesso à API ou falha na requisição) não há para quem enviar
+                if (resaleData == null || resaleData.Count == 0)
+                {
+                    await DisplayAlert(DewCore.Xamarin.Localization._.GetString ("Attention"), DewCore.Xamarin.Localization._.GetString ("ResaleError"), DewCore.Xamarin.Localization._.GetString ("ConfirmWarning"));
+                }
+                else if (emailMessenger.CanSendEmail)
                 {
                     // Enviando e-mail pré pronto para a Revenda
                     var email = new Plugin.Messaging.EmailMessageBuilder()
@@ -90,13 +95,13 @@ namespace App_Telemetria.Pages.TabbedPageBottom {
             {
                 // Implementação do RestSharp para fazer a requisição
                 var client = new RestSharp.RestClient(address + "/v2/getRevendas/" + revendaRequest.id_criador + "/");
-                client.Timeout = -1;
+                client.Timeout = 10000;
                 var request = new RestSharp.RestRequest(RestSharp.Method.GET);
                 request.AddHeader("x-access-token", api_access.X_access_token);
                 request.AddHeader("refresh_Token", api_access.refresh_Token);
                 request.AddHeader("x-access-token-client", api_access.x_access_token_client);
                 request.AddParameter("text/plain", "", RestSharp.ParameterType.RequestBody);
-                RestSharp.IRestResponse response = client.Execute(request);
+                RestSharp.IRestResponse response = await client.ExecuteAsync(request);
 
                 // Converter o JSON para uma lista de resultados a partir da Classe Resales
                 List<App_Telemetria.Classes.Resales> _revenda = Newtonsoft.Json.JsonConvert.DeserializeObject<List<App_Telemetria.Classes.Resales>>(response.Content);
