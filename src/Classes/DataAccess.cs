@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using SQLite.Net;
+using Xamarin.Essentials;
 
 namespace App_Telemetria.Classes
 {
@@ -8,6 +9,8 @@ namespace App_Telemetria.Classes
     public class DataAccess : IDisposable
     {
         private readonly SQLiteConnection connection;
+        //chave da senha do usuário lembrado no armazenamento seguro do aparelho
+        private const string chaveSenha = "user_secret";
 
         public DataAccess()
         {
@@ -22,6 +25,10 @@ namespace App_Telemetria.Classes
             connection.CreateTable<User>();
             connection.DeleteAll<User>();
             connection.Insert(user);
+            if (user.Secret != null)
+            {
+                SecureStorage.SetAsync(chaveSenha, user.Secret).GetAwaiter().GetResult();
+            }
         }
 
         //primeiro registro da tabela, null se ela não existe ou está vazia
@@ -32,12 +39,21 @@ namespace App_Telemetria.Classes
             {
                 return default(T);
             }
-            return connection.Table<T>().FirstOrDefault();
+            var item = connection.Table<T>().FirstOrDefault();
+            if (item is User user)
+            {
+                user.Secret = SecureStorage.GetAsync(chaveSenha).GetAwaiter().GetResult();
+            }
+            return item;
         }
 
         public void Delete<T>(T item)
         {
             connection.Delete(item);
+            if (item is User)
+            {
+                SecureStorage.Remove(chaveSenha);
+            }
         }
 
         //apaga todas as tabelas do banco
@@ -48,6 +64,7 @@ namespace App_Telemetria.Classes
             {
                 connection.Execute("DROP TABLE IF EXISTS \"" + tabela + "\"");
             }
+            SecureStorage.Remove(chaveSenha);
         }
 
         public void Dispose()

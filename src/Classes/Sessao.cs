@@ -40,7 +40,8 @@ namespace App_Telemetria.Classes
         public string Rua { get; set; }
         public string Bairro { get; set; }
         public string Pais { get; set; }
-        //senha digitada no login, para pedir os tokens da API
+        //senha digitada no login, para pedir os tokens da API (fora da tabela: o DataAccess a guarda no armazenamento seguro)
+        [Ignore]
         public string Secret { get; set; }
     }
 

@@ -101,6 +101,8 @@ namespace App_Telemetria.Tests
             Assert.True(NoLogin(t.Ligar()));
 
             Assert.Contains(Abas, t.Entrar("joao.silva", "soja2024", lembrar: true));
+            // a senha não fica no banco do app
+            Assert.DoesNotContain("soja2024", File.ReadAllText(Path.Combine(t.Pasta, "App_Telemetria.db3")));
             var tela = t.Ligar();
             Assert.Contains(Abas, tela);
             Assert.Contains("Label usernameLabel \"João da Silva\"", tela);
