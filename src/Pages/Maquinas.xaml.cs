@@ -145,6 +145,12 @@ namespace App_Telemetria.Pages
 
 		async void Params_Alerts(object sender, EventArgs e)
 		{
+			//os dados da máquina ainda não chegaram
+			if (maquina == null)
+			{
+				await DisplayAlert(DewCore.Xamarin.Localization._.GetString("Attention"), DewCore.Xamarin.Localization._.GetString("QueryWait"), DewCore.Xamarin.Localization._.GetString("ConfirmWarning"));
+				return;
+			}
 			await Navigation.PushAsync(new AlarmesPulverizacao(maquina, idHardware, api_access, topper));
 		}
 

@@ -37,15 +37,15 @@ namespace App_Telemetria.Pages
             try
             {
                 var client = new RestClient(address + "/v1/getJobDetails/" + idHardware + "/" + starttime);
-                client.Timeout = -1;
+                client.Timeout = 10000;
                 var request = new RestRequest(Method.GET);
                 request.AddHeader("x-access-token", api_access.X_access_token);
                 request.AddHeader("refresh_Token", api_access.refresh_Token);
                 request.AddHeader("x-access-token-client", api_access.x_access_token_client);
-                IRestResponse response = client.Execute(request);
+                IRestResponse response = await client.ExecuteAsync(request);
 
                 string statusContent = response.Content.ToString();
-                if (statusContent.Contains("error"))
+                if (!response.IsSuccessful || statusContent.Contains("\"error\""))
                 {
                     await DisplayAlert(_.GetString("Attention"), _.GetString("JobViewError"), _.GetString("ConfirmWarning"));
                     return;

@@ -80,6 +80,11 @@ namespace App_Telemetria.Tests
             Assert.DoesNotContain("pin 1 ", tela);
             Assert.DoesNotContain("polyline", tela);
             Assert.Contains("region at -17.8418, -50.9581 radius 400 m", tela);
+
+            // backend que não responde: esgotado o tempo, o aviso de nenhum caminho
+            t.Do("back");
+            App.Address = Telefone.Mudo();
+            Assert.Contains("* snack: Nenhum caminho encontrado para o dia selecionado.", t.Do("tap btnPath"));
         }
 
         [Fact]

@@ -51,6 +51,10 @@ namespace App_Telemetria.Tests
             Ver(t, "refresh listTopper", "Label \"Pulverizador 01\"\n    Label \"Em Movimento\" #1E90FF");
             Mudar(t, "12", "Ultima_Atualizacao", Daqui(TimeSpan.FromMinutes(-30)));
             Ver(t, "tap baseline_loop_white_24.png", "Label \"Pulverizador 01\"\n    Label \"Offline\"\n");
+            // 15 min sem dados contados na hora da atualização, não na da abertura da aba
+            Mudar(t, "12", "Ultima_Atualizacao", Daqui(TimeSpan.FromSeconds(2 - 15 * 60)));
+            System.Threading.Thread.Sleep(2500);
+            Ver(t, "refresh listTopper", "Label \"Pulverizador 01\"\n    Label \"Offline\"\n");
         }
 
         [Fact]
@@ -60,6 +64,10 @@ namespace App_Telemetria.Tests
             Lista(t);
             Ver(t, "type TextoSearchBar PULV", "ListView listTopper (1 items)\n  - item 0\n    Label \"Pulverizador 01\"");
             Ver(t, "type TextoSearchBar ", "ListView listTopper (4 items)");
+            // a busca filtra a lista atualizada
+            Mudar(t, "12", "Apelido", "Atomizador 01");
+            t.Do("refresh listTopper");
+            Ver(t, "type TextoSearchBar atom", "ListView listTopper (1 items)\n  - item 0\n    Label \"Atomizador 01\"");
         }
 
         [Fact]
@@ -163,6 +171,13 @@ namespace App_Telemetria.Tests
             t.Do("back");
             Ver(t, "item listTopper 2", "* snack: O Topper ainda não enviou dados de trabalho desta máquina.",
                 "disponibilidadeLabel1 \" - \"", "taxaAplicadaLabel \" - \"");
+
+            // backend que não responde: a tela abre e, esgotado o tempo, avisa o erro
+            t.Do("back");
+            App.Address = Telefone.Mudo();
+            Ver(t, "item listTopper 0", "ALERT \"Erro\" \"Não foi possível buscar os dados.");
+            t.Do("ok");
+            Ver(t, "tap Parametrizar alarmes", "\"Aguarde: a consulta dos dados da máquina ainda está em andamento.\"");
         }
 
         [Fact]

@@ -51,6 +51,11 @@ namespace App_Telemetria.Tests
             tela = t.Do("tap btnJob");
             Assert.Contains("Label noJobs \"Nenhum trabalho encontrado no período.\"", tela);
             Assert.DoesNotContain("Grid 2", tela);
+
+            // backend que não responde: esgotado o tempo, nenhum trabalho
+            t.Do("back");
+            App.Address = Telefone.Mudo();
+            Assert.Contains("Label noJobs \"Nenhum trabalho encontrado no período.\"", t.Do("tap btnJob"));
         }
 
         [Fact]
@@ -69,6 +74,17 @@ namespace App_Telemetria.Tests
             tela = t.Do("tap btnMapas");
             Assert.Contains("== (MapasTrabalho) ==", tela);
             Assert.Equal(12, Conta(tela, "    polygon 4 points"));
+
+            // backend que não responde: esgotado o tempo, o aviso de cada tela
+            t.Do("back");
+            App.Address = Telefone.Mudo();
+            tela = t.Do("tap btnMapas");
+            Assert.Contains("* snack: Mapa não encontrado para este trabalho.", tela);
+            Assert.DoesNotContain("crashed", t.Do("tap Legend"));
+            Assert.Contains("* snack: Nenhum contorno encontrado para este talhão.", t.Do("tap Boundary"));
+            t.Do("back");
+            t.Do("back");
+            Assert.Contains("ALERT \"Atenção\" \"Não foi possível abrir os trabalhos desta máquina.", t.Do("tap " + Id(t, "Dessecação soja")));
         }
 
         [Fact]

@@ -108,18 +108,18 @@ namespace App_Telemetria.Pages
             else
             {
                 var client = new RestClient(address + "/v1/boundary/" + idHardware + "/" + fieldStartTime);
-                client.Timeout = -1;
+                client.Timeout = 10000;
                 var request = new RestRequest(Method.GET);
 
                 request.AddHeader("x-access-token", api_access.X_access_token);
                 request.AddHeader("refresh_Token", api_access.refresh_Token);
                 request.AddHeader("x-access-token-client", api_access.x_access_token_client);
 
-                IRestResponse response = client.Execute(request);
+                IRestResponse response = await client.ExecuteAsync(request);
 
                 var statusContent = response.Content;
 
-                if (statusContent.Contains("error"))
+                if (!response.IsSuccessful || statusContent.Contains("error"))
                 {
                     Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("NoBoundaryFound"), Convert.ToInt32(Math.Round(3d)));
                     return;
@@ -128,7 +128,7 @@ namespace App_Telemetria.Pages
                 // Generate Job Map Data
                 Borda_Mapa_Data = Newtonsoft.Json.JsonConvert.DeserializeObject<List<BoundaryData>>(response.Content);
 
-                if (Borda_Mapa_Data[0].data[0].MsgData.Regions.Count > 0)
+                if (Borda_Mapa_Data[0].data.Count > 0 && Borda_Mapa_Data[0].data[0].MsgData.Regions.Count > 0)
                 {
                     Coordinates = Borda_Mapa_Data[0].data[0].MsgData.Regions[0].Coordinates;
 
@@ -242,18 +242,18 @@ namespace App_Telemetria.Pages
         async void PolygonRateRequired()
         {
             var client = new RestClient(address + "/v1/polygons/RateRequired/" + idHardware + "/" + starttime);
-            client.Timeout = -1;
+            client.Timeout = 10000;
             var request = new RestRequest(Method.GET);
 
             request.AddHeader("x-access-token", api_access.X_access_token);
             request.AddHeader("refresh_Token", api_access.refresh_Token);
             request.AddHeader("x-access-token-client", api_access.x_access_token_client);
 
-            IRestResponse response = client.Execute(request);
+            IRestResponse response = await client.ExecuteAsync(request);
 
             var statusContent = response.Content;
 
-            if (statusContent.Contains("error"))
+            if (!response.IsSuccessful || statusContent.Contains("error"))
             {
                 Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), Convert.ToInt32(Math.Round(4d)));
                 Console.WriteLine("Error");
@@ -304,18 +304,18 @@ namespace App_Telemetria.Pages
         async void PolygonsRequiredRate_2()
         {
             var client = new RestClient(address + "/v1/polygons/RateRequired_2/" + idHardware + "/" + starttime);
-            client.Timeout = -1;
+            client.Timeout = 10000;
             var request = new RestRequest(Method.GET);
 
             request.AddHeader("x-access-token", api_access.X_access_token);
             request.AddHeader("refresh_Token", api_access.refresh_Token);
             request.AddHeader("x-access-token-client", api_access.x_access_token_client);
 
-            IRestResponse response = client.Execute(request);
+            IRestResponse response = await client.ExecuteAsync(request);
 
             var statusContent = response.Content;
 
-            if (statusContent.Contains("error"))
+            if (!response.IsSuccessful || statusContent.Contains("error"))
             {
                 Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), Convert.ToInt32(Math.Round(4d)));
                 Console.WriteLine("Error");
@@ -364,18 +364,18 @@ namespace App_Telemetria.Pages
         async void PolygonsRate()
 		{
             var client = new RestClient(address + "/v1/polygons/Rate/" + idHardware + "/" + starttime);
-            client.Timeout = -1;
+            client.Timeout = 10000;
             var request = new RestRequest(Method.GET);
 
             request.AddHeader("x-access-token", api_access.X_access_token);
             request.AddHeader("refresh_Token", api_access.refresh_Token);
             request.AddHeader("x-access-token-client", api_access.x_access_token_client);
 
-            IRestResponse response = client.Execute(request);
+            IRestResponse response = await client.ExecuteAsync(request);
 
             var statusContent = response.Content;
 
-            if (statusContent.Contains("error"))
+            if (!response.IsSuccessful || statusContent.Contains("error"))
             {
                 Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), Convert.ToInt32(Math.Round(4d)));
                 Console.WriteLine("Error");
@@ -426,18 +426,18 @@ namespace App_Telemetria.Pages
         async void PolygonsRate_2()
         {
             var client = new RestClient(address + "/v1/polygons/Rate_2/" + idHardware + "/" + starttime);
-            client.Timeout = -1;
+            client.Timeout = 10000;
             var request = new RestRequest(Method.GET);
 
             request.AddHeader("x-access-token", api_access.X_access_token);
             request.AddHeader("refresh_Token", api_access.refresh_Token);
             request.AddHeader("x-access-token-client", api_access.x_access_token_client);
 
-            IRestResponse response = client.Execute(request);
+            IRestResponse response = await client.ExecuteAsync(request);
 
             var statusContent = response.Content;
 
-            if (statusContent.Contains("error"))
+            if (!response.IsSuccessful || statusContent.Contains("error"))
             {
                 Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), Convert.ToInt32(Math.Round(4d)));
                 Console.WriteLine("Error");
@@ -488,18 +488,18 @@ namespace App_Telemetria.Pages
         async void PolygonsElevation()
 		{
             var client = new RestClient(address + "/v1/polygons/Elevation/" + idHardware + "/" + starttime);
-            client.Timeout = -1;
+            client.Timeout = 10000;
             var request = new RestRequest(Method.GET);
 
             request.AddHeader("x-access-token", api_access.X_access_token);
             request.AddHeader("refresh_Token", api_access.refresh_Token);
             request.AddHeader("x-access-token-client", api_access.x_access_token_client);
 
-            IRestResponse response = client.Execute(request);
+            IRestResponse response = await client.ExecuteAsync(request);
 
             var statusContent = response.Content;
 
-            if (statusContent.Contains("error"))
+            if (!response.IsSuccessful || statusContent.Contains("error"))
             {
                 Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), Convert.ToInt32(Math.Round(4d)));
                 Console.WriteLine("Error");
@@ -551,17 +551,17 @@ namespace App_Telemetria.Pages
         async void PolygonsOverlap()
 		{
             var client = new RestClient(address + "/v1/polygons/Overlap/" + idHardware + "/" + starttime);
-            client.Timeout = -1;
+            client.Timeout = 10000;
             var request = new RestRequest(Method.GET);
 
             request.AddHeader("x-access-token", api_access.X_access_token);
             request.AddHeader("refresh_Token", api_access.refresh_Token);
             request.AddHeader("x-access-token-client", api_access.x_access_token_client);
 
-            IRestResponse response = client.Execute(request);
+            IRestResponse response = await client.ExecuteAsync(request);
 
             var statusContent = response.Content;
-            if (statusContent.Contains("error"))
+            if (!response.IsSuccessful || statusContent.Contains("error"))
             {
                 Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), Convert.ToInt32(Math.Round(4d)));
                 Console.WriteLine("Error");
@@ -626,17 +626,17 @@ namespace App_Telemetria.Pages
         async void PolygonsQuality()
 		{
             var client = new RestClient(address + "/v1/polygons/Quality/" + idHardware + "/" + starttime);
-            client.Timeout = -1;
+            client.Timeout = 10000;
             var request = new RestRequest(Method.GET);
 
             request.AddHeader("x-access-token", api_access.X_access_token);
             request.AddHeader("refresh_Token", api_access.refresh_Token);
             request.AddHeader("x-access-token-client", api_access.x_access_token_client);
 
-            IRestResponse response = client.Execute(request);
+            IRestResponse response = await client.ExecuteAsync(request);
 
             var statusContent = response.Content;
-            if (statusContent.Contains("error"))
+            if (!response.IsSuccessful || statusContent.Contains("error"))
             {
                 Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), Convert.ToInt32(Math.Round(4d)));
                 Console.WriteLine("Error");
@@ -725,18 +725,18 @@ namespace App_Telemetria.Pages
         async void PolygonsSpeed()
         {
             var client = new RestClient(address + "/v1/polygons/Speed/" + idHardware + "/" + starttime);
-            client.Timeout = -1;
+            client.Timeout = 10000;
             var request = new RestRequest(Method.GET);
 
             request.AddHeader("x-access-token", api_access.X_access_token);
             request.AddHeader("refresh_Token", api_access.refresh_Token);
             request.AddHeader("x-access-token-client", api_access.x_access_token_client);
 
-            IRestResponse response = client.Execute(request);
+            IRestResponse response = await client.ExecuteAsync(request);
 
             var statusContent = response.Content;
 
-            if (statusContent.Contains("error"))
+            if (!response.IsSuccessful || statusContent.Contains("error"))
             {
                 Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), Convert.ToInt32(Math.Round(4d)));
                 Console.WriteLine("Error");
@@ -875,17 +875,17 @@ namespace App_Telemetria.Pages
         async void SprayPressurePolygons()
         {
             var client = new RestClient(address + "/v1/polygons/SprayPressure/" + idHardware + "/" + starttime);
-            client.Timeout = -1;
+            client.Timeout = 10000;
             var request = new RestRequest(Method.GET);
 
             request.AddHeader("x-access-token", api_access.X_access_token);
             request.AddHeader("refresh_Token", api_access.refresh_Token);
             request.AddHeader("x-access-token-client", api_access.x_access_token_client);
 
-            IRestResponse response = client.Execute(request);
+            IRestResponse response = await client.ExecuteAsync(request);
 
             var statusContent = response.Content;
-            if (statusContent.Contains("error"))
+            if (!response.IsSuccessful || statusContent.Contains("error"))
             {
                 Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), Convert.ToInt32(Math.Round(4d)));
                 Console.WriteLine("Error");
@@ -1167,7 +1167,7 @@ namespace App_Telemetria.Pages
             cores.Add("#C80032");
             cores.Add("#FF000A");
             var iteratorLegenda = 10;
-            foreach (double item in legenda)
+            foreach (double item in legenda ?? new List<double>())
             {
                 var corLegenda = new BoxView
                 {

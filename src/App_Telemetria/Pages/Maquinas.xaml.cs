@@ -199,8 +199,6 @@ namespace App_Telemetria.Pages {
             };
             imgMachineExtraInfo.GestureRecognizers.Add(tapRecognizer);
 
-            machinegeneration.Text = maquina.MachineGeneration.ToString();
-
 		}
         private async void Jobs_OnClicked(object sender, EventArgs e)
         {

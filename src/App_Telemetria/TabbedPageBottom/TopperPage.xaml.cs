@@ -54,25 +54,26 @@ namespace App_Telemetria.Pages.TabbedPageBottom
             };
         }
 
-        private void Handle_Refreshing(object sender, System.EventArgs e)
+        private async void Handle_Refreshing(object sender, System.EventArgs e)
         {
-            GetToppersAPIv2();
+            await GetToppersAPIv2();
             listTopper.EndRefresh();
         }
 
-        async void GetToppersAPIv2()
+        async Task GetToppersAPIv2()
         {
             try
             {
                 //Chamada do V4 API
                 var client = new RestClient(address + "/v4/getTopper/" + user.Id_Usuario);
-                client.Timeout = -1;
+                client.Timeout = 10000;
                 var request = new RestRequest(Method.GET);
                 request.AddHeader("x-access-token", api_access.X_access_token);
                 request.AddHeader("refresh_Token", api_access.refresh_Token);
                 request.AddHeader("x-access-token-client", api_access.x_access_token_client);
                 request.AddParameter("text/plain", "", ParameterType.RequestBody);
-                IRestResponse response = client.Execute(request);
+                IRestResponse response = await client.ExecuteAsync(request);
+                dt_atual = DateTime.Now;
 
                 //Popula Lista com o Json do Método da API1/v4/getTopper (responseAPIv2) 
                 List<Topperv2> _toppers = JsonConvert.DeserializeObject<List<Topperv2>>(response.Content);
@@ -143,6 +144,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom
 
                 //adiciona a lista preenchida ao topper view
                 listTopper.ItemsSource = names;
+                allListToppers = names;
             }
             catch (Exception)
             {

@@ -154,13 +154,13 @@ namespace App_Telemetria.Pages
             try
             {
                 var client = new RestClient(address + "/v4/machineTopper/" + maquinaRequest.id_maquina);
-                client.Timeout = -1;
+                client.Timeout = 10000;
                 var request    = new RestRequest(Method.GET);
                 request.AddHeader("x-access-token", api_access.X_access_token);
                 request.AddHeader("refresh_Token", api_access.refresh_Token);
                 request.AddHeader("x-access-token-client", api_access.x_access_token_client);
                 request.AddParameter("text/plain", "", ParameterType.RequestBody);
-                IRestResponse response = client.Execute(request);
+                IRestResponse response = await client.ExecuteAsync(request);
 
                 string statusContent = response.Content.ToString();
                 if (statusContent.Contains("error"))
@@ -211,6 +211,7 @@ namespace App_Telemetria.Pages
 
                             //Apelido
                             apelidoLabel.Text = maquina.Apelido;
+                            machinegeneration.Text = maquina.MachineGeneration.ToString();
 
                             ultimaatualizacaoLabel.Text  = novadata.ToString();
                             ultimaatualizacaoLabel1.Text = novadata.ToString();
@@ -421,7 +422,7 @@ namespace App_Telemetria.Pages
                     }
                 }
             }
-            catch (HttpRequestException)
+            catch (Exception)
             {
                 await DisplayAlert(DewCore.Xamarin.Localization._.GetString("Error"), DewCore.Xamarin.Localization._.GetString("ErrorGenericSearch"), DewCore.Xamarin.Localization._.GetString("ConfirmWarning"));
             }
@@ -434,13 +435,13 @@ namespace App_Telemetria.Pages
             try
             {
                 var client = new RestClient(address + "/v1/getJobInfos/" + idHardware + "/" + idMaquina + "/");
-                client.Timeout = -1;
+                client.Timeout = 10000;
                 var request    = new RestRequest(Method.GET);
                 request.AddHeader("x-access-token", api_access.X_access_token);
                 request.AddHeader("refresh_Token", api_access.refresh_Token);
                 request.AddHeader("x-access-token-client", api_access.x_access_token_client);
                 request.AddParameter("text/plain", "", ParameterType.RequestBody);
-                IRestResponse response = client.Execute(request);
+                IRestResponse response = await client.ExecuteAsync(request);
 
                 string statusContent = response.Content.ToString();
                 if (statusContent.Contains("error") || statusContent == null)
@@ -571,8 +572,8 @@ namespace App_Telemetria.Pages
 
                     string percent = percentual.ToString("F");
 
-                    disponibilidadeLabel.Text = percent + " %";
-                    disponibilidadeLabel1.Text = percent + " %";
+                    disponibilidadeLabel.Text = new_tt > 0 ? percent + " %" : " - ";
+                    disponibilidadeLabel1.Text = disponibilidadeLabel.Text;
 
                     waitActivityIndicator.IsRunning = false;
                     waitActivityIndicator.IsVisible = false;
@@ -593,13 +594,13 @@ namespace App_Telemetria.Pages
             try
             {
                 var client = new RestClient(address + "/v1/getJobInformation/" + idHardware + "/" + idMaquina + "/");
-                client.Timeout = -1;
+                client.Timeout = 10000;
                 var request = new RestRequest(Method.GET);
                 request.AddHeader("x-access-token", api_access.X_access_token);
                 request.AddHeader("refresh_Token", api_access.refresh_Token);
                 request.AddHeader("x-access-token-client", api_access.x_access_token_client);
                 request.AddParameter("text/plain", "", ParameterType.RequestBody);
-                IRestResponse response = client.Execute(request);
+                IRestResponse response = await client.ExecuteAsync(request);
 
                 string statusContent = response.Content.ToString();
                 if (statusContent.Contains("error") || statusContent.Contains("502 Bad Gateway"))
@@ -643,8 +644,8 @@ namespace App_Telemetria.Pages
 
                     double percentual = 100 - ((new_tp * 100) / new_tt);
                     string percent    = percentual.ToString("F");
-                    disponibilidadeLabel.Text  = percent + " %";
-                    disponibilidadeLabel1.Text = percent + " %";
+                    disponibilidadeLabel.Text  = new_tt > 0 ? percent + " %" : " - ";
+                    disponibilidadeLabel1.Text = disponibilidadeLabel.Text;
 
                     var unidade = jobInformation.units;
                     if (jobInformation.units == "LPerHa")
@@ -662,7 +663,7 @@ namespace App_Telemetria.Pages
 
                     taxaAlvoLabel.Text      = valor_taxa_prod1 + " " + unidade;
 
-                    var unidade_tnk2 = jobInformation.units;
+                    var unidade_tnk2 = jobInformation.units_tnk2;
                     if (jobInformation.units_tnk2 == "LPerHa")
                     {
                         unidade_tnk2 = DewCore.Xamarin.Localization._.GetString("LiterPerHa");
@@ -707,6 +708,7 @@ namespace App_Telemetria.Pages
             {
                 waitActivityIndicator.IsRunning = false;
                 waitActivityIndicator.IsVisible = false;
+                await DisplayAlert(DewCore.Xamarin.Localization._.GetString("Error"), DewCore.Xamarin.Localization._.GetString("ErrorGenericSearch"), DewCore.Xamarin.Localization._.GetString("ConfirmWarning"));
             }
         }
 

@@ -137,14 +137,14 @@ namespace App_Telemetria.Pages
         private async void GetMachinePath()
         {
             var client = new RestClient(address + "/v1/path/" + idHardware + "/" + idMaquina + "/" + ano_mes + "/" + dt_incio);
-            client.Timeout = -1;
+            client.Timeout = 10000;
             var request = new RestRequest(Method.GET);
             request.AddHeader("x-access-token", api_access.X_access_token);
             request.AddHeader("refresh_Token", api_access.refresh_Token);
             request.AddHeader("x-access-token-client", api_access.x_access_token_client);
             IRestResponse response = client.Execute(request);
             var statusContent = response.Content;
-            if (statusContent.Contains("error"))
+            if (!response.IsSuccessful || statusContent.Contains("error"))
             {
                 CrossXSnack.Current.ShowMessage(_.GetString("NoPathFound"), Convert.ToInt32(Math.Round(3d)));
             }

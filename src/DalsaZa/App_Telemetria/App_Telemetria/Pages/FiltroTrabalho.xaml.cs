@@ -46,14 +46,14 @@ namespace App_Telemetria.Pages
         {
             waitActivityIndicator.IsRunning = true;
             var client = new RestClient(address + "/v2/getJobsList/" + id_Maquina.ToString() +"/"+ dt_incio + "/" + dt_fim + "/");
-            client.Timeout = -1;
+            client.Timeout = 10000;
             var request = new RestRequest(Method.GET);
             request.AddHeader("x-access-token", api_access.X_access_token);
             request.AddHeader("refresh_Token", api_access.refresh_Token);
             request.AddHeader("x-access-token-client", api_access.x_access_token_client);
-            IRestResponse response = client.Execute(request);
+            IRestResponse response = await client.ExecuteAsync(request);
             string statusContent = response.Content.ToString();
-            if (statusContent.Contains("error"))
+            if (!response.IsSuccessful || statusContent.Contains("\"error\""))
             {
                 noJobs.IsVisible = true;
                 waitActivityIndicator.IsRunning = false;
@@ -62,6 +62,8 @@ namespace App_Telemetria.Pages
             {
                 var job = JsonConvert.DeserializeObject<List<JobsList>>(response.Content);
                 jobslisted.IsVisible = true;
+                noJobs.IsVisible = job[0].data.Count == 0;
+                waitActivityIndicator.IsRunning = false;
                  
                 foreach(var jobs in job[0].data)
                 {
