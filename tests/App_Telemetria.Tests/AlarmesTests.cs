@@ -96,6 +96,12 @@ namespace App_Telemetria.Tests
             Assert.Contains("* snack: Não foi possível salvar os parâmetros dos alarmes.", t.Do("back"));
             Assert.Equal("N", (string)Guardado(t)["Temp_motor"]);
             Assert.Equal("S", (string)Guardado(t)["Alarmes_adv_graves"]);
+
+            // backend que não responde: depois do tempo limite, como sem parâmetros; ao sair, o aviso de erro
+            App.Address = Telefone.Mudo();
+            Assert.Contains("* snack: Nenhum parâmetro configurado para esta máquina.", t.Do("tap Parametrizar alarmes"));
+            t.Do("toggle alarmesCriticos");
+            Assert.Contains("* snack: Não foi possível salvar os parâmetros dos alarmes.", t.Do("back"));
         }
 
         [Fact]
@@ -129,6 +135,11 @@ namespace App_Telemetria.Tests
             tela = t.Do("tap Pesquisar");
             Assert.Contains("* snack: Nenhum registro encontrado para o período selecionado.", tela);
             Assert.EndsWith("StackLayout myAlarms", tela.TrimEnd());
+
+            // backend que não responde: depois do tempo limite, a lista vazia e a página responde
+            t.Do("back");
+            App.Address = Telefone.Mudo();
+            Assert.EndsWith("StackLayout myAlarms", t.Do("tap Histórico de alarmes").TrimEnd());
         }
     }
 }

@@ -43,12 +43,17 @@ namespace App_Telemetria.Tests
             Assert.Empty(Configs(t, "12")); // nada ligado: nada salvo
 
             lock (t.Dados.Sync) t.Dados.ConfigNotificacoes[0]["Id_Dispositivo"] = Aparelho; // os parâmetros 301 passam a ser deste aparelho
+            lock (t.Dados.Sync) { t.Dados.ConfigNotificacoes[0]["SN_Transpasse"] = "S"; t.Dados.ConfigNotificacoes[0]["Transpasse_Max"] = "10"; } // o resto igual ao que a tela mostra
             tela = t.Do("tap notificacoesButton");
             Assert.Contains("Switch resumoSwitch on\nTimePicker StartTime 18:00\n", tela);
             Assert.Contains("Switch velocidadeSwitch on\nEntry velMinEntry \"5\"\nEntry velMaxEntry \"25\"\n", tela);
             Assert.Contains("Switch temperaturaSwitch on\nGrid gridTempMotor\n  Entry tempMinEntry \"90\" (disabled)\n  Entry tempMaxEntry \"106\" (disabled)", tela);
-            Assert.Contains("Switch pressaoPulvSwitch on\nGrid gridPressaoPulv\n  Entry pressaoPulvMinEntry \"2,0\" (disabled)\n  Entry pressaoPulvMaxEntry \"4,5\"", tela);
+            Assert.Contains("Switch pressaoPulvSwitch on\nGrid gridPressaoPulv\n  Entry pressaoPulvMinEntry \"2,0\"\n  Entry pressaoPulvMaxEntry \"4,5\"\n", tela);
             Assert.Contains("Switch horasmaquinaSwitch on", tela);
+            // só a pressão mudou: também é enviada
+            t.Do("type pressaoPulvMaxEntry 5");
+            Assert.Contains(Salvo, t.Do("back"));
+            Assert.Equal("2.0 5", Campos(Assert.Single(Configs(t, "12")), "Pressao_Pulv_Min", "Pressao_Pulv_Max"));
         }
 
         [Fact]
@@ -106,6 +111,24 @@ namespace App_Telemetria.Tests
             Assert.Contains("ALERT \"Atenção\" \"O valor máximo deve ser maior que o valor mínimo.\"", t.Do("back"));
             t.Do("ok");
             Assert.Empty(Configs(t, "12"));
+
+            // o que não é número avisa como o vazio; o ponto decimal vale como a vírgula
+            t.Do("tap notificacoesButton");
+            t.Do("toggle velocidadeSwitch");
+            t.Do("type velMaxEntry 1O");
+            Assert.Contains("ALERT \"Atenção\" \"Preencha os valores mínimo e máximo e refaça a operação.\"", t.Do("back"));
+            t.Do("ok");
+            t.Do("tap notificacoesButton");
+            t.Do("toggle velocidadeSwitch");
+            t.Do("type velMinEntry 5.5");
+            t.Do("type velMaxEntry 10");
+            Assert.Contains(Salvo, t.Do("back"));
+            Assert.Equal("5.5 10", Campos(Assert.Single(Configs(t, "12")), "Velocidade_Min", "Velocidade_Max"));
+
+            // backend que não responde: depois do tempo limite, o aviso de nenhum parâmetro, e sair não fecha o app
+            App.Address = Telefone.Mudo();
+            Assert.Contains("* snack: Nenhum parâmetro configurado para esta máquina.", t.Do("tap notificacoesButton"));
+            Assert.DoesNotContain("crashed", t.Do("back"));
         }
 
         [Fact]
@@ -174,6 +197,11 @@ namespace App_Telemetria.Tests
             Assert.Contains("* snack: Nenhum registro encontrado para o período selecionado.", tela);
             Assert.Contains("Label normalQtde \"0\"\nFrame #FFB845\n  Label elevadaQtde \"0\"\nFrame #E74C3C\n  Label altaQtde \"0\"", tela);
             Assert.DoesNotContain("BoxView", tela);
+
+            // backend que não responde: depois do tempo limite, o aviso de erro do histórico
+            t.Do("back");
+            App.Address = Telefone.Mudo();
+            Assert.Contains("ALERT \"Atenção\" \"Não foi possível carregar o histórico de notificações.\"", t.Do("tap histNotificacoesButton"));
         }
 
         [Fact]

@@ -92,13 +92,14 @@ namespace App_Telemetria.Pages
                 try
                 {
                     var client = new RestClient(address + "/v2/getAlertsHistory/" + alertRequest.Id_Hardware + "/" + alertRequest.Id_Maquina + "/" + alertRequest.Date);
-                    client.Timeout = -1;
+                    client.Timeout = 10000;
                     var request = new RestRequest(Method.GET);
                     request.AddHeader("x-access-token", api_access.X_access_token);
                     request.AddHeader("refresh_Token", api_access.refresh_Token);
                     request.AddHeader("x-access-token-client", api_access.x_access_token_client);
                     request.AddParameter("text/plain", "", ParameterType.RequestBody);
-                    IRestResponse response = client.Execute(request);
+                    IRestResponse response = await client.ExecuteAsync(request);
+                    if (response.ErrorException != null) throw response.ErrorException;
 
                     string statusContent = response.Content.ToString();
 
@@ -298,6 +299,7 @@ namespace App_Telemetria.Pages
                 catch (Exception e)
                 {
                     Console.WriteLine(e);
+                    CrossXSnack.Current.ShowMessage(_.GetString("ErrorGenericSearch"), (int)Math.Round(4.0));
                 }
             }
         }

@@ -115,18 +115,19 @@ namespace App_Telemetria.Pages
 			{
 				Id_Maquina = idMaquina.ToString(),
 				Id_Hardware = idHardware.ToString(),
-				Id_Dispositivo = idDispositivo.ToString()
+				Id_Dispositivo = idDispositivo?.ToString()
 			};
 			try
 			{
 				var client = new RestClient(address + "/v4/getNotificationsHistory/" + notificationHistRequest.Id_Maquina + "/" + notificationHistRequest.Id_Hardware + "/" + notificationHistRequest.Id_Dispositivo + "/" + dt_incio + "/" + dt_fim + "/");
-				client.Timeout = -1;
+				client.Timeout = 10000;
 				var request = new RestRequest(Method.GET);
 				request.AddHeader("x-access-token", api_access.X_access_token);
 				request.AddHeader("refresh_Token", api_access.refresh_Token);
 				request.AddHeader("x-access-token-client", api_access.x_access_token_client);
 				request.AddParameter("text/plain", "", ParameterType.RequestBody);
-				IRestResponse response = client.Execute(request);
+				IRestResponse response = await client.ExecuteAsync(request);
+				if (response.ErrorException != null) throw response.ErrorException;
 				string statusContent = response.Content.ToString();
 				if (statusContent.Contains("error"))
 				{
@@ -437,13 +438,16 @@ namespace App_Telemetria.Pages
 							await DisplayAlert(_.GetString("Attention"), _.GetString("NotificationHistoryError"), _.GetString("ConfirmWarning"));
 						}
 					}
+					waitActivityIndicator.IsRunning = false;
 				}
 			}
 			catch (HttpRequestException)
 			{
+				waitActivityIndicator.IsRunning = false;
 				await DisplayAlert(_.GetString("Error"), _.GetString("NotificationHistoryError"), _.GetString("ConfirmWarning"));
 			}
 			catch(Exception e){
+				waitActivityIndicator.IsRunning = false;
 				await DisplayAlert(_.GetString("Attention"), _.GetString("NotificationHistoryError"), _.GetString("ConfirmWarning"));
 			}
 		}
@@ -597,7 +601,7 @@ namespace App_Telemetria.Pages
 
 			Label descriptionLabel = new Label
 			{
-				Text = $"{notificationHist.Horas_Maquina}" + _.GetString(" Hour_h"),
+				Text = $"{notificationHist.Horas_Maquina}" + _.GetString("Hour_h"),
 				TextColor = Color.Black,
 				FontSize = 18,
 				HorizontalTextAlignment = TextAlignment.Center,
@@ -1374,6 +1378,7 @@ namespace App_Telemetria.Pages
 			myStackLayout.Children.Clear();
 			foreach (NotificationData hist in myAL)
 			{
+				img = msg = texto = color = ""; // nada do item anterior
 				notificationHist = new NotificationData()
 				{
 					Id_Notificacao = hist.Id_Notificacao,
@@ -1719,7 +1724,8 @@ namespace App_Telemetria.Pages
 							img = "ic_spray_pressure_max_White_64.png";
 						}
 					}
-					this.stackCall(notificationHist, img, msg, texto, color);
+					if (msg != "") // um item sem nenhum dos valores não vira cartão
+						this.stackCall(notificationHist, img, msg, texto, color);
 				}
 			}
 		}
@@ -1935,11 +1941,11 @@ namespace App_Telemetria.Pages
                     {
                         texto = $"{notificationHist.Pressao_Pulverizacao}" + " BAR";
                         msg = _.GetString("SprayPressure");
-                        if (float.Parse(notificationHist.Pressao_Pulverizacao, CultureInfo.InvariantCulture) <= float.Parse(notificationHist.Pressao_Pulv_Min, CultureInfo.InvariantCulture))
+                        if (float.Parse(notificationHist.Pressao_Pulverizacao, CultureInfo.InvariantCulture) <= float.Parse(notificationHist.Pressao_Pulv_Min.Replace(",", "."), CultureInfo.InvariantCulture))
                         {
                             img = "ic_spray_pressure_min_White_64.png";
                         }
-                        if (float.Parse(notificationHist.Pressao_Pulverizacao, CultureInfo.InvariantCulture) >= float.Parse(notificationHist.Pressao_Pulv_Max, CultureInfo.InvariantCulture))
+                        if (float.Parse(notificationHist.Pressao_Pulverizacao, CultureInfo.InvariantCulture) >= float.Parse(notificationHist.Pressao_Pulv_Max.Replace(",", "."), CultureInfo.InvariantCulture))
                         {
                             img = "ic_spray_pressure_max_White_64.png";
                         }
@@ -1976,11 +1982,11 @@ namespace App_Telemetria.Pages
                     {
                         texto = $"{notificationHist.Pressao_Pulverizacao}" + " BAR";
                         msg = _.GetString("SprayPressure");
-                        if (float.Parse(notificationHist.Pressao_Pulverizacao, CultureInfo.InvariantCulture) <= float.Parse(notificationHist.Pressao_Pulv_Min, CultureInfo.InvariantCulture))
+                        if (float.Parse(notificationHist.Pressao_Pulverizacao, CultureInfo.InvariantCulture) <= float.Parse(notificationHist.Pressao_Pulv_Min.Replace(",", "."), CultureInfo.InvariantCulture))
                         {
                             img = "ic_spray_pressure_min_White_64.png";
                         }
-                        if (float.Parse(notificationHist.Pressao_Pulverizacao, CultureInfo.InvariantCulture) >= float.Parse(notificationHist.Pressao_Pulv_Max, CultureInfo.InvariantCulture))
+                        if (float.Parse(notificationHist.Pressao_Pulverizacao, CultureInfo.InvariantCulture) >= float.Parse(notificationHist.Pressao_Pulv_Max.Replace(",", "."), CultureInfo.InvariantCulture))
                         {
                             img = "ic_spray_pressure_max_White_64.png";
                         }
@@ -2079,11 +2085,11 @@ namespace App_Telemetria.Pages
                     {
                         texto = $"{notificationHist.Pressao_Pulverizacao}" + " BAR";
                         msg = _.GetString("SprayPressure");
-                        if (float.Parse(notificationHist.Pressao_Pulverizacao, CultureInfo.InvariantCulture) <= float.Parse(notificationHist.Pressao_Pulv_Min, CultureInfo.InvariantCulture))
+                        if (float.Parse(notificationHist.Pressao_Pulverizacao, CultureInfo.InvariantCulture) <= float.Parse(notificationHist.Pressao_Pulv_Min.Replace(",", "."), CultureInfo.InvariantCulture))
                         {
                             img = "ic_spray_pressure_min_White_64.png";
                         }
-                        if (float.Parse(notificationHist.Pressao_Pulverizacao, CultureInfo.InvariantCulture) >= float.Parse(notificationHist.Pressao_Pulv_Max, CultureInfo.InvariantCulture))
+                        if (float.Parse(notificationHist.Pressao_Pulverizacao, CultureInfo.InvariantCulture) >= float.Parse(notificationHist.Pressao_Pulv_Max.Replace(",", "."), CultureInfo.InvariantCulture))
                         {
                             img = "ic_spray_pressure_max_White_64.png";
                         }
@@ -2120,11 +2126,11 @@ namespace App_Telemetria.Pages
                     {
                         texto = $"{notificationHist.Pressao_Pulverizacao}" + " BAR";
                         msg = _.GetString("SprayPressure");
-                        if (float.Parse(notificationHist.Pressao_Pulverizacao, CultureInfo.InvariantCulture) <= float.Parse(notificationHist.Pressao_Pulv_Min, CultureInfo.InvariantCulture))
+                        if (float.Parse(notificationHist.Pressao_Pulverizacao, CultureInfo.InvariantCulture) <= float.Parse(notificationHist.Pressao_Pulv_Min.Replace(",", "."), CultureInfo.InvariantCulture))
                         {
                             img = "ic_spray_pressure_min_White_64.png";
                         }
-                        if (float.Parse(notificationHist.Pressao_Pulverizacao, CultureInfo.InvariantCulture) >= float.Parse(notificationHist.Pressao_Pulv_Max, CultureInfo.InvariantCulture))
+                        if (float.Parse(notificationHist.Pressao_Pulverizacao, CultureInfo.InvariantCulture) >= float.Parse(notificationHist.Pressao_Pulv_Max.Replace(",", "."), CultureInfo.InvariantCulture))
                         {
                             img = "ic_spray_pressure_max_White_64.png";
                         }

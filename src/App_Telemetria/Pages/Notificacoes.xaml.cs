@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using App_Telemetria.Classes;
 using App_Telemetria.Pages.TabbedPageBottom;
@@ -55,13 +56,13 @@ namespace App_Telemetria.Pages
 
                 if (velocidadeSwitch.IsToggled)
                 {
-                    if (string.IsNullOrWhiteSpace(velMinEntry.Text) || string.IsNullOrWhiteSpace(velMaxEntry.Text))
+                    if (double.IsNaN(Limite(velMinEntry.Text)) || double.IsNaN(Limite(velMaxEntry.Text)))
                     {
                         DisplayAlert(Localization.GetString("Attention"), Localization.GetString("redoOperation"), Localization.GetString("ConfirmWarning"));
                         return;
                     }
 
-                    if (Convert.ToDouble(velMaxEntry.Text) <= Convert.ToDouble(velMinEntry.Text))
+                    if (Limite(velMaxEntry.Text) <= Limite(velMinEntry.Text))
                     {
                         DisplayAlert(Localization.GetString("Attention"), Localization.GetString("ValuesAlert"), Localization.GetString("ConfirmWarning"));
                         return;
@@ -130,13 +131,13 @@ namespace App_Telemetria.Pages
 
                 if (pressaoPulvSwitch.IsToggled)
                 {
-                    if (string.IsNullOrWhiteSpace(pressaoPulvMinEntry.Text) || string.IsNullOrWhiteSpace(pressaoPulvMaxEntry.Text))
+                    if (double.IsNaN(Limite(pressaoPulvMinEntry.Text)) || double.IsNaN(Limite(pressaoPulvMaxEntry.Text)))
                     {
                         DisplayAlert(Localization.GetString("Attention"), Localization.GetString("redoOperation"), Localization.GetString("ConfirmWarning"));
                         return;
                     }
 
-                    if (Convert.ToDouble(pressaoPulvMaxEntry.Text) <= Convert.ToDouble(pressaoPulvMinEntry.Text))
+                    if (Limite(pressaoPulvMaxEntry.Text) <= Limite(pressaoPulvMinEntry.Text))
                     {
                         DisplayAlert(Localization.GetString("Attention"), Localization.GetString("ValuesAlert"), Localization.GetString("ConfirmWarning"));
                         return;
@@ -155,13 +156,13 @@ namespace App_Telemetria.Pages
 
                 if (transpasseSwitch.IsToggled)
                 {
-                    if (string.IsNullOrWhiteSpace(transpMaxEntry.Text) || string.IsNullOrWhiteSpace(transpMinEntry.Text))
+                    if (double.IsNaN(Limite(transpMaxEntry.Text)) || double.IsNaN(Limite(transpMinEntry.Text)))
                     {
                         DisplayAlert(Localization.GetString("Attention"), Localization.GetString("redoOperation"), Localization.GetString("ConfirmWarning"));
                         return;
                     }
 
-                    if (Convert.ToDouble(transpMaxEntry.Text) <= Convert.ToDouble(transpMinEntry.Text))
+                    if (Limite(transpMaxEntry.Text) <= Limite(transpMinEntry.Text))
                     {
                         DisplayAlert(Localization.GetString("Attention"), Localization.GetString("ValuesAlert"), Localization.GetString("ConfirmWarning"));
                         return;
@@ -200,7 +201,7 @@ namespace App_Telemetria.Pages
                 {
                     Id_Hardware = idHardware,
                     Id_Maquina = idMaquina.ToString(),
-                    Id_Dispositivo = idDispositivo.ToString(),
+                    Id_Dispositivo = idDispositivo?.ToString(),
                     Resumo_Diario = ValorResumo,
                     Hora_Resumo = ValorHoraResumo,
                     Utc = ValorUtc,
@@ -323,6 +324,8 @@ namespace App_Telemetria.Pages
                 deviceMachineNot.Temperatura_Max == tempMaxEntry.Text &&
                 deviceMachineNot.Transpasse_Min == transpMinEntry.Text &&
                 deviceMachineNot.Transpasse_Max == transpMaxEntry.Text &&
+                deviceMachineNot.Pressao_Pulv_Min == pressaoPulvMinEntry.Text?.Replace(',', '.') &&
+                deviceMachineNot.Pressao_Pulv_Max == pressaoPulvMaxEntry.Text?.Replace(',', '.') &&
                 valorToggleConectou == conectouSwitch.IsToggled &&
                 valorToggleHrMach == horasmaquinaSwitch.IsToggled &&
                 valorToggleTemp == temperaturaSwitch.IsToggled &&
@@ -345,13 +348,13 @@ namespace App_Telemetria.Pages
 
                 if (velocidadeSwitch.IsToggled)
                 {
-                    if (string.IsNullOrWhiteSpace(velMinEntry.Text) || string.IsNullOrWhiteSpace(velMaxEntry.Text))
+                    if (double.IsNaN(Limite(velMinEntry.Text)) || double.IsNaN(Limite(velMaxEntry.Text)))
                     {
                         DisplayAlert(Localization.GetString("Attention"), Localization.GetString("redoOperation"), Localization.GetString("ConfirmWarning"));
                         return;
                     }
 
-                    if (Convert.ToDouble(velMaxEntry.Text) <= Convert.ToDouble(velMinEntry.Text))
+                    if (Limite(velMaxEntry.Text) <= Limite(velMinEntry.Text))
                     {
                         DisplayAlert(Localization.GetString("Attention"), Localization.GetString("ValuesAlert"), Localization.GetString("ConfirmWarning"));
                         return;
@@ -420,13 +423,13 @@ namespace App_Telemetria.Pages
 
                 if (pressaoPulvSwitch.IsToggled)
                 {
-                    if (string.IsNullOrWhiteSpace(pressaoPulvMinEntry.Text) || string.IsNullOrWhiteSpace(pressaoPulvMaxEntry.Text))
+                    if (double.IsNaN(Limite(pressaoPulvMinEntry.Text)) || double.IsNaN(Limite(pressaoPulvMaxEntry.Text)))
                     {
                         DisplayAlert(Localization.GetString("Attention"), Localization.GetString("redoOperation"), Localization.GetString("ConfirmWarning"));
                         return;
                     }
 
-                    if (Convert.ToDouble(pressaoPulvMaxEntry.Text) <= Convert.ToDouble(pressaoPulvMinEntry.Text))
+                    if (Limite(pressaoPulvMaxEntry.Text) <= Limite(pressaoPulvMinEntry.Text))
                     {
                         DisplayAlert(Localization.GetString("Attention"), Localization.GetString("ValuesAlert"), Localization.GetString("ConfirmWarning"));
                         return;
@@ -445,13 +448,13 @@ namespace App_Telemetria.Pages
 
                 if (transpasseSwitch.IsToggled)
                 {
-                    if (string.IsNullOrWhiteSpace(transpMaxEntry.Text) || string.IsNullOrWhiteSpace(transpMinEntry.Text))
+                    if (double.IsNaN(Limite(transpMaxEntry.Text)) || double.IsNaN(Limite(transpMinEntry.Text)))
                     {
                         DisplayAlert(Localization.GetString("Attention"), Localization.GetString("redoOperation"), Localization.GetString("ConfirmWarning"));
                         return;
                     }
 
-                    if (Convert.ToDouble(transpMaxEntry.Text) <= Convert.ToDouble(transpMinEntry.Text))
+                    if (Limite(transpMaxEntry.Text) <= Limite(transpMinEntry.Text))
                     {
                         DisplayAlert(Localization.GetString("Attention"), Localization.GetString("ValuesAlert"), Localization.GetString("ConfirmWarning"));
                         return;
@@ -491,7 +494,7 @@ namespace App_Telemetria.Pages
                     Id_Notificacao_App = idNotificacaoApp,
                     Id_Hardware = topper.Id_Hardware,
                     Id_Maquina = idMaquina.ToString(),
-                    Id_Dispositivo = idDispositivo.ToString(),
+                    Id_Dispositivo = idDispositivo?.ToString(),
                     Resumo_Diario = ValorResumo,
                     Hora_Resumo = ValorHoraResumo,
                     Utc = ValorUtc,
@@ -518,6 +521,10 @@ namespace App_Telemetria.Pages
                 CrossXSnack.Current.ShowMessage(Localization.GetString("NotificationParamsUpdated"), Convert.ToInt32(Math.Round(4.0)));
             }
 		}
+
+        // limite digitado com vírgula ou ponto, lido como é enviado (com ponto); NaN quando vazio ou não é um número
+        static double Limite(string texto) =>
+            double.TryParse(texto?.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out double valor) ? valor : double.NaN;
 
         async void Toolbar_Home(System.Object sender, System.EventArgs e)
         {

@@ -30,7 +30,7 @@ namespace App_Telemetria.Pages
 
         List<AlertsParams> params_notications;
 
-        Boolean firstdata;
+        Boolean firstdata = true; // até ler os parâmetros deste aparelho: o primeiro envio é um POST
 
         Boolean Flag_Post_Update = false;
 
@@ -84,16 +84,16 @@ namespace App_Telemetria.Pages
             try
             {
                 var client = new RestClient(address + "/v1/getAlertsParams/" + idMaquina + "/" + idHardware + "/" + idDispositivo + "/");
-                client.Timeout = -1;
+                client.Timeout = 10000;
                 var request = new RestRequest(Method.GET);
                 request.AddHeader("x-access-token", api_access.X_access_token);
                 request.AddHeader("refresh_Token", api_access.refresh_Token);
                 request.AddHeader("x-access-token-client", api_access.x_access_token_client);
-                IRestResponse response = client.Execute(request);
+                IRestResponse response = await client.ExecuteAsync(request);
 
                 string statusContent = response.Content.ToString();
 
-                if (statusContent.Contains("error"))
+                if (!response.IsSuccessful || statusContent.Contains("error"))
                 {
                     CrossXSnack.Current.ShowMessage(_.GetString("NotificationMachineAlert"), Convert.ToInt32(Math.Round(4.0)), null, null);
                     firstdata = true;
@@ -237,18 +237,19 @@ namespace App_Telemetria.Pages
                         }
 
                         idAlertaApp = _params.Id_Alerta_App;
+                        firstdata = false;
 
                     }
                     catch (Exception err)
                     {
-                        Console.WriteLine ("error", err);
+                        Console.WriteLine ("error: {0}", err);
                     }
 
                 }
             }
             catch (Exception err)
             {
-                Console.WriteLine ("err: ", err);
+                Console.WriteLine ("err: {0}", err);
             }
         }
 
@@ -408,7 +409,7 @@ namespace App_Telemetria.Pages
                 {
                     Id_Hardware = idHardware.ToString(),
                     Id_Maquina = idMaquina,
-                    Id_Dispositivo = idDispositivo.ToString(),
+                    Id_Dispositivo = idDispositivo?.ToString(),
                     Temp_motor = ValorTempMotor,
                     Oleo_hidraulico = ValorTempOleoHid,
                     Taxa_alta = ValorTaxaAlta,
@@ -557,7 +558,7 @@ namespace App_Telemetria.Pages
                     Id_Alerta_App = idAlertaApp,
                     Id_Hardware = idHardware.ToString(),
                     Id_Maquina = idMaquina,
-                    Id_Dispositivo = idDispositivo.ToString(),
+                    Id_Dispositivo = idDispositivo?.ToString(),
                     Temp_motor = ValorTempMotor,
                     Oleo_hidraulico = ValorTempOleoHid,
                     Taxa_alta = ValorTaxaAlta,
@@ -614,13 +615,13 @@ namespace App_Telemetria.Pages
             var json = JsonConvert.SerializeObject(paramsAlarms);
 
                 var client = new RestClient(address + "/v1/postAlertsSprayerParams/");
-                client.Timeout = -1;
+                client.Timeout = 10000;
                 var request = new RestRequest(Method.POST);
                 request.AddHeader("x-access-token", api_access.X_access_token);
                 request.AddHeader("refresh_Token", api_access.refresh_Token);
                 request.AddHeader("x-access-token-client", api_access.x_access_token_client);
                 request.AddJsonBody(json);
-                IRestResponse response = client.Execute(request);
+                IRestResponse response = await client.ExecuteAsync(request);
 
                 if (response.IsSuccessful)
                     {
@@ -636,13 +637,13 @@ namespace App_Telemetria.Pages
             var json = JsonConvert.SerializeObject(paramsAlarms);
 
 			var client = new RestClient(address + "/v1/putAlertsSprayerParams/");
-			client.Timeout = -1;
+			client.Timeout = 10000;
 			var request = new RestRequest(Method.PUT);
             request.AddHeader("x-access-token", api_access.X_access_token);
             request.AddHeader("refresh_Token", api_access.refresh_Token);
             request.AddHeader("x-access-token-client", api_access.x_access_token_client);
 			request.AddJsonBody(json);
-			IRestResponse response = client.Execute(request);
+			IRestResponse response = await client.ExecuteAsync(request);
 
             if (response.IsSuccessful)
             {

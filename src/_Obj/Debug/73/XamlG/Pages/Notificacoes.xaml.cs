@@ -24,7 +24,7 @@ namespace App_Telemetria.Pages
         object idDispositivo;
         int idNotificacaoApp;
 
-        bool firstdata;
+        bool firstdata = true; // até ler os parâmetros deste aparelho: o primeiro envio é um POST
 
         User user;
         string ValorResumo;
@@ -83,6 +83,11 @@ namespace App_Telemetria.Pages
             if (resumoSwitch.IsToggled)
             {
                 StartTime.IsEnabled = true;
+            }
+            if (pressaoPulvSwitch.IsToggled) // como ao ligar o interruptor, também quando a resposta chega antes de ele ter o evento
+            {
+                pressaoPulvMinEntry.IsEnabled = true;
+                pressaoPulvMaxEntry.IsEnabled = true;
             }
             if (topper.Atuador == 3)
             {
@@ -292,22 +297,22 @@ namespace App_Telemetria.Pages
 
                 Id_Maquina = idMaquina.ToString(),
                 Id_Hardware = idHardware,
-                Id_Dispositivo = idDispositivo.ToString(),
+                Id_Dispositivo = idDispositivo?.ToString(),
 
             };
             var client = new RestClient(address + "/v2/getMachineStatusNotifications/" + notificationRequest.Id_Maquina + "/" + notificationRequest.Id_Hardware + "/" + notificationRequest.Id_Dispositivo + "/");
-            client.Timeout = -1;
+            client.Timeout = 10000;
             var request = new RestRequest(Method.GET);
             request.AddHeader("x-access-token", api_access.X_access_token);
             request.AddHeader("refresh_Token", api_access.refresh_Token);
             request.AddHeader("x-access-token-client", api_access.x_access_token_client);
 
             request.AddParameter("text/plain", "", ParameterType.RequestBody);
-            IRestResponse response = client.Execute(request);
+            IRestResponse response = await client.ExecuteAsync(request);
 
             var statusContent = response.Content.ToString();
 
-            if (statusContent.Contains("error"))
+            if (!response.IsSuccessful || statusContent.Contains("error"))
             {
 
                 var msgUser = CrossXSnack.Current.ShowMessage(_.GetString("NotificationMachineAlert"),
@@ -424,6 +429,7 @@ namespace App_Telemetria.Pages
                         conectouSwitch.IsToggled = true;
                     }
                     idNotificacaoApp = deviceMachineNot.Id_Notificacao_App;
+                    firstdata = false;
                 }
                 catch (Exception e)
                 {
@@ -440,14 +446,14 @@ namespace App_Telemetria.Pages
 
             var json = JsonConvert.SerializeObject(deviceMachineNot);
             var client = new RestClient(address + "/v3/postMachineNotification/");
-            client.Timeout = -1;
+            client.Timeout = 10000;
             var request = new RestRequest(Method.POST);
             request.AddHeader("x-access-token", api_access.X_access_token);
             request.AddHeader("refresh_Token", api_access.refresh_Token);
             request.AddHeader("x-access-token-client", api_access.x_access_token_client);
             request.AddJsonBody(json);
 
-            IRestResponse response = client.Execute(request);
+            IRestResponse response = await client.ExecuteAsync(request);
 
 
         }
@@ -455,13 +461,13 @@ namespace App_Telemetria.Pages
         {
             var json = JsonConvert.SerializeObject(notificationMachine);
             var client = new RestClient(address + "/v4/putMachineNotification/");
-            client.Timeout = -1;
+            client.Timeout = 10000;
             var request = new RestRequest(Method.PUT);
             request.AddHeader("x-access-token", api_access.X_access_token);
             request.AddHeader("refresh_Token", api_access.refresh_Token);
             request.AddHeader("x-access-token-client", api_access.x_access_token_client);
             request.AddJsonBody(json);
-            IRestResponse response = client.Execute(request);
+            IRestResponse response = await client.ExecuteAsync(request);
 
 
         }
