@@ -25,8 +25,6 @@ namespace Xamarin.Essentials
 
         public static Task SetAsync(string key, string value)
         {
-            if (value == null)
-                throw new ArgumentNullException(nameof(value)); // como no pacote
             lock (trava)
             {
                 var valores = Ler();
@@ -36,15 +34,13 @@ namespace Xamarin.Essentials
             return Task.CompletedTask;
         }
 
-        public static bool Remove(string key)
+        public static void Remove(string key)
         {
             lock (trava)
             {
                 var valores = Ler();
-                if (!valores.Remove(key))
-                    return false;
-                Gravar(valores);
-                return true;
+                if (valores.Remove(key))
+                    Gravar(valores);
             }
         }
 

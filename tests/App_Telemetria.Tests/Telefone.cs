@@ -63,7 +63,7 @@ namespace App_Telemetria.Tests
         }
 
         // um backend que aceita a conexão e nunca responde (lento ou travado)
-        static readonly System.Collections.Generic.List<TcpListener> mudos = new System.Collections.Generic.List<TcpListener>();
+        static readonly List<TcpListener> mudos = new List<TcpListener>();
         public static string Mudo()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
