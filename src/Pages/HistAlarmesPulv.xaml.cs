@@ -106,7 +106,7 @@ namespace App_Telemetria.Pages
                     if (statusContent.Contains("error"))
                     {
                         var error = _.GetString("NotificationHistAlert");
-                        CrossXSnack.Current.ShowMessage(error, (int)Math.Round(4.0));
+                        CrossXSnack.Current.ShowMessage(error, 4);
                         return;
                     }
 
@@ -120,7 +120,7 @@ namespace App_Telemetria.Pages
                         {
                             Console.WriteLine(e);
                             var error = _.GetString("NotificationHistAlert");
-                            CrossXSnack.Current.ShowMessage(error, (int)Math.Round(4.0));
+                            CrossXSnack.Current.ShowMessage(error, 4);
                             return;
                         }
 
@@ -299,7 +299,7 @@ namespace App_Telemetria.Pages
                 catch (Exception e)
                 {
                     Console.WriteLine(e);
-                    CrossXSnack.Current.ShowMessage(_.GetString("ErrorGenericSearch"), (int)Math.Round(4.0));
+                    CrossXSnack.Current.ShowMessage(_.GetString("ErrorGenericSearch"), 4);
                 }
             }
         }

@@ -135,12 +135,12 @@ namespace App_Telemetria.Pages
 					elevadaQtde.Text = "0";
 					altaQtde.Text = "0";
 					waitActivityIndicator.IsRunning = false;
-					CrossXSnack.Current.ShowMessage(_.GetString("NotificationHistAlert"), Convert.ToInt32(Math.Round(4d)));
+					CrossXSnack.Current.ShowMessage(_.GetString("NotificationHistAlert"), 4);
 				}
 				else
 				{
 					var hist_notications = JsonConvert.DeserializeObject<List<HistoryNotification>>(response.Content);
-					CrossXSnack.Current.ShowMessage(_.GetString("HistoryNotificationUpload"), Convert.ToInt32(Math.Round(4d)));
+					CrossXSnack.Current.ShowMessage(_.GetString("HistoryNotificationUpload"), 4);
 					foreach (NotificationData hist in hist_notications[0].data)
 						{
 							try
