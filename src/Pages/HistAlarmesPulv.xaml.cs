@@ -101,7 +101,7 @@ namespace App_Telemetria.Pages
                     IRestResponse response = await client.ExecuteAsync(request);
                     if (response.ErrorException != null) throw response.ErrorException;
 
-                    string statusContent = response.Content.ToString();
+                    string statusContent = response.Content;
 
                     if (statusContent.Contains("error"))
                     {

@@ -64,7 +64,7 @@ namespace App_Telemetria.Pages
 				}
 			}
 			items.Add(_.GetString("All"));
-			typePicker.ItemsSource = (IList)items;
+			typePicker.ItemsSource = items;
             if (tipo.ToString() == "Temp")
 			{
 				typePicker.SelectedIndex = 0;
@@ -128,7 +128,7 @@ namespace App_Telemetria.Pages
 				request.AddParameter("text/plain", "", ParameterType.RequestBody);
 				IRestResponse response = await client.ExecuteAsync(request);
 				if (response.ErrorException != null) throw response.ErrorException;
-				string statusContent = response.Content.ToString();
+				string statusContent = response.Content;
 				if (statusContent.Contains("error"))
 				{
 					normalQtde.Text = "0";
