@@ -29,7 +29,7 @@ namespace App_Telemetria.Pages
 		string dt_incio, dt_fim;
 		int msgNormalQtde, msgElevadoQtde, msgAltaQtde;
         string cul;
-		int picker_lenght;
+		int picker_length;
 		User user;
 		int pickervalue = 999;
 		APIAccess api_access;
@@ -97,8 +97,8 @@ namespace App_Telemetria.Pages
 			}
 			else if (tipo.ToString() == "Todos")
             {
-				picker_lenght = items.Count;
-				typePicker.SelectedIndex = picker_lenght;
+				picker_length = items.Count;
+				typePicker.SelectedIndex = picker_length;
 				pickervalue = 999;
 			}
 			this.IdsAvailable(OSI.OneSignal.Default.DeviceState.userId, OSI.OneSignal.Default.DeviceState.pushToken);
@@ -139,9 +139,9 @@ namespace App_Telemetria.Pages
 				}
 				else
 				{
-					var hist_notications = JsonConvert.DeserializeObject<List<HistoryNotification>>(response.Content);
+					var hist_notifications = JsonConvert.DeserializeObject<List<HistoryNotification>>(response.Content);
 					CrossXSnack.Current.ShowMessage(_.GetString("HistoryNotificationUpload"), 4);
-					foreach (NotificationData hist in hist_notications[0].data)
+					foreach (NotificationData hist in hist_notifications[0].data)
 						{
 							try
 							{
@@ -307,7 +307,7 @@ namespace App_Telemetria.Pages
 									waitActivityIndicator.IsRunning = false;
 								}
 							}
-							if (typePicker.SelectedIndex == picker_lenght - 1)
+							if (typePicker.SelectedIndex == picker_length - 1)
 							{
 								if (notificationHist.Conectou_Telemetria == "S")
 								{
@@ -1661,9 +1661,9 @@ namespace App_Telemetria.Pages
 						texto = $"{notificationHist.Transpasse}" + " %";
 						img = "ic_overlap_white_64.png";
 						msg = _.GetString("JobOverlap");
-						string tansp_min = notificationHist.Transp_Min.Replace(",", ".");
+						string transp_min = notificationHist.Transp_Min.Replace(",", ".");
 						string transp_max = notificationHist.Transp_Max.Replace(",", ".");
-						decimal transp_dec_min = decimal.Parse(tansp_min, CultureInfo.InvariantCulture);
+						decimal transp_dec_min = decimal.Parse(transp_min, CultureInfo.InvariantCulture);
 						decimal transp_dec_max = decimal.Parse(transp_max, CultureInfo.InvariantCulture);
 						decimal transpasse = decimal.Parse(notificationHist.Transpasse, CultureInfo.InvariantCulture);
 
@@ -2247,7 +2247,7 @@ namespace App_Telemetria.Pages
 					}
 					pickervalue = 7;
 				}
-				if (picker.SelectedIndex == picker_lenght - 1)
+				if (picker.SelectedIndex == picker_length - 1)
 				{
 					if (notificationHist.Temperatura != "0")
 					{
