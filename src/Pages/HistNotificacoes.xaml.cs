@@ -638,13 +638,13 @@ namespace App_Telemetria.Pages
 			string stideColor = "";
 			string temp_min = notificationHist.Transp_Min.Replace(",", ".");
 			string temp_max = notificationHist.Transp_Max.Replace(",", ".");
-			decimal vel_min = decimal.Parse(temp_min, CultureInfo.InvariantCulture);
-			decimal vel_max = decimal.Parse(temp_max, CultureInfo.InvariantCulture);
-			decimal velocidade = decimal.Parse(notificationHist.Transpasse, CultureInfo.InvariantCulture);
+			decimal trans_min = decimal.Parse(temp_min, CultureInfo.InvariantCulture);
+			decimal trans_max = decimal.Parse(temp_max, CultureInfo.InvariantCulture);
+			decimal transpasse = decimal.Parse(notificationHist.Transpasse, CultureInfo.InvariantCulture);
 
-			if (velocidade >= vel_min)
+			if (transpasse >= trans_min)
 			{
-				if (velocidade >= vel_max)
+				if (transpasse >= trans_max)
 				{
 					msgAltaQtde++;
 					stideColor = "#E74C3C";
@@ -1479,13 +1479,13 @@ namespace App_Telemetria.Pages
 						msg = _.GetString("JobOverlap");
 						string temp_min = notificationHist.Transp_Min.Replace(",", ".");
 						string temp_max = notificationHist.Transp_Max.Replace(",", ".");
-						decimal vel_min = decimal.Parse(temp_min, CultureInfo.InvariantCulture);
-						decimal vel_max = decimal.Parse(temp_max, CultureInfo.InvariantCulture);
+						decimal trans_min = decimal.Parse(temp_min, CultureInfo.InvariantCulture);
+						decimal trans_max = decimal.Parse(temp_max, CultureInfo.InvariantCulture);
 						decimal transpasse = decimal.Parse(notificationHist.Transpasse, CultureInfo.InvariantCulture);
 
-						if (transpasse >= vel_min)
+						if (transpasse >= trans_min)
 						{
-							if (transpasse >= vel_max)
+							if (transpasse >= trans_max)
 							{
 								color = "#E74C3C";
 							}
@@ -1685,15 +1685,15 @@ namespace App_Telemetria.Pages
 						img = "ic_oil_temperature_white_64.png";
 						msg = _.GetString("HydraulicOil");
 						color = "";
-						string press_pulv_min = notificationHist.Oleo_Hid_Min.Replace(",", ".");
-						string press_pulv_max = notificationHist.Oleo_Hid_Max.Replace(",", ".");
-						decimal press_pulv_min_dec = decimal.Parse(press_pulv_min, CultureInfo.InvariantCulture);
-						decimal press_pulv_max_dec = decimal.Parse(press_pulv_max, CultureInfo.InvariantCulture);
+						string oil_min = notificationHist.Oleo_Hid_Min.Replace(",", ".");
+						string oil_max = notificationHist.Oleo_Hid_Max.Replace(",", ".");
+						decimal oil_min_dec = decimal.Parse(oil_min, CultureInfo.InvariantCulture);
+						decimal oil_max_dec = decimal.Parse(oil_max, CultureInfo.InvariantCulture);
 						decimal hidr_oil = decimal.Parse(notificationHist.Oleo_Hidraulico, CultureInfo.InvariantCulture);
 
-						if (hidr_oil >= press_pulv_min_dec)
+						if (hidr_oil >= oil_min_dec)
 						{
-							if (hidr_oil >= press_pulv_max_dec)
+							if (hidr_oil >= oil_max_dec)
 							{
 								color = "#E74C3C";
 							}
