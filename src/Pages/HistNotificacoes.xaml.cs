@@ -23,7 +23,7 @@ namespace App_Telemetria.Pages
 		object idDispositivo;
 		object tipo;
 		string address = App.Address;
-		ArrayList myAL = new ArrayList();
+		ArrayList allListL = new ArrayList();
 		NotificationData notificationHist;
 		ArrayList highListL = new ArrayList(), elevatedListL = new ArrayList(), regularListL = new ArrayList();
 		string dt_incio, dt_fim;
@@ -181,7 +181,7 @@ namespace App_Telemetria.Pages
 
 							};
 
-							myAL.Add(notificationHist);
+							allListL.Add(notificationHist);
 
 							if (typePicker.SelectedIndex == 0)
 							{
@@ -1294,13 +1294,13 @@ namespace App_Telemetria.Pages
 			gridMain.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(3, GridUnitType.Star) });
 			gridMain.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(7, GridUnitType.Star) });
 
-			int W_H = 5;
+			int margin = 5;
 			if (notificationData.Pressao_Pulverizacao != "0")
-				W_H = 15;
+				margin = 15;
 
 			Image normalRedLine = new Image()
 			{
-				Margin = W_H,
+				Margin = margin,
 				Source = source_img,
 				HeightRequest = 25,
 				WidthRequest = 25
@@ -1376,7 +1376,7 @@ namespace App_Telemetria.Pages
 			string color = "";
 
 			myStackLayout.Children.Clear();
-			foreach (NotificationData hist in myAL)
+			foreach (NotificationData hist in allListL)
 			{
 				img = msg = texto = color = ""; // nada do item anterior
 				notificationHist = new NotificationData()
@@ -2146,7 +2146,7 @@ namespace App_Telemetria.Pages
 			msgElevadoQtde = 0;
 			msgAltaQtde = 0;
 			Picker picker = sender as Picker;
-			foreach (NotificationData hist in myAL)
+			foreach (NotificationData hist in allListL)
 			{
 				notificationHist = new NotificationData()
 				{
