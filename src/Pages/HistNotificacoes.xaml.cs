@@ -635,7 +635,7 @@ namespace App_Telemetria.Pages
 		}
 		void stackOverlap(NotificationData notificationHist)
 		{
-			string stideColor = "";
+			string sideColor = "";
 			string temp_min = notificationHist.Transp_Min.Replace(",", ".");
 			string temp_max = notificationHist.Transp_Max.Replace(",", ".");
 			decimal trans_min = decimal.Parse(temp_min, CultureInfo.InvariantCulture);
@@ -647,12 +647,12 @@ namespace App_Telemetria.Pages
 				if (transpasse >= trans_max)
 				{
 					msgAltaQtde++;
-					stideColor = "#E74C3C";
+					sideColor = "#E74C3C";
 				}
 				else
 				{
 					msgElevadoQtde++;
-					stideColor = "#FFB845";
+					sideColor = "#FFB845";
 				}
 			}
 			StackLayout stackMain = new StackLayout()
@@ -682,7 +682,7 @@ namespace App_Telemetria.Pages
 			};
 			BoxView normalGrid = new BoxView()
 			{
-				BackgroundColor = Color.FromHex(stideColor),
+				BackgroundColor = Color.FromHex(sideColor),
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				VerticalOptions = LayoutOptions.FillAndExpand
 			};
@@ -746,7 +746,7 @@ namespace App_Telemetria.Pages
         }
 		void stackSpeed(NotificationData notificationHist)
 		{
-			string stideColor = "";
+			string sideColor = "";
 			string temp_min = notificationHist.Vel_Min.Replace(",", ".");
 			string temp_max = notificationHist.Vel_Max.Replace(",", ".");
 			decimal vel_min = decimal.Parse(temp_min, CultureInfo.InvariantCulture);
@@ -758,12 +758,12 @@ namespace App_Telemetria.Pages
 				if (velocidade >= vel_max)
 				{
 					msgAltaQtde++;
-					stideColor = "#E74C3C";
+					sideColor = "#E74C3C";
 				}
 				else
 				{
 					msgElevadoQtde++;
-					stideColor = "#FFB845";
+					sideColor = "#FFB845";
 				}
 			}
 			StackLayout stackMain = new StackLayout()
@@ -793,7 +793,7 @@ namespace App_Telemetria.Pages
 			};
 			BoxView normalGrid = new BoxView()
 			{
-				BackgroundColor = Color.FromHex(stideColor),
+				BackgroundColor = Color.FromHex(sideColor),
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				VerticalOptions = LayoutOptions.FillAndExpand
 			};
@@ -857,7 +857,7 @@ namespace App_Telemetria.Pages
         }
 		void stackTemperature(NotificationData notificationHist)
 		{
-			string stideColor = "";
+			string sideColor = "";
 			string temp_min = notificationHist.Temp_Min.Replace(",", ".");
 			string temp_max = notificationHist.Temp_Max.Replace(",", ".");
 			decimal temp_dec_min = decimal.Parse(temp_min, CultureInfo.InvariantCulture);
@@ -869,12 +869,12 @@ namespace App_Telemetria.Pages
 				if (temperatura >= temp_dec_max)
 				{
 					msgAltaQtde++;
-					stideColor = "#E74C3C";
+					sideColor = "#E74C3C";
 				}
 				else
 				{
 					msgElevadoQtde++;
-					stideColor = "#FFB845";
+					sideColor = "#FFB845";
 				}
 			}
 			StackLayout stackMain = new StackLayout()
@@ -902,7 +902,7 @@ namespace App_Telemetria.Pages
 			};
 			BoxView normalGrid = new BoxView()
 			{
-				BackgroundColor = Color.FromHex(stideColor),
+				BackgroundColor = Color.FromHex(sideColor),
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				VerticalOptions = LayoutOptions.FillAndExpand
 
@@ -965,7 +965,7 @@ namespace App_Telemetria.Pages
         }
 		void stackHidrOil(NotificationData notificationHist)
 		{
-			string stideColor = "";
+			string sideColor = "";
 			string oil_min = notificationHist.Oleo_Hid_Min.Replace(",", ".");
 			string oil_max = notificationHist.Oleo_Hid_Max.Replace(",", ".");
 			decimal oil_min_dec = decimal.Parse(oil_min, CultureInfo.InvariantCulture);
@@ -977,12 +977,12 @@ namespace App_Telemetria.Pages
 				if (hid_oil >= oil_max_dec)
 				{
 					msgAltaQtde++;
-					stideColor = "#E74C3C";
+					sideColor = "#E74C3C";
 				}
 				else
 				{
 					msgElevadoQtde++;
-					stideColor = "#FFB845";
+					sideColor = "#FFB845";
 				}
 			}
 			StackLayout stackMain = new StackLayout()
@@ -1012,7 +1012,7 @@ namespace App_Telemetria.Pages
 			};
 			BoxView normalGrid = new BoxView()
 			{
-				BackgroundColor = Color.FromHex(stideColor),
+				BackgroundColor = Color.FromHex(sideColor),
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				VerticalOptions = LayoutOptions.FillAndExpand
 			};
@@ -1074,7 +1074,7 @@ namespace App_Telemetria.Pages
         }
 		void stackSprayPressure(NotificationData notificationHist)
 		{
-            string stideColor = "";
+            string sideColor = "";
             string press_pulv_min = notificationHist.Pressao_Pulv_Min.Replace(",", ".");
 			string press_pulv_max = notificationHist.Pressao_Pulv_Max.Replace(",", ".");
 			decimal press_pulv_min_dec = decimal.Parse(press_pulv_min, CultureInfo.InvariantCulture);
@@ -1085,13 +1085,13 @@ namespace App_Telemetria.Pages
 			if (pressao_pulverizacao <= press_pulv_min_dec)
 			{
 				msgElevadoQtde++;
-				stideColor = "#FFB845";
+				sideColor = "#FFB845";
 				thumb = "ic_spray_pressure_min_White_64.png";
 			}
 			if (pressao_pulverizacao >= press_pulv_max_dec)
 			{
 				msgAltaQtde++;
-				stideColor = "#E74C3C";
+				sideColor = "#E74C3C";
 				thumb = "ic_spray_pressure_max_White_64.png";
 			}
             StackLayout stackMain = new StackLayout()
@@ -1122,7 +1122,7 @@ namespace App_Telemetria.Pages
 			};
 			BoxView normalGrid = new BoxView()
 			{
-				BackgroundColor = Color.FromHex(stideColor),
+				BackgroundColor = Color.FromHex(sideColor),
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				VerticalOptions = LayoutOptions.FillAndExpand
 			};
