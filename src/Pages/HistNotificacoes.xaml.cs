@@ -519,7 +519,7 @@ namespace App_Telemetria.Pages
 				VerticalTextAlignment = TextAlignment.Start
 			};
 
-			Label commingLabel = new Label
+			Label titleLabel = new Label
 			{
 				Text = _.GetString("Summary"),
 				FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
@@ -538,7 +538,7 @@ namespace App_Telemetria.Pages
 			};
 			gridMain.Children.Add(whiteGrid2, 1, 1);
 			gridMain.Children.Add(descriptionLabel, 1, 1);
-			gridMain.Children.Add(commingLabel, 0, 0);
+			gridMain.Children.Add(titleLabel, 0, 0);
 			stackMain.Children.Add(gridMain);
 
 			myStackLayout.Children.Add(stackMain);
@@ -608,7 +608,7 @@ namespace App_Telemetria.Pages
 				VerticalTextAlignment = TextAlignment.Start
 			};
 
-			Label commingLabel = new Label
+			Label titleLabel = new Label
 			{
 				Text = _.GetString("HourMeter"),
 				FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
@@ -627,7 +627,7 @@ namespace App_Telemetria.Pages
 			};
 			gridMain.Children.Add(whiteGrid2, 1, 1);
 			gridMain.Children.Add(descriptionLabel, 1, 1);
-			gridMain.Children.Add(commingLabel, 0, 0);
+			gridMain.Children.Add(titleLabel, 0, 0);
 			stackMain.Children.Add(gridMain);
 
 			myStackLayout.Children.Add(stackMain);
@@ -708,7 +708,7 @@ namespace App_Telemetria.Pages
 			gridMain.Children.Add(whiteGrid1, 1, 0);
 			gridMain.Children.Add(timestamp, 1, 0);
 
-			Label commingLabel = new Label
+			Label titleLabel = new Label
 			{
 				Text = _.GetString("JobOverlap"),
 				FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
@@ -717,7 +717,7 @@ namespace App_Telemetria.Pages
 				HorizontalTextAlignment = TextAlignment.Center,
 				VerticalTextAlignment = TextAlignment.Start
 			};
-			gridMain.Children.Add(commingLabel, 0, 0);
+			gridMain.Children.Add(titleLabel, 0, 0);
 
 			string valor = notificationHist.Transpasse.Replace('.', ',');
 
@@ -819,7 +819,7 @@ namespace App_Telemetria.Pages
 			gridMain.Children.Add(whiteGrid1, 1, 0);
 			gridMain.Children.Add(timestamp, 1, 0);
 
-			Label commingLabel = new Label
+			Label titleLabel = new Label
 			{
 				Text = _.GetString("Speed"),
 				FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
@@ -849,7 +849,7 @@ namespace App_Telemetria.Pages
 			};
 			gridMain.Children.Add(whiteGrid2, 1, 1);
 			gridMain.Children.Add(descriptionLabel, 1, 1);
-			gridMain.Children.Add(commingLabel, 0, 0);
+			gridMain.Children.Add(titleLabel, 0, 0);
 
 			stackMain.Children.Add(gridMain);
 
@@ -929,7 +929,7 @@ namespace App_Telemetria.Pages
 			gridMain.Children.Add(whiteGrid1, 1, 0);
 			gridMain.Children.Add(timestamp, 1, 0);
 
-			Label commingLabel = new Label
+			Label titleLabel = new Label
 			{
 				Text = _.GetString("EngTemperature"),
 				FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
@@ -938,7 +938,7 @@ namespace App_Telemetria.Pages
 				HorizontalTextAlignment = TextAlignment.Center,
 				VerticalTextAlignment = TextAlignment.Start
 			};
-			gridMain.Children.Add(commingLabel, 0, 0);
+			gridMain.Children.Add(titleLabel, 0, 0);
 
 			Label descriptionLabel = new Label
 			{
@@ -1038,7 +1038,7 @@ namespace App_Telemetria.Pages
 			gridMain.Children.Add(whiteGrid1, 1, 0);
 			gridMain.Children.Add(timestamp, 1, 0);
 
-			Label commingLabel = new Label
+			Label titleLabel = new Label
 			{
 				Text = _.GetString("HydraulicOil"),
 				FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
@@ -1047,7 +1047,7 @@ namespace App_Telemetria.Pages
 				HorizontalTextAlignment = TextAlignment.Center,
 				VerticalTextAlignment = TextAlignment.Start
 			};
-			gridMain.Children.Add(commingLabel, 0, 0);
+			gridMain.Children.Add(titleLabel, 0, 0);
 
 			Label descriptionLabel = new Label
 			{
@@ -1148,7 +1148,7 @@ namespace App_Telemetria.Pages
 			gridMain.Children.Add(whiteGrid1, 1, 0);
 			gridMain.Children.Add(timestamp, 1, 0);
 
-			Label commingLabel = new Label
+			Label titleLabel = new Label
 			{
 				Text = _.GetString("SprayPressure"),
 				FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
@@ -1157,7 +1157,7 @@ namespace App_Telemetria.Pages
 				HorizontalTextAlignment = TextAlignment.Center,
 				VerticalTextAlignment = TextAlignment.Start
 			};
-			gridMain.Children.Add(commingLabel, 0, 0);
+			gridMain.Children.Add(titleLabel, 0, 0);
 
 			Label descriptionLabel = new Label
 			{
@@ -1237,7 +1237,7 @@ namespace App_Telemetria.Pages
 			gridMain.Children.Add(whiteGrid1, 1, 0);
 			gridMain.Children.Add(timestamp, 1, 0);
 
-			Label commingLabel = new Label
+			Label titleLabel = new Label
 			{
 				Text = _.GetString("Connected"),
 				FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
@@ -1246,7 +1246,7 @@ namespace App_Telemetria.Pages
 				HorizontalTextAlignment = TextAlignment.Center,
 				VerticalTextAlignment = TextAlignment.Start
 			};
-			gridMain.Children.Add(commingLabel, 0, 0);
+			gridMain.Children.Add(titleLabel, 0, 0);
 
 			Label descriptionLabel = new Label
 			{
@@ -1334,7 +1334,7 @@ namespace App_Telemetria.Pages
 			gridMain.Children.Add(whiteGrid1, 1, 0);
             gridMain.Children.Add(timestamp, 1, 0);
 
-            Label commingLabel = new Label
+            Label titleLabel = new Label
 			{
 				Text = $"{label_msg}",
 				FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
@@ -1343,7 +1343,7 @@ namespace App_Telemetria.Pages
 				HorizontalTextAlignment = TextAlignment.Center,
 				VerticalTextAlignment = TextAlignment.Start
 			};
-			gridMain.Children.Add(commingLabel, 0, 0);
+			gridMain.Children.Add(titleLabel, 0, 0);
 
 			Label descriptionLabel = new Label
 			{
