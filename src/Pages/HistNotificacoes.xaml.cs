@@ -472,7 +472,7 @@ namespace App_Telemetria.Pages
 			gridMain.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(3, GridUnitType.Star) });
 			gridMain.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(7, GridUnitType.Star) });
 
-			Image normalRedLine = new Image()
+			Image iconImage = new Image()
 			{
 				Margin = 5,
 				Source = "ic_summary_white_64.png",
@@ -487,7 +487,7 @@ namespace App_Telemetria.Pages
 
 			};
 			gridMain.Children.Add(normalGrid, 0, 1, 0, 3);
-			gridMain.Children.Add(normalRedLine, 0, 1, 0, 3);
+			gridMain.Children.Add(iconImage, 0, 1, 0, 3);
 
 			Label timestamp = new Label
 			{
@@ -564,7 +564,7 @@ namespace App_Telemetria.Pages
 			gridMain.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(3, GridUnitType.Star) });
 			gridMain.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(7, GridUnitType.Star) });
 
-			Image normalRedLine = new Image()
+			Image iconImage = new Image()
 			{
 				Margin = 5,
 				Source = "ic_hour_white_64.png",
@@ -578,7 +578,7 @@ namespace App_Telemetria.Pages
 				VerticalOptions = LayoutOptions.FillAndExpand
 			};
 			gridMain.Children.Add(normalGrid, 0, 1, 0, 2);
-			gridMain.Children.Add(normalRedLine, 0, 1, 0, 2);
+			gridMain.Children.Add(iconImage, 0, 1, 0, 2);
 
 			Label timestamp = new Label
 			{
@@ -673,7 +673,7 @@ namespace App_Telemetria.Pages
 			gridMain.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(3, GridUnitType.Star) });
 			gridMain.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(7, GridUnitType.Star) });
 
-			Image normalRedLine = new Image()
+			Image iconImage = new Image()
 			{
 				Margin = 5,
 				Source = "ic_overlap_white_64.png",
@@ -687,7 +687,7 @@ namespace App_Telemetria.Pages
 				VerticalOptions = LayoutOptions.FillAndExpand
 			};
 			gridMain.Children.Add(normalGrid, 0, 1, 0, 2);
-			gridMain.Children.Add(normalRedLine, 0, 1, 0, 2);
+			gridMain.Children.Add(iconImage, 0, 1, 0, 2);
 
 			Label timestamp = new Label
 			{
@@ -784,7 +784,7 @@ namespace App_Telemetria.Pages
 			gridMain.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(3, GridUnitType.Star) });
 			gridMain.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(7, GridUnitType.Star) });
 
-			Image normalRedLine = new Image()
+			Image iconImage = new Image()
 			{
 				Margin = 5,
 				Source = "ic_speed_white_64.png",
@@ -798,7 +798,7 @@ namespace App_Telemetria.Pages
 				VerticalOptions = LayoutOptions.FillAndExpand
 			};
 			gridMain.Children.Add(normalGrid, 0, 1, 0, 2);
-			gridMain.Children.Add(normalRedLine, 0, 1, 0, 2);
+			gridMain.Children.Add(iconImage, 0, 1, 0, 2);
 
 			Label timestamp = new Label
 			{
@@ -895,7 +895,7 @@ namespace App_Telemetria.Pages
 			gridMain.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(3, GridUnitType.Star) });
 			gridMain.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(7, GridUnitType.Star) });
 
-			Image normalRedLine = new Image()
+			Image iconImage = new Image()
 			{
 				Source = "ic_temperature_white_64.png",
 				VerticalOptions = LayoutOptions.EndAndExpand,
@@ -908,7 +908,7 @@ namespace App_Telemetria.Pages
 
 			};
 			gridMain.Children.Add(normalGrid, 0, 1, 0, 2);
-			gridMain.Children.Add(normalRedLine, 0, 1, 0, 2);
+			gridMain.Children.Add(iconImage, 0, 1, 0, 2);
 
 			Label timestamp = new Label
 			{
@@ -1003,7 +1003,7 @@ namespace App_Telemetria.Pages
 			gridMain.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(3, GridUnitType.Star) });
 			gridMain.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(7, GridUnitType.Star) });
 
-			Image normalRedLine = new Image()
+			Image iconImage = new Image()
 			{
 				Margin = 5,
 				Source = "ic_oil_temperature_white_64.png",
@@ -1017,7 +1017,7 @@ namespace App_Telemetria.Pages
 				VerticalOptions = LayoutOptions.FillAndExpand
 			};
 			gridMain.Children.Add(normalGrid, 0, 1, 0, 2);
-			gridMain.Children.Add(normalRedLine, 0, 1, 0, 2);
+			gridMain.Children.Add(iconImage, 0, 1, 0, 2);
 
 			Label timestamp = new Label
 			{
@@ -1112,7 +1112,7 @@ namespace App_Telemetria.Pages
             gridMain.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(3, GridUnitType.Star) });
             gridMain.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(7, GridUnitType.Star) });
 
-            Image normalRedLine = new Image()
+            Image iconImage = new Image()
 			{
 				VerticalOptions = LayoutOptions.End,
 				Source = thumb,
@@ -1127,7 +1127,7 @@ namespace App_Telemetria.Pages
 				VerticalOptions = LayoutOptions.FillAndExpand
 			};
 			gridMain.Children.Add(normalGrid, 0, 1, 0, 2);
-			gridMain.Children.Add(normalRedLine, 0, 1, 0, 2);
+			gridMain.Children.Add(iconImage, 0, 1, 0, 2);
 
 			Label timestamp = new Label
 			{
@@ -1202,7 +1202,7 @@ namespace App_Telemetria.Pages
 			gridMain.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(3, GridUnitType.Star) });
 			gridMain.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(7, GridUnitType.Star) });
 
-			Image normalRedLine = new Image()
+			Image iconImage = new Image()
 			{
 				Margin = 5,
 				Source = "ic_connected_white_64.png",
@@ -1216,7 +1216,7 @@ namespace App_Telemetria.Pages
 				VerticalOptions = LayoutOptions.FillAndExpand
 			};
 			gridMain.Children.Add(normalGrid, 0, 1, 0, 2);
-			gridMain.Children.Add(normalRedLine, 0, 1, 0, 2);
+			gridMain.Children.Add(iconImage, 0, 1, 0, 2);
 
 			Label timestamp = new Label
 			{
@@ -1298,7 +1298,7 @@ namespace App_Telemetria.Pages
 			if (notificationData.Pressao_Pulverizacao != "0")
 				margin = 15;
 
-			Image normalRedLine = new Image()
+			Image iconImage = new Image()
 			{
 				Margin = margin,
 				Source = source_img,
@@ -1312,7 +1312,7 @@ namespace App_Telemetria.Pages
 				VerticalOptions = LayoutOptions.FillAndExpand
 			};
 			gridMain.Children.Add(normalGrid, 0, 1, 0, 2);
-			gridMain.Children.Add(normalRedLine, 0, 1, 0, 2);
+			gridMain.Children.Add(iconImage, 0, 1, 0, 2);
 
 			Label timestamp = new Label
 			{
