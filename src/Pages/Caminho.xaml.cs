@@ -146,12 +146,12 @@ namespace App_Telemetria.Pages
             var statusContent = response.Content;
             if (!response.IsSuccessful || statusContent.Contains("error"))
             {
-                CrossXSnack.Current.ShowMessage(_.GetString("NoPathFound"), Convert.ToInt32(Math.Round(3d)));
+                CrossXSnack.Current.ShowMessage(_.GetString("NoPathFound"), 3);
             }
             else
             {
                 List<CaminhoMaquina> caminho_maquina = JsonConvert.DeserializeObject<List<CaminhoMaquina>>(response.Content);
-                CrossXSnack.Current.ShowMessage(_.GetString("PathLoadSucess"), Convert.ToInt32(Math.Round(2d)));
+                CrossXSnack.Current.ShowMessage(_.GetString("PathLoadSucess"), 2);
                 foreach (Caminhos path in caminho_maquina[0].data)
                 {
                     #region Varredura Caminho Maquina
@@ -189,12 +189,12 @@ namespace App_Telemetria.Pages
             if (!legendas.IsVisible)
             {
                 legendas.IsVisible = true;
-                CrossXSnack.Current.ShowMessage(_.GetString("PathSubtittleOn"), Convert.ToInt32(Math.Round(4d)));
+                CrossXSnack.Current.ShowMessage(_.GetString("PathSubtittleOn"), 4);
             }
             else if (legendas.IsVisible)
             {
                 legendas.IsVisible = false;
-                CrossXSnack.Current.ShowMessage(_.GetString("PathSubtittleOff"), Convert.ToInt32(Math.Round(4d)));
+                CrossXSnack.Current.ShowMessage(_.GetString("PathSubtittleOff"), 4);
             }
         }
         async void ToolBar_Logout(object sender, EventArgs e)

@@ -121,7 +121,7 @@ namespace App_Telemetria.Pages
 
                 if (!response.IsSuccessful || statusContent.Contains("error"))
                 {
-                    Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("NoBoundaryFound"), Convert.ToInt32(Math.Round(3d)));
+                    Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("NoBoundaryFound"), 3);
                     return;
                 }
 
@@ -132,10 +132,10 @@ namespace App_Telemetria.Pages
                 {
                     Coordinates = Borda_Mapa_Data[0].data[0].MsgData.Regions[0].Coordinates;
 
-                    Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("BoundaryFound"), Convert.ToInt32(Math.Round(2d)));
+                    Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("BoundaryFound"), 2);
                 }
                 else {
-                    Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("NoBoundaryFound"), Convert.ToInt32(Math.Round(3d)));
+                    Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("NoBoundaryFound"), 3);
                     return;
                 }
 
@@ -255,7 +255,7 @@ namespace App_Telemetria.Pages
 
             if (!response.IsSuccessful || statusContent.Contains("error"))
             {
-                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), Convert.ToInt32(Math.Round(4d)));
+                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), 4);
                 Console.WriteLine("Error");
                 return; 
             }
@@ -317,7 +317,7 @@ namespace App_Telemetria.Pages
 
             if (!response.IsSuccessful || statusContent.Contains("error"))
             {
-                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), Convert.ToInt32(Math.Round(4d)));
+                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), 4);
                 Console.WriteLine("Error");
                 return;
             }
@@ -377,7 +377,7 @@ namespace App_Telemetria.Pages
 
             if (!response.IsSuccessful || statusContent.Contains("error"))
             {
-                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), Convert.ToInt32(Math.Round(4d)));
+                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), 4);
                 Console.WriteLine("Error");
                 return;
             }
@@ -439,7 +439,7 @@ namespace App_Telemetria.Pages
 
             if (!response.IsSuccessful || statusContent.Contains("error"))
             {
-                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), Convert.ToInt32(Math.Round(4d)));
+                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), 4);
                 Console.WriteLine("Error");
                 return;
             }
@@ -501,7 +501,7 @@ namespace App_Telemetria.Pages
 
             if (!response.IsSuccessful || statusContent.Contains("error"))
             {
-                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), Convert.ToInt32(Math.Round(4d)));
+                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), 4);
                 Console.WriteLine("Error");
                 return;
             }
@@ -563,7 +563,7 @@ namespace App_Telemetria.Pages
             var statusContent = response.Content;
             if (!response.IsSuccessful || statusContent.Contains("error"))
             {
-                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), Convert.ToInt32(Math.Round(4d)));
+                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), 4);
                 Console.WriteLine("Error");
                 return;
             }
@@ -638,7 +638,7 @@ namespace App_Telemetria.Pages
             var statusContent = response.Content;
             if (!response.IsSuccessful || statusContent.Contains("error"))
             {
-                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), Convert.ToInt32(Math.Round(4d)));
+                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), 4);
                 Console.WriteLine("Error");
                 return;
             }
@@ -738,7 +738,7 @@ namespace App_Telemetria.Pages
 
             if (!response.IsSuccessful || statusContent.Contains("error"))
             {
-                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), Convert.ToInt32(Math.Round(4d)));
+                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), 4);
                 Console.WriteLine("Error");
                 return;
             }
@@ -887,7 +887,7 @@ namespace App_Telemetria.Pages
             var statusContent = response.Content;
             if (!response.IsSuccessful || statusContent.Contains("error"))
             {
-                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), Convert.ToInt32(Math.Round(4d)));
+                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("MapNotFound"), 4);
                 Console.WriteLine("Error");
                 return;
             }
@@ -1039,13 +1039,13 @@ namespace App_Telemetria.Pages
             {
                 gridLegenda.IsVisible = true;
                 gridLegenda.IsEnabled = true;
-                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("PathSubtittleOn"), Convert.ToInt32(Math.Round(3d)));
+                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("PathSubtittleOn"), 3);
             }
             else if (gridLegenda.IsVisible == true && gridLegenda.IsEnabled == true)
             {
                 gridLegenda.IsVisible = false;
                 gridLegenda.IsEnabled = false;
-                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("PathSubtittleOff"), Convert.ToInt32(Math.Round(3d)));
+                Plugin.XSnack.CrossXSnack.Current.ShowMessage(_.GetString("PathSubtittleOff"), 3);
             }
             if (listMaps.SelectedItem.ToString() == "Transpasse" || listMaps.SelectedItem.ToString() == "Traspaso" || listMaps.SelectedItem.ToString() == "Overlap" || listMaps.SelectedItem.ToString() == "Перекрытие"){
                 legendaTranspasse();
