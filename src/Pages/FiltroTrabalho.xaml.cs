@@ -45,14 +45,14 @@ namespace App_Telemetria.Pages
         async void GetJobsList()
         {
             waitActivityIndicator.IsRunning = true;
-            var client = new RestClient(address + "/v2/getJobsList/" + id_Maquina.ToString() +"/"+ dt_incio + "/" + dt_fim + "/");
+            var client = new RestClient(address + "/v2/getJobsList/" + id_Maquina +"/"+ dt_incio + "/" + dt_fim + "/");
             client.Timeout = 10000;
             var request = new RestRequest(Method.GET);
             request.AddHeader("x-access-token", api_access.X_access_token);
             request.AddHeader("refresh_Token", api_access.refresh_Token);
             request.AddHeader("x-access-token-client", api_access.x_access_token_client);
             IRestResponse response = await client.ExecuteAsync(request);
-            string statusContent = response.Content.ToString();
+            string statusContent = response.Content;
             if (!response.IsSuccessful || statusContent.Contains("\"error\""))
             {
                 noJobs.IsVisible = true;
@@ -139,7 +139,7 @@ namespace App_Telemetria.Pages
                             Padding = 10,
                             BackgroundColor = Color.FromHex("#F8F8F8"),
                             ColumnSpacing = 0,
-                            AutomationId = startime.ToString(),
+                            AutomationId = startime,
                             VerticalOptions = LayoutOptions.FillAndExpand,
                             RowDefinitions =
                             {

@@ -1141,7 +1141,7 @@ namespace App_Telemetria.Pages
                 gridLegenda.Children.Add(corLegenda, 0, i);
                 var labelLegenda = new Label
                 {
-                    Text = labelGNSS[i].ToString(),
+                    Text = labelGNSS[i],
                     FontSize = 8,
                     TextColor = Color.Black,
                     FontAttributes = FontAttributes.Bold,
