@@ -40,10 +40,10 @@ namespace App_Telemetria.Pages
             this.user = user;
             var latLoc = maquina.Localizacao;
             var Lat_Long = latLoc.Split(';');
-            string lat_s = Lat_Long[0];
-            double latit = double.Parse(lat_s, CultureInfo.InvariantCulture);
-            string long_s = Lat_Long[1];
+            string long_s = Lat_Long[0];
             double longit = double.Parse(long_s, CultureInfo.InvariantCulture);
+            string lat_s = Lat_Long[1];
+            double latit = double.Parse(lat_s, CultureInfo.InvariantCulture);
             if (maquina.Status == 0)
             {
                 status_maq = _.GetString("Working");
@@ -118,7 +118,7 @@ namespace App_Telemetria.Pages
                 Type = PinType.Generic,
                 Label = maquina.Apelido,
                 Address = _.GetString("Status") + status_maq,
-                Position = new Position(longit, latit),
+                Position = new Position(latit, longit),
                 Icon = BitmapDescriptorFactory.FromBundle("pin.png")
             };
             p.Clicked += (sender, e) =>
@@ -132,7 +132,7 @@ namespace App_Telemetria.Pages
             };
             path.Pins.Add(p);
 
-            path.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(longit, latit), Distance.FromKilometers(.4)), true);
+            path.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(latit, longit), Distance.FromKilometers(.4)), true);
         }
         private async void GetMachinePath()
         {
