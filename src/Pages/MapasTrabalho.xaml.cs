@@ -34,7 +34,7 @@ namespace App_Telemetria.Pages
         double Longitude;
         ArrayList _colors = new ArrayList();
 
-        bool st;
+        bool bordaDesenhada;
 
         int qtde_tanque;
 
@@ -100,10 +100,10 @@ namespace App_Telemetria.Pages
         }
         private async void PaintBoundary(Object sender, EventArgs e)
         {
-            if (st == true)
+            if (bordaDesenhada == true)
             {
                 jobMap.Polylines.Clear();
-                st = false;
+                bordaDesenhada = false;
             }
             else
             {
@@ -155,7 +155,7 @@ namespace App_Telemetria.Pages
                         }
                         jobMap.Polylines.Add(_boundary);
                     }
-                    st = true;
+                    bordaDesenhada = true;
                 }
                 catch (Exception)
                 {
