@@ -128,7 +128,7 @@ namespace App_Telemetria.Pages
                             new_seconds = segundos;
                         }
 
-                        string startime = ano + new_mes + new_dia + new_hour + new_minutes + new_seconds;
+                        string starttime = ano + new_mes + new_dia + new_hour + new_minutes + new_seconds;
 
 
                         StackLayout stack = new StackLayout();
@@ -139,7 +139,7 @@ namespace App_Telemetria.Pages
                             Padding = 10,
                             BackgroundColor = Color.FromHex("#F8F8F8"),
                             ColumnSpacing = 0,
-                            AutomationId = startime,
+                            AutomationId = starttime,
                             VerticalOptions = LayoutOptions.FillAndExpand,
                             RowDefinitions =
                             {
