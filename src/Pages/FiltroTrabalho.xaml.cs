@@ -32,7 +32,6 @@ namespace App_Telemetria.Pages
             this.api_access = api_access;
             this.maquina = maquina;
             this.interval_dates = interval_dates;
-            this.api_access = api_access;
             this.idHardware = idHardware;
             this.topper = topper;
             id_Maquina = maquina.Id_Maquina;
