@@ -979,7 +979,7 @@ namespace App_Telemetria.Pages
                     }
                     if (typeName == listConnectivity.SelectedItem.ToString() || listConnectivity.SelectedItem.ToString() == _.GetString("All"))
                     {
-                        int tam = legendaConexaoRede.Count();
+                        int tam = legendaConexaoRede.Count;
                         int selectedIndex = 0;
                         for(int i = 0; i < tam; i++)
                         {
@@ -1025,7 +1025,7 @@ namespace App_Telemetria.Pages
 		{
             var numeroBase = Convert.ToDouble(value);
             var numeroMaisProximoDoValor = legenda.Aggregate((x, y) => Math.Abs(x - numeroBase) < Math.Abs(y - numeroBase) ? x : y);
-            var indexNumeroMaisProximoDoValor = Array.IndexOf(legenda.ToArray(), numeroMaisProximoDoValor);
+            var indexNumeroMaisProximoDoValor = legenda.IndexOf(numeroMaisProximoDoValor);
             return indexNumeroMaisProximoDoValor;
         }
 
