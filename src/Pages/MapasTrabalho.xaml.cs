@@ -1012,7 +1012,7 @@ namespace App_Telemetria.Pages
             var min = percents.Min();
 
             var tamSpace = 10;
-            var space = (max - min) / 10;
+            var space = (max - min) / tamSpace;
             list.Add(min);
             for (int i = 1; i <= tamSpace; i++)
             {
