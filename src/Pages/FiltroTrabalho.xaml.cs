@@ -32,7 +32,6 @@ namespace App_Telemetria.Pages
             this.api_access = api_access;
             this.maquina = maquina;
             this.interval_dates = interval_dates;
-            this.api_access = api_access;
             this.idHardware = idHardware;
             this.topper = topper;
             id_Maquina = maquina.Id_Maquina;
@@ -45,14 +44,14 @@ namespace App_Telemetria.Pages
         async void GetJobsList()
         {
             waitActivityIndicator.IsRunning = true;
-            var client = new RestClient(address + "/v2/getJobsList/" + id_Maquina.ToString() +"/"+ dt_incio + "/" + dt_fim + "/");
+            var client = new RestClient(address + "/v2/getJobsList/" + id_Maquina +"/"+ dt_incio + "/" + dt_fim + "/");
             client.Timeout = 10000;
             var request = new RestRequest(Method.GET);
             request.AddHeader("x-access-token", api_access.X_access_token);
             request.AddHeader("refresh_Token", api_access.refresh_Token);
             request.AddHeader("x-access-token-client", api_access.x_access_token_client);
             IRestResponse response = await client.ExecuteAsync(request);
-            string statusContent = response.Content.ToString();
+            string statusContent = response.Content;
             if (!response.IsSuccessful || statusContent.Contains("\"error\""))
             {
                 noJobs.IsVisible = true;
@@ -128,7 +127,7 @@ namespace App_Telemetria.Pages
                             new_seconds = segundos;
                         }
 
-                        string startime = ano + new_mes + new_dia + new_hour + new_minutes + new_seconds;
+                        string starttime = ano + new_mes + new_dia + new_hour + new_minutes + new_seconds;
 
 
                         StackLayout stack = new StackLayout();
@@ -139,7 +138,7 @@ namespace App_Telemetria.Pages
                             Padding = 10,
                             BackgroundColor = Color.FromHex("#F8F8F8"),
                             ColumnSpacing = 0,
-                            AutomationId = startime.ToString(),
+                            AutomationId = starttime,
                             VerticalOptions = LayoutOptions.FillAndExpand,
                             RowDefinitions =
                             {
