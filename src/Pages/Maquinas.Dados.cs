@@ -165,7 +165,7 @@ namespace App_Telemetria.Pages
                 string statusContent = response.Content.ToString();
                 if (statusContent.Contains("error"))
                 {
-                    CrossXSnack.Current.ShowMessage(DewCore.Xamarin.Localization._.GetString("TopperDsend"), (Convert.ToInt32(Math.Round(4d))));
+                    CrossXSnack.Current.ShowMessage(DewCore.Xamarin.Localization._.GetString("TopperDsend"), 4);
                 }
                 else
                 {
@@ -446,7 +446,7 @@ namespace App_Telemetria.Pages
                 string statusContent = response.Content.ToString();
                 if (statusContent.Contains("error") || statusContent == null)
                 {
-                    CrossXSnack.Current.ShowMessage(DewCore.Xamarin.Localization._.GetString("DataDsend"), (Convert.ToInt32(Math.Round(4d))));
+                    CrossXSnack.Current.ShowMessage(DewCore.Xamarin.Localization._.GetString("DataDsend"), 4);
 
                     taxaAlvoLabel.Text = " - ";
                     taxaAplicadaLabel.Text = " - ";
@@ -612,7 +612,7 @@ namespace App_Telemetria.Pages
                     culturaLabel.Text = " - ";
                     txAlvotnk2Label.Text = " - ";
                     txAplicTnk2.Text = " - ";
-                    CrossXSnack.Current.ShowMessage(DewCore.Xamarin.Localization._.GetString("CloudFileNotFound"), (Convert.ToInt32(Math.Round(4d))));
+                    CrossXSnack.Current.ShowMessage(DewCore.Xamarin.Localization._.GetString("CloudFileNotFound"), 4);
                 }
                 else
                 {
