@@ -162,7 +162,7 @@ namespace App_Telemetria.Pages
                 request.AddParameter("text/plain", "", ParameterType.RequestBody);
                 IRestResponse response = await client.ExecuteAsync(request);
 
-                string statusContent = response.Content.ToString();
+                string statusContent = response.Content;
                 if (statusContent.Contains("error"))
                 {
                     CrossXSnack.Current.ShowMessage(DewCore.Xamarin.Localization._.GetString("TopperDsend"), 4);
@@ -443,7 +443,7 @@ namespace App_Telemetria.Pages
                 request.AddParameter("text/plain", "", ParameterType.RequestBody);
                 IRestResponse response = await client.ExecuteAsync(request);
 
-                string statusContent = response.Content.ToString();
+                string statusContent = response.Content;
                 if (statusContent.Contains("error") || statusContent == null)
                 {
                     CrossXSnack.Current.ShowMessage(DewCore.Xamarin.Localization._.GetString("DataDsend"), 4);
@@ -602,7 +602,7 @@ namespace App_Telemetria.Pages
                 request.AddParameter("text/plain", "", ParameterType.RequestBody);
                 IRestResponse response = await client.ExecuteAsync(request);
 
-                string statusContent = response.Content.ToString();
+                string statusContent = response.Content;
                 if (statusContent.Contains("error") || statusContent.Contains("502 Bad Gateway"))
                 {
                     disponibilidadeLabel.Text = " - ";
