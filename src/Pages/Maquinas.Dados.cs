@@ -206,8 +206,7 @@ namespace App_Telemetria.Pages
                             int minutos     = maquina.Ultima_Atualizacao.Minute;
                             int segundos    = maquina.Ultima_Atualizacao.Second;
                             double valorUTC = Convert.ToDouble(maquina.Fuso_Horario);
-                            DateTime date1  = new DateTime(ano, mes, dia, horas, minutos, segundos);
-                            var novadata    = date1;
+                            DateTime novadata = new DateTime(ano, mes, dia, horas, minutos, segundos);
 
                             //Apelido
                             apelidoLabel.Text = maquina.Apelido;
