@@ -91,18 +91,18 @@ namespace App_Telemetria.Pages {
             //-------------TESTE VALIDAÇÃO DE VERSÃO-------------------------
             string version_validator = topper.Versao_5500;
             string current_version = "4.4.0.0";
-            string[] destvern = current_version.Split(new char[] { '.', ' ' },
+            string[] current_parts = current_version.Split(new char[] { '.', ' ' },
                                            StringSplitOptions.RemoveEmptyEntries);
-            string[] vernavv = version_validator.Split(new char[] { '.', ' ' },
+            string[] version_parts = version_validator.Split(new char[] { '.', ' ' },
                                            StringSplitOptions.RemoveEmptyEntries);
             string userVersion = "";
             try
             {
-                userVersion = vernavv[0] + vernavv[1] + vernavv[2] + vernavv[3];
+                userVersion = version_parts[0] + version_parts[1] + version_parts[2] + version_parts[3];
             }
             catch(Exception)
             {
-                vernavv = null;
+                version_parts = null;
                 isVersionValid = false;
                 versaoLabel.TextColor = Color.Red;
                 versaoLabel.Text = "NaN";
@@ -112,8 +112,8 @@ namespace App_Telemetria.Pages {
                 int cou = 0;
                 for (int j = 0; j <= 1; j++)
                 {
-                    int a = int.Parse(vernavv[cou]);
-                    int b = int.Parse(destvern[cou]);
+                    int a = int.Parse(version_parts[cou]);
+                    int b = int.Parse(current_parts[cou]);
                     if (a < b)
                     {
                         Console.WriteLine("versao anterior " + a + " e " + b);
