@@ -47,8 +47,8 @@ namespace App_Telemetria.Pages.TabbedPageBottom
                 using (UserDialogs.Instance.Loading(_.GetString("LoadingData")))
                 {
                     await Task.Delay(100);
-                    TopperData idHardware = e.Item as TopperData;
-                    await Navigation.PushAsync(new Maquinas(idHardware, user, api_access));
+                    TopperData topper = e.Item as TopperData;
+                    await Navigation.PushAsync(new Maquinas(topper, user, api_access));
                     ((ListView)sender).SelectedItem = null;
                 }
             };
@@ -79,7 +79,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom
                 List<Topperv2> _toppers = JsonConvert.DeserializeObject<List<Topperv2>>(response.Content);
 
                 //cria uma lista auxiliar da apresentação dos Toppers
-                List<TopperData> names = new List<TopperData>();
+                List<TopperData> toppers = new List<TopperData>();
                 foreach (TopperData _topper in _toppers[0].data)
                 {
                     try
@@ -133,7 +133,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom
                         }
 
                         //Adiciona o json do topperview na lista para verificar qual cor será colocada
-                        names.Add(topperv2);
+                        toppers.Add(topperv2);
                     }
                     catch (Exception)
                     {
@@ -143,8 +143,8 @@ namespace App_Telemetria.Pages.TabbedPageBottom
                 }
 
                 //adiciona a lista preenchida ao topper view
-                listTopper.ItemsSource = names;
-                allListToppers = names;
+                listTopper.ItemsSource = toppers;
+                allListToppers = toppers;
             }
             catch (Exception)
             {
