@@ -155,7 +155,7 @@ namespace App_Telemetria.Pages {
             histNotificacoesButton.Clicked += histNotificacoesButton_Clicked;
 
             ////---------------------------------------------------------
-            /////Data padr?o inicial e final
+            /////Data padrão inicial e final
             startDatePicker.Date = DateTime.Now.AddDays(-7);
 			var options = new List<string>()
 			{
@@ -211,7 +211,7 @@ namespace App_Telemetria.Pages {
                 if (isLicenseValid)
                 {
 
-                    //Data padr?o de pesquisa de trabalho passado pelo user na tela de filtro de trabalho
+                    //Data padrão de pesquisa de trabalho passado pelo user na tela de filtro de trabalho
                     if (jobPicker.SelectedIndex == 0)
                     {
                         myDate = DateTime.Today.AddHours(0).AddMinutes(0).AddSeconds(0).ToString();
