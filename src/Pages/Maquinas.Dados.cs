@@ -162,10 +162,10 @@ namespace App_Telemetria.Pages
                 request.AddParameter("text/plain", "", ParameterType.RequestBody);
                 IRestResponse response = await client.ExecuteAsync(request);
 
-                string statusContent = response.Content.ToString();
+                string statusContent = response.Content;
                 if (statusContent.Contains("error"))
                 {
-                    CrossXSnack.Current.ShowMessage(DewCore.Xamarin.Localization._.GetString("TopperDsend"), (Convert.ToInt32(Math.Round(4d))));
+                    CrossXSnack.Current.ShowMessage(DewCore.Xamarin.Localization._.GetString("TopperDsend"), 4);
                 }
                 else
                 {
@@ -206,8 +206,7 @@ namespace App_Telemetria.Pages
                             int minutos     = maquina.Ultima_Atualizacao.Minute;
                             int segundos    = maquina.Ultima_Atualizacao.Second;
                             double valorUTC = Convert.ToDouble(maquina.Fuso_Horario);
-                            DateTime date1  = new DateTime(ano, mes, dia, horas, minutos, segundos);
-                            var novadata    = date1;
+                            DateTime novadata = new DateTime(ano, mes, dia, horas, minutos, segundos);
 
                             //Apelido
                             apelidoLabel.Text = maquina.Apelido;
@@ -443,10 +442,10 @@ namespace App_Telemetria.Pages
                 request.AddParameter("text/plain", "", ParameterType.RequestBody);
                 IRestResponse response = await client.ExecuteAsync(request);
 
-                string statusContent = response.Content.ToString();
+                string statusContent = response.Content;
                 if (statusContent.Contains("error") || statusContent == null)
                 {
-                    CrossXSnack.Current.ShowMessage(DewCore.Xamarin.Localization._.GetString("DataDsend"), (Convert.ToInt32(Math.Round(4d))));
+                    CrossXSnack.Current.ShowMessage(DewCore.Xamarin.Localization._.GetString("DataDsend"), 4);
 
                     taxaAlvoLabel.Text = " - ";
                     taxaAplicadaLabel.Text = " - ";
@@ -602,7 +601,7 @@ namespace App_Telemetria.Pages
                 request.AddParameter("text/plain", "", ParameterType.RequestBody);
                 IRestResponse response = await client.ExecuteAsync(request);
 
-                string statusContent = response.Content.ToString();
+                string statusContent = response.Content;
                 if (statusContent.Contains("error") || statusContent.Contains("502 Bad Gateway"))
                 {
                     disponibilidadeLabel.Text = " - ";
@@ -612,7 +611,7 @@ namespace App_Telemetria.Pages
                     culturaLabel.Text = " - ";
                     txAlvotnk2Label.Text = " - ";
                     txAplicTnk2.Text = " - ";
-                    CrossXSnack.Current.ShowMessage(DewCore.Xamarin.Localization._.GetString("CloudFileNotFound"), (Convert.ToInt32(Math.Round(4d))));
+                    CrossXSnack.Current.ShowMessage(DewCore.Xamarin.Localization._.GetString("CloudFileNotFound"), 4);
                 }
                 else
                 {

@@ -91,18 +91,18 @@ namespace App_Telemetria.Pages {
             //-------------TESTE VALIDAÇÃO DE VERSÃO-------------------------
             string version_validator = topper.Versao_5500;
             string current_version = "4.4.0.0";
-            string[] destvern = current_version.Split(new char[] { '.', ' ' },
+            string[] current_parts = current_version.Split(new char[] { '.', ' ' },
                                            StringSplitOptions.RemoveEmptyEntries);
-            string[] vernavv = version_validator.Split(new char[] { '.', ' ' },
+            string[] version_parts = version_validator.Split(new char[] { '.', ' ' },
                                            StringSplitOptions.RemoveEmptyEntries);
             string userVersion = "";
             try
             {
-                userVersion = vernavv[0] + vernavv[1] + vernavv[2] + vernavv[3];
+                userVersion = version_parts[0] + version_parts[1] + version_parts[2] + version_parts[3];
             }
             catch(Exception)
             {
-                vernavv = null;
+                version_parts = null;
                 isVersionValid = false;
                 versaoLabel.TextColor = Color.Red;
                 versaoLabel.Text = "NaN";
@@ -112,8 +112,8 @@ namespace App_Telemetria.Pages {
                 int cou = 0;
                 for (int j = 0; j <= 1; j++)
                 {
-                    int a = int.Parse(vernavv[cou]);
-                    int b = int.Parse(destvern[cou]);
+                    int a = int.Parse(version_parts[cou]);
+                    int b = int.Parse(current_parts[cou]);
                     if (a < b)
                     {
                         Console.WriteLine("versao anterior " + a + " e " + b);
@@ -155,7 +155,7 @@ namespace App_Telemetria.Pages {
             histNotificacoesButton.Clicked += histNotificacoesButton_Clicked;
 
             ////---------------------------------------------------------
-            /////Data padr?o inicial e final
+            /////Data padrão inicial e final
             startDatePicker.Date = DateTime.Now.AddDays(-7);
 			var options = new List<string>()
 			{
@@ -211,7 +211,7 @@ namespace App_Telemetria.Pages {
                 if (isLicenseValid)
                 {
 
-                    //Data padr?o de pesquisa de trabalho passado pelo user na tela de filtro de trabalho
+                    //Data padrão de pesquisa de trabalho passado pelo user na tela de filtro de trabalho
                     if (jobPicker.SelectedIndex == 0)
                     {
                         myDate = DateTime.Today.AddHours(0).AddMinutes(0).AddSeconds(0).ToString();
