@@ -95,7 +95,7 @@ namespace App_Telemetria.Pages
 
                 if (!response.IsSuccessful || statusContent.Contains("error"))
                 {
-                    CrossXSnack.Current.ShowMessage(_.GetString("NotificationMachineAlert"), Convert.ToInt32(Math.Round(4.0)), null, null);
+                    CrossXSnack.Current.ShowMessage(_.GetString("NotificationMachineAlert"), 4, null, null);
                     firstdata = true;
                     return;
                 }
@@ -625,11 +625,11 @@ namespace App_Telemetria.Pages
 
                 if (response.IsSuccessful)
                     {
-                        CrossXSnack.Current.ShowMessage(_.GetString("ParametrizeAlarmsSucess"), Convert.ToInt32(Math.Round(4.0)), null, null);
+                        CrossXSnack.Current.ShowMessage(_.GetString("ParametrizeAlarmsSucess"), 4, null, null);
                     }
                     else
                     {
-                        CrossXSnack.Current.ShowMessage(_.GetString("ParametrizeAlarmsError"), Convert.ToInt32(Math.Round(4.0)), null, null);
+                        CrossXSnack.Current.ShowMessage(_.GetString("ParametrizeAlarmsError"), 4, null, null);
                     }
 			}
         async void UpdateAlertsSprayerParams(ParamsAlarms paramsAlarms)
@@ -647,12 +647,12 @@ namespace App_Telemetria.Pages
 
             if (response.IsSuccessful)
             {
-                CrossXSnack.Current.ShowMessage(_.GetString("ParametrizeAlarmsSucess"), Convert.ToInt32(Math.Round(4.0)), null, null);
+                CrossXSnack.Current.ShowMessage(_.GetString("ParametrizeAlarmsSucess"), 4, null, null);
                 
             }
             else
             {
-                CrossXSnack.Current.ShowMessage(_.GetString("ParametrizeAlarmsError"), Convert.ToInt32(Math.Round(4.0)), null, null);
+                CrossXSnack.Current.ShowMessage(_.GetString("ParametrizeAlarmsError"), 4, null, null);
             }
         }
     }

@@ -225,7 +225,7 @@ namespace App_Telemetria.Pages
                 };
 
                 PostMachineNotification(domNot);
-                CrossXSnack.Current.ShowMessage(Localization.GetString("NotificationParamsUpdated"), Convert.ToInt32(Math.Round(4.0)));
+                CrossXSnack.Current.ShowMessage(Localization.GetString("NotificationParamsUpdated"), 4);
 
             }
 
@@ -518,7 +518,7 @@ namespace App_Telemetria.Pages
                 };
 
                 PutMachineNotification(domNot);
-                CrossXSnack.Current.ShowMessage(Localization.GetString("NotificationParamsUpdated"), Convert.ToInt32(Math.Round(4.0)));
+                CrossXSnack.Current.ShowMessage(Localization.GetString("NotificationParamsUpdated"), 4);
             }
 		}
 

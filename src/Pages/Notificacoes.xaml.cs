@@ -316,7 +316,7 @@ namespace App_Telemetria.Pages
             {
 
                 var msgUser = CrossXSnack.Current.ShowMessage(_.GetString("NotificationMachineAlert"),
-                                            Convert.ToInt32(Math.Round(4.0)), null,
+                                            4, null,
                                             null);
                 firstdata = true;
                 return;
