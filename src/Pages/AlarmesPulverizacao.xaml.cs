@@ -91,7 +91,7 @@ namespace App_Telemetria.Pages
                 request.AddHeader("x-access-token-client", api_access.x_access_token_client);
                 IRestResponse response = await client.ExecuteAsync(request);
 
-                string statusContent = response.Content.ToString();
+                string statusContent = response.Content;
 
                 if (!response.IsSuccessful || statusContent.Contains("error"))
                 {

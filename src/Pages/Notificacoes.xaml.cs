@@ -310,7 +310,7 @@ namespace App_Telemetria.Pages
             request.AddParameter("text/plain", "", ParameterType.RequestBody);
             IRestResponse response = await client.ExecuteAsync(request);
 
-            var statusContent = response.Content.ToString();
+            var statusContent = response.Content;
 
             if (!response.IsSuccessful || statusContent.Contains("error"))
             {
