@@ -315,7 +315,7 @@ namespace App_Telemetria.Pages
             if (!response.IsSuccessful || statusContent.Contains("error"))
             {
 
-                var msgUser = CrossXSnack.Current.ShowMessage(_.GetString("NotificationMachineAlert"),
+                CrossXSnack.Current.ShowMessage(_.GetString("NotificationMachineAlert"),
                                             4, null,
                                             null);
                 firstdata = true;
