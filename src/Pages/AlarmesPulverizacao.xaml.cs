@@ -28,7 +28,7 @@ namespace App_Telemetria.Pages
 
         ParamsAlarms paramsAlarms;
 
-        List<AlertsParams> params_notications;
+        List<AlertsParams> params_notifications;
 
         Boolean firstdata = true; // até ler os parâmetros deste aparelho: o primeiro envio é um POST
 
@@ -100,8 +100,8 @@ namespace App_Telemetria.Pages
                     return;
                 }
                 
-                params_notications = JsonConvert.DeserializeObject<List<AlertsParams>>(response.Content);
-                foreach (ParamsAlarms _params in params_notications[0].data)
+                params_notifications = JsonConvert.DeserializeObject<List<AlertsParams>>(response.Content);
+                foreach (ParamsAlarms _params in params_notifications[0].data)
                 {
                     try
                     {
