@@ -441,10 +441,10 @@ namespace App_Telemetria.Pages
 
         }
 
-        private async void PostMachineNotification(DeviceMachineNotification deviceMachineNot)
+        private async void PostMachineNotification(DeviceMachineNotification notificationMachine)
         {
 
-            var json = JsonConvert.SerializeObject(deviceMachineNot);
+            var json = JsonConvert.SerializeObject(notificationMachine);
             var client = new RestClient(address + "/v3/postMachineNotification/");
             client.Timeout = 10000;
             var request = new RestRequest(Method.POST);
