@@ -197,7 +197,7 @@ namespace App_Telemetria.Pages
                     ValorConectou = "N";
                 }
 
-                var domNot = new DeviceMachineNotification
+                var notificationMachine = new DeviceMachineNotification
                 {
                     Id_Hardware = idHardware,
                     Id_Maquina = idMaquina.ToString(),
@@ -224,7 +224,7 @@ namespace App_Telemetria.Pages
                     Conectou_Telemetria = ValorConectou
                 };
 
-                PostMachineNotification(domNot);
+                PostMachineNotification(notificationMachine);
                 CrossXSnack.Current.ShowMessage(Localization.GetString("NotificationParamsUpdated"), 4);
 
             }
@@ -489,7 +489,7 @@ namespace App_Telemetria.Pages
                     ValorConectou = "N";
                 }
 
-                var domNot = new DeviceMachineNotification
+                var notificationMachine = new DeviceMachineNotification
                 {
                     Id_Notificacao_App = idNotificacaoApp,
                     Id_Hardware = topper.Id_Hardware,
@@ -517,7 +517,7 @@ namespace App_Telemetria.Pages
                     Conectou_Telemetria = ValorConectou
                 };
 
-                PutMachineNotification(domNot);
+                PutMachineNotification(notificationMachine);
                 CrossXSnack.Current.ShowMessage(Localization.GetString("NotificationParamsUpdated"), 4);
             }
 		}
