@@ -28,7 +28,7 @@ namespace App_Telemetria.Pages
 
         ParamsAlarms paramsAlarms;
 
-        List<AlertsParams> params_notications;
+        List<AlertsParams> params_notifications;
 
         Boolean firstdata = true; // até ler os parâmetros deste aparelho: o primeiro envio é um POST
 
@@ -91,17 +91,17 @@ namespace App_Telemetria.Pages
                 request.AddHeader("x-access-token-client", api_access.x_access_token_client);
                 IRestResponse response = await client.ExecuteAsync(request);
 
-                string statusContent = response.Content.ToString();
+                string statusContent = response.Content;
 
                 if (!response.IsSuccessful || statusContent.Contains("error"))
                 {
-                    CrossXSnack.Current.ShowMessage(_.GetString("NotificationMachineAlert"), Convert.ToInt32(Math.Round(4.0)), null, null);
+                    CrossXSnack.Current.ShowMessage(_.GetString("NotificationMachineAlert"), 4, null, null);
                     firstdata = true;
                     return;
                 }
                 
-                params_notications = JsonConvert.DeserializeObject<List<AlertsParams>>(response.Content);
-                foreach (ParamsAlarms _params in params_notications[0].data)
+                params_notifications = JsonConvert.DeserializeObject<List<AlertsParams>>(response.Content);
+                foreach (ParamsAlarms _params in params_notifications[0].data)
                 {
                     try
                     {
@@ -625,11 +625,11 @@ namespace App_Telemetria.Pages
 
                 if (response.IsSuccessful)
                     {
-                        CrossXSnack.Current.ShowMessage(_.GetString("ParametrizeAlarmsSucess"), Convert.ToInt32(Math.Round(4.0)), null, null);
+                        CrossXSnack.Current.ShowMessage(_.GetString("ParametrizeAlarmsSucess"), 4, null, null);
                     }
                     else
                     {
-                        CrossXSnack.Current.ShowMessage(_.GetString("ParametrizeAlarmsError"), Convert.ToInt32(Math.Round(4.0)), null, null);
+                        CrossXSnack.Current.ShowMessage(_.GetString("ParametrizeAlarmsError"), 4, null, null);
                     }
 			}
         async void UpdateAlertsSprayerParams(ParamsAlarms paramsAlarms)
@@ -647,12 +647,12 @@ namespace App_Telemetria.Pages
 
             if (response.IsSuccessful)
             {
-                CrossXSnack.Current.ShowMessage(_.GetString("ParametrizeAlarmsSucess"), Convert.ToInt32(Math.Round(4.0)), null, null);
+                CrossXSnack.Current.ShowMessage(_.GetString("ParametrizeAlarmsSucess"), 4, null, null);
                 
             }
             else
             {
-                CrossXSnack.Current.ShowMessage(_.GetString("ParametrizeAlarmsError"), Convert.ToInt32(Math.Round(4.0)), null, null);
+                CrossXSnack.Current.ShowMessage(_.GetString("ParametrizeAlarmsError"), 4, null, null);
             }
         }
     }

@@ -197,7 +197,7 @@ namespace App_Telemetria.Pages
                     ValorConectou = "N";
                 }
 
-                var domNot = new DeviceMachineNotification
+                var notificationMachine = new DeviceMachineNotification
                 {
                     Id_Hardware = idHardware,
                     Id_Maquina = idMaquina.ToString(),
@@ -224,8 +224,8 @@ namespace App_Telemetria.Pages
                     Conectou_Telemetria = ValorConectou
                 };
 
-                PostMachineNotification(domNot);
-                CrossXSnack.Current.ShowMessage(Localization.GetString("NotificationParamsUpdated"), Convert.ToInt32(Math.Round(4.0)));
+                PostMachineNotification(notificationMachine);
+                CrossXSnack.Current.ShowMessage(Localization.GetString("NotificationParamsUpdated"), 4);
 
             }
 
@@ -489,7 +489,7 @@ namespace App_Telemetria.Pages
                     ValorConectou = "N";
                 }
 
-                var domNot = new DeviceMachineNotification
+                var notificationMachine = new DeviceMachineNotification
                 {
                     Id_Notificacao_App = idNotificacaoApp,
                     Id_Hardware = topper.Id_Hardware,
@@ -517,8 +517,8 @@ namespace App_Telemetria.Pages
                     Conectou_Telemetria = ValorConectou
                 };
 
-                PutMachineNotification(domNot);
-                CrossXSnack.Current.ShowMessage(Localization.GetString("NotificationParamsUpdated"), Convert.ToInt32(Math.Round(4.0)));
+                PutMachineNotification(notificationMachine);
+                CrossXSnack.Current.ShowMessage(Localization.GetString("NotificationParamsUpdated"), 4);
             }
 		}
 

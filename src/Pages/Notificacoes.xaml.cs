@@ -310,13 +310,13 @@ namespace App_Telemetria.Pages
             request.AddParameter("text/plain", "", ParameterType.RequestBody);
             IRestResponse response = await client.ExecuteAsync(request);
 
-            var statusContent = response.Content.ToString();
+            var statusContent = response.Content;
 
             if (!response.IsSuccessful || statusContent.Contains("error"))
             {
 
-                var msgUser = CrossXSnack.Current.ShowMessage(_.GetString("NotificationMachineAlert"),
-                                            Convert.ToInt32(Math.Round(4.0)), null,
+                CrossXSnack.Current.ShowMessage(_.GetString("NotificationMachineAlert"),
+                                            4, null,
                                             null);
                 firstdata = true;
                 return;
@@ -441,10 +441,10 @@ namespace App_Telemetria.Pages
 
         }
 
-        private async void PostMachineNotification(DeviceMachineNotification deviceMachineNot)
+        private async void PostMachineNotification(DeviceMachineNotification notificationMachine)
         {
 
-            var json = JsonConvert.SerializeObject(deviceMachineNot);
+            var json = JsonConvert.SerializeObject(notificationMachine);
             var client = new RestClient(address + "/v3/postMachineNotification/");
             client.Timeout = 10000;
             var request = new RestRequest(Method.POST);
