@@ -307,11 +307,11 @@ namespace App_Telemetria.Pages
 
                     if (statusContent.Contains("error"))
                     {
-                        CrossXSnack.Current.ShowMessage(_.GetString("InvalidUser"), Convert.ToInt32(Math.Round(4.0)));
+                        CrossXSnack.Current.ShowMessage(_.GetString("InvalidUser"), 4);
                         this.waitActivityIndicator.IsRunning = false;
                     } else
                     {
-                        CrossXSnack.Current.ShowMessage(_.GetString("TemporaryPassword"), Convert.ToInt32(Math.Round(5.0)));
+                        CrossXSnack.Current.ShowMessage(_.GetString("TemporaryPassword"), 5);
                         waitActivityIndicator.IsRunning = false;
                     }
 

@@ -59,7 +59,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom {
             if (act)
             {
                 //Exibir mensagem enquanto o sistema ve se o device tem o e-mail parametrizado
-                Plugin.XSnack.CrossXSnack.Current.ShowMessage( DewCore.Xamarin.Localization._.GetString ("OpeningMail"), Convert.ToInt32(Math.Round(4d)), null, null);
+                Plugin.XSnack.CrossXSnack.Current.ShowMessage( DewCore.Xamarin.Localization._.GetString ("OpeningMail"), 4, null, null);
 
                 var emailMessenger = Plugin.Messaging.CrossMessaging.Current.EmailMessenger;
                 // Sem os dados da revenda (sem acesso à API ou falha na requisição) não há para quem enviar
