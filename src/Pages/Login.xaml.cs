@@ -303,7 +303,7 @@ namespace App_Telemetria.Pages
                     IRestResponse response = await client.ExecuteAsync(request);
                     if (response.ErrorException != null) throw response.ErrorException;
 
-                    var statusContent = Convert.ToString(response.Content);
+                    var statusContent = response.Content;
 
                     if (statusContent.Contains("error"))
                     {

@@ -72,7 +72,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom
 		{
 			var access = e.NetworkAccess;
 			var profiles = e.ConnectionProfiles;
-			if (access.ToString() == "Internet")
+			if (access == NetworkAccess.Internet)
 			{
 				notConnected.IsVisible = false;
 			}
@@ -161,7 +161,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom
 			listNotifications.Clear();
 			myDailyAlarms.Children.Clear();
 
-			string statusContent = response.Content.ToString();
+			string statusContent = response.Content;
 
 			if (!response.IsSuccessful || statusContent.Contains("error"))
 			{

@@ -26,8 +26,8 @@ namespace App_Telemetria.Pages.TabbedPageBottom {
             if (api_access != null){
                 GetRevendaAPI ();
             }
-            buttonPhoneCall.Clicked += new System.EventHandler(callButton_Clicked);
-            buttonSendEmail.Clicked += new System.EventHandler(emailButton_Clicked);
+            buttonPhoneCall.Clicked += callButton_Clicked;
+            buttonSendEmail.Clicked += emailButton_Clicked;
         }
         
         // Botão para realizar a ligação para o telefone da Revenda
