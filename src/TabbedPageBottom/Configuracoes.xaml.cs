@@ -239,9 +239,8 @@ namespace App_Telemetria.TabbedPageBottom
 
 
             }
-            catch (Exception er)
+            catch (Exception)
             {
-                string lb = er.ToString();
                 await DisplayAlert(_.GetString("Attention"), _.GetString("ConfigDeviceError"), _.GetString("ConfirmWarning"));
             }
 

@@ -63,15 +63,12 @@ namespace App_Telemetria.Pages.TabbedPageBottom
 				GetNotificationsResumeV2();
 			}
 			
-			var access = Connectivity.NetworkAccess;
-
 			Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
 		}
 
 		protected void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
 		{
 			var access = e.NetworkAccess;
-			var profiles = e.ConnectionProfiles;
 			if (access == NetworkAccess.Internet)
 			{
 				notConnected.IsVisible = false;

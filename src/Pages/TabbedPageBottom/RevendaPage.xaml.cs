@@ -20,7 +20,6 @@ namespace App_Telemetria.Pages.TabbedPageBottom {
         public RevendaPage (global::App_Telemetria.Classes.User user, global::App_Telemetria.Classes.APIAccess api_access) {
             this.InitializeComponent ();
             this.user = user;
-            resales = resales;
             this.api_access = api_access;
             // Condição para fazer a chamada API de revenda caso o APIAccess não esteja vazio
             if (api_access != null){
