@@ -419,7 +419,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom
 							VerticalOptions = LayoutOptions.CenterAndExpand
 						};
 
-						horas_img.GestureRecognizers.Add(new TapGestureRecognizer((view, obj) => OnTapHourspHist(view)));
+						horas_img.GestureRecognizers.Add(new TapGestureRecognizer((view, obj) => OnTapHoursHist(view)));
 
 						grid.Children.Add(horas_img, 6, 1);
 						Label lbl_horimetro = new Label
@@ -502,7 +502,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom
 
 		}
 
-		void OnTapHourspHist(View arg1)
+		void OnTapHoursHist(View arg1)
 		{
 
 			string AutoId = arg1.AutomationId;
