@@ -46,15 +46,15 @@ namespace App_Telemetria.TabbedPageBottom
 
         void DisableNotificationSwitch_Toggled(object sender, ToggledEventArgs e)
         {
-            string Qtdesw = "";
+            string ativo = "";
             if (notificationsOffSwitch.IsToggled)
             {
-                Qtdesw = "N";
+                ativo = "N";
             }
 
             if (!notificationsOffSwitch.IsToggled)
             {
-                Qtdesw = "S";
+                ativo = "S";
             }
 
             if (notification_toggled == true)
@@ -65,10 +65,10 @@ namespace App_Telemetria.TabbedPageBottom
                     TokenUser = token.TokenUser,
                     Telemetria_Id = token.Telemetria_Id,
                     Os = token.Os,
-                    Notificacoes_Ativa = Qtdesw,
+                    Notificacoes_Ativa = ativo,
                     Eventos_Ativo = token.Eventos_Ativo
                 };
-                token.Notificacoes_Ativa = Qtdesw;
+                token.Notificacoes_Ativa = ativo;
                 GetRefreshedConfig(userConfig);
             }
 
@@ -76,15 +76,15 @@ namespace App_Telemetria.TabbedPageBottom
 
         void DisableEventsSwitch_Toggled(object sender, ToggledEventArgs e)
         {
-            string Qtdesw = "";
+            string ativo = "";
             if (eventosSwitch.IsToggled)
             {
-                Qtdesw = "S";
+                ativo = "S";
             }
 
             if (!eventosSwitch.IsToggled)
             {
-                Qtdesw = "N";
+                ativo = "N";
             }
 
             if (events_toggled == true)
@@ -96,9 +96,9 @@ namespace App_Telemetria.TabbedPageBottom
                     Telemetria_Id = token.Telemetria_Id,
                     Os = token.Os,                
                     Notificacoes_Ativa = token.Notificacoes_Ativa,
-                    Eventos_Ativo = Qtdesw
+                    Eventos_Ativo = ativo
                 };
-                token.Eventos_Ativo = Qtdesw;
+                token.Eventos_Ativo = ativo;
                 GetRefreshedConfig(userConfig);
             }
 
