@@ -131,11 +131,11 @@ namespace App_Telemetria.Pages
                             return;
                         }
 
-                        var loginString = data.Value;
+                        var loginData = data.Value;
 
-                        foreach (var loginObj in loginString.Children<JObject>())
+                        foreach (var loginObj in loginData.Children<JObject>())
                         {
-                            var user2 = new User
+                            var usuario = new User
                             {
                                 Id_Usuario = (int)loginObj.SelectToken("Id_Usuario"),
                                 Login = (string)loginObj.SelectToken("Login"),
@@ -167,7 +167,7 @@ namespace App_Telemetria.Pages
 
                             waitActivityIndicator.IsRunning = false;
 
-                            if (user2.Ativo == "0")
+                            if (usuario.Ativo == "0")
                             {
                                 await DisplayAlert(
                                     _.GetString("Attention"),
@@ -179,7 +179,7 @@ namespace App_Telemetria.Pages
                             }
                             
                             //Se for um revendedor (tipo 2) sair do programa
-                            if (user2.Tipo == "2")
+                            if (usuario.Tipo == "2")
                             {
                                 await DisplayAlert(
                                     _.GetString("Attention"),
@@ -191,17 +191,17 @@ namespace App_Telemetria.Pages
                                 continue;
                             }
 
-                            verificaLembrarme(user2);
+                            verificaLembrarme(usuario);
 
-                            LoginHist(user2);
+                            LoginHist(usuario);
 
-                            if (user2.Aceito == "N")
+                            if (usuario.Aceito == "N")
                             {
-                                await Navigation.PushAsync(new AceiteTermos(user2));
+                                await Navigation.PushAsync(new AceiteTermos(usuario));
                             }
                             else
                             {
-                                await Navigation.PushAsync(new TabbedPageMain(user2));
+                                await Navigation.PushAsync(new TabbedPageMain(usuario));
                             }
                         }
                     }
@@ -223,12 +223,12 @@ namespace App_Telemetria.Pages
             }
         }
 
-        private async void LoginHist(User user2)
+        private async void LoginHist(User user)
         {
             DateTime aDate = DateTime.Now;
             string data_hora_login = aDate.ToString("yyyy-MM-dd HH':'mm':'ss");
 
-            string jsonRequestString = "{\"login\" : \"" + user2.Login + "\" , \"id_usuario\" : \"" + user2.Id_Usuario.ToString() + "\" , \"data_hora_login\" : \"" + data_hora_login + "\"}";
+            string jsonRequestString = "{\"login\" : \"" + user.Login + "\" , \"id_usuario\" : \"" + user.Id_Usuario.ToString() + "\" , \"data_hora_login\" : \"" + data_hora_login + "\"}";
 
             var client = new HttpClient();
             client.BaseAddress = new Uri(address + "/v1/loginAppHist/");
