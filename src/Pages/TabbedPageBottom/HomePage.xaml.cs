@@ -63,16 +63,13 @@ namespace App_Telemetria.Pages.TabbedPageBottom
 				GetNotificationsResumeV2();
 			}
 			
-			var access = Connectivity.NetworkAccess;
-
 			Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
 		}
 
 		protected void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
 		{
 			var access = e.NetworkAccess;
-			var profiles = e.ConnectionProfiles;
-			if (access.ToString() == "Internet")
+			if (access == NetworkAccess.Internet)
 			{
 				notConnected.IsVisible = false;
 			}
@@ -161,7 +158,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom
 			listNotifications.Clear();
 			myDailyAlarms.Children.Clear();
 
-			string statusContent = response.Content.ToString();
+			string statusContent = response.Content;
 
 			if (!response.IsSuccessful || statusContent.Contains("error"))
 			{
@@ -422,7 +419,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom
 							VerticalOptions = LayoutOptions.CenterAndExpand
 						};
 
-						horas_img.GestureRecognizers.Add(new TapGestureRecognizer((view, obj) => OnTapHourspHist(view)));
+						horas_img.GestureRecognizers.Add(new TapGestureRecognizer((view, obj) => OnTapHoursHist(view)));
 
 						grid.Children.Add(horas_img, 6, 1);
 						Label lbl_horimetro = new Label
@@ -505,7 +502,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom
 
 		}
 
-		void OnTapHourspHist(View arg1)
+		void OnTapHoursHist(View arg1)
 		{
 
 			string AutoId = arg1.AutomationId;

@@ -20,14 +20,13 @@ namespace App_Telemetria.Pages.TabbedPageBottom {
         public RevendaPage (global::App_Telemetria.Classes.User user, global::App_Telemetria.Classes.APIAccess api_access) {
             this.InitializeComponent ();
             this.user = user;
-            resales = resales;
             this.api_access = api_access;
             // Condição para fazer a chamada API de revenda caso o APIAccess não esteja vazio
             if (api_access != null){
                 GetRevendaAPI ();
             }
-            buttonPhoneCall.Clicked += new System.EventHandler(callButton_Clicked);
-            buttonSendEmail.Clicked += new System.EventHandler(emailButton_Clicked);
+            buttonPhoneCall.Clicked += callButton_Clicked;
+            buttonSendEmail.Clicked += emailButton_Clicked;
         }
         
         // Botão para realizar a ligação para o telefone da Revenda
@@ -59,7 +58,7 @@ namespace App_Telemetria.Pages.TabbedPageBottom {
             if (act)
             {
                 //Exibir mensagem enquanto o sistema ve se o device tem o e-mail parametrizado
-                Plugin.XSnack.CrossXSnack.Current.ShowMessage( DewCore.Xamarin.Localization._.GetString ("OpeningMail"), Convert.ToInt32(Math.Round(4d)), null, null);
+                Plugin.XSnack.CrossXSnack.Current.ShowMessage( DewCore.Xamarin.Localization._.GetString ("OpeningMail"), 4, null, null);
 
                 var emailMessenger = Plugin.Messaging.CrossMessaging.Current.EmailMessenger;
                 // Sem os dados da revenda (sem acesso à API ou falha na requisição) não há para quem enviar
