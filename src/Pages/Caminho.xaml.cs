@@ -18,7 +18,7 @@ namespace App_Telemetria.Pages
     {
         int idMaquina;
         object idHardware;
-        string dt_incio;
+        string dt_inicio;
         string ano_mes;
         List<Caminhos> listaCaminhos;
         Caminhos caminhosMaquina;
@@ -33,7 +33,7 @@ namespace App_Telemetria.Pages
             InitializeComponent();
             idMaquina = maquina.Id_Maquina;
             this.idHardware = idHardware;
-            dt_incio = dates.Dt_inicio.ToString("yyyy_MM_dd");
+            dt_inicio = dates.Dt_inicio.ToString("yyyy_MM_dd");
             ano_mes = dates.Dt_inicio.ToString("yyyy_MM");
             this.api_access = api_access;
             listaCaminhos = new List<Caminhos>();
@@ -136,7 +136,7 @@ namespace App_Telemetria.Pages
         }
         private async void GetMachinePath()
         {
-            var client = new RestClient(address + "/v1/path/" + idHardware + "/" + idMaquina + "/" + ano_mes + "/" + dt_incio);
+            var client = new RestClient(address + "/v1/path/" + idHardware + "/" + idMaquina + "/" + ano_mes + "/" + dt_inicio);
             client.Timeout = 10000;
             var request = new RestRequest(Method.GET);
             request.AddHeader("x-access-token", api_access.X_access_token);

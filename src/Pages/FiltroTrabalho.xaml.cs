@@ -17,7 +17,7 @@ namespace App_Telemetria.Pages
         JobDates interval_dates;
         ListOfJobs trabalho;
         int id_Maquina;
-        string dt_incio;
+        string dt_inicio;
         string dt_fim;
         object idHardware;
         TopperData topper;
@@ -35,7 +35,7 @@ namespace App_Telemetria.Pages
             this.idHardware = idHardware;
             this.topper = topper;
             id_Maquina = maquina.Id_Maquina;
-            dt_incio = interval_dates.DateBegin.ToString("yyyyMMddHHmmss");
+            dt_inicio = interval_dates.DateBegin.ToString("yyyyMMddHHmmss");
             dt_fim = interval_dates.DateEnd.ToString("yyyyMMddHHmmss");
 
             GetJobsList();
@@ -44,7 +44,7 @@ namespace App_Telemetria.Pages
         async void GetJobsList()
         {
             waitActivityIndicator.IsRunning = true;
-            var client = new RestClient(address + "/v2/getJobsList/" + id_Maquina +"/"+ dt_incio + "/" + dt_fim + "/");
+            var client = new RestClient(address + "/v2/getJobsList/" + id_Maquina +"/"+ dt_inicio + "/" + dt_fim + "/");
             client.Timeout = 10000;
             var request = new RestRequest(Method.GET);
             request.AddHeader("x-access-token", api_access.X_access_token);

@@ -26,7 +26,7 @@ namespace App_Telemetria.Pages
 		ArrayList allListL = new ArrayList();
 		NotificationData notificationHist;
 		ArrayList highListL = new ArrayList(), elevatedListL = new ArrayList(), regularListL = new ArrayList();
-		string dt_incio, dt_fim;
+		string dt_inicio, dt_fim;
 		int msgNormalQtde, msgElevadoQtde, msgAltaQtde;
         string cul;
 		int picker_length;
@@ -43,7 +43,7 @@ namespace App_Telemetria.Pages
 			this.idMaquina = maquina.Id_Maquina;
 			this.api_access = api_access;
 			this.topper = topper;
-			dt_incio = dates.Dt_inicio.ToString("yyyyMMddHHmmss");
+			dt_inicio = dates.Dt_inicio.ToString("yyyyMMddHHmmss");
 			dt_fim = dates.Dt_fim.ToString("yyyyMMddHHmmss");
             cul = CultureInfo.CurrentUICulture.Name;
 
@@ -119,7 +119,7 @@ namespace App_Telemetria.Pages
 			};
 			try
 			{
-				var client = new RestClient(address + "/v4/getNotificationsHistory/" + notificationHistRequest.Id_Maquina + "/" + notificationHistRequest.Id_Hardware + "/" + notificationHistRequest.Id_Dispositivo + "/" + dt_incio + "/" + dt_fim + "/");
+				var client = new RestClient(address + "/v4/getNotificationsHistory/" + notificationHistRequest.Id_Maquina + "/" + notificationHistRequest.Id_Hardware + "/" + notificationHistRequest.Id_Dispositivo + "/" + dt_inicio + "/" + dt_fim + "/");
 				client.Timeout = 10000;
 				var request = new RestRequest(Method.GET);
 				request.AddHeader("x-access-token", api_access.X_access_token);
