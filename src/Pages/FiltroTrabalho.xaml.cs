@@ -59,24 +59,24 @@ namespace App_Telemetria.Pages
             }
             else
             {
-                var job = JsonConvert.DeserializeObject<List<JobsList>>(response.Content);
+                var jobs = JsonConvert.DeserializeObject<List<JobsList>>(response.Content);
                 jobslisted.IsVisible = true;
-                noJobs.IsVisible = job[0].data.Count == 0;
+                noJobs.IsVisible = jobs[0].data.Count == 0;
                 waitActivityIndicator.IsRunning = false;
                  
-                foreach(var jobs in job[0].data)
+                foreach(var job in jobs[0].data)
                 {
                     try
                     {
                         trabalho = new ListOfJobs()
                         {
-                            Nome_Trabalho = jobs.Nome_Trabalho,
-                            Descricao = jobs.Descricao,
-                            Area_Feita = jobs.Area_Feita,
-                            Criacao = jobs.Criacao
+                            Nome_Trabalho = job.Nome_Trabalho,
+                            Descricao = job.Descricao,
+                            Area_Feita = job.Area_Feita,
+                            Criacao = job.Criacao
                         };
-                        string ano = jobs.Criacao.Year.ToString();
-                        string mes = jobs.Criacao.Month.ToString();
+                        string ano = job.Criacao.Year.ToString();
+                        string mes = job.Criacao.Month.ToString();
                         string new_mes = "";
                         if (mes.Length == 1)
                         {
@@ -87,7 +87,7 @@ namespace App_Telemetria.Pages
                             new_mes = mes;
                         }
                         string new_dia = "";
-                        string dia = jobs.Criacao.Day.ToString();
+                        string dia = job.Criacao.Day.ToString();
                         if (dia.Length == 1)
                         {
                             new_dia = "0" + dia;
@@ -97,7 +97,7 @@ namespace App_Telemetria.Pages
                             new_dia = dia;
                         }
                         string new_hour = "";
-                        string horas = jobs.Criacao.Hour.ToString();
+                        string horas = job.Criacao.Hour.ToString();
                         if (horas.Length == 1)
                         {
                             new_hour = "0" + horas;
@@ -107,7 +107,7 @@ namespace App_Telemetria.Pages
                             new_hour = horas;
                         }
                         string new_minutes = "";
-                        string minutos = jobs.Criacao.Minute.ToString();
+                        string minutos = job.Criacao.Minute.ToString();
                         if (minutos.Length == 1)
                         {
                             new_minutes = "0" + minutos;
@@ -117,7 +117,7 @@ namespace App_Telemetria.Pages
                             new_minutes = minutos;
                         }
                         string new_seconds = "";
-                        string segundos = jobs.Criacao.Second.ToString();
+                        string segundos = job.Criacao.Second.ToString();
                         if (segundos.Length == 1)
                         {
                             new_seconds = "0" + segundos;
