@@ -1,4 +1,4 @@
-// Stand-in for Plugin.XSnack: the package is not served here; the snackbar message is shown on the console device. ShowMessage returns whether it was shown (the app assigns the result to a var, which the real void method does not allow).
+// Stand-in for Plugin.XSnack: the package is not served here; the snackbar message is shown on the console device.
 using System.Windows.Input;
 using Xamarin.Forms;
 
@@ -6,7 +6,7 @@ namespace Plugin.XSnack
 {
     public interface IXSnack
     {
-        bool ShowMessage(string message, int duration = 3, string actionText = null, ICommand actionCommand = null);
+        void ShowMessage(string message, int duration = 3, string actionText = null, ICommand actionCommand = null);
     }
 
     public static class CrossXSnack
@@ -15,12 +15,10 @@ namespace Plugin.XSnack
 
         sealed class SnackDoDispositivo : IXSnack
         {
-            public bool ShowMessage(string message, int duration, string actionText, ICommand actionCommand)
+            public void ShowMessage(string message, int duration, string actionText, ICommand actionCommand)
             {
-                if (ConsoleDevice.Current == null)
-                    return false;
-                ConsoleDevice.Message("snack: " + message);
-                return true;
+                if (ConsoleDevice.Current != null)
+                    ConsoleDevice.Message("snack: " + message);
             }
         }
     }

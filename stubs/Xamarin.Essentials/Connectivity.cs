@@ -12,25 +12,14 @@ namespace Xamarin.Essentials
         Internet
     }
 
-    public enum ConnectionProfile
-    {
-        Unknown,
-        Cellular,
-        Ethernet,
-        WiFi
-    }
-
     public class ConnectivityChangedEventArgs : EventArgs
     {
-        public ConnectivityChangedEventArgs(NetworkAccess access, IEnumerable<ConnectionProfile> connectionProfiles)
+        public ConnectivityChangedEventArgs(NetworkAccess access)
         {
             NetworkAccess = access;
-            ConnectionProfiles = connectionProfiles;
         }
 
         public NetworkAccess NetworkAccess { get; }
-
-        public IEnumerable<ConnectionProfile> ConnectionProfiles { get; }
     }
 
     public static class Connectivity
@@ -38,7 +27,6 @@ namespace Xamarin.Essentials
         static readonly object trava = new object();
         static EventHandler<ConnectivityChangedEventArgs> assinantes;
         static NetworkAccess ultimoAcesso;
-        static ConnectionProfile[] ultimosPerfis;
 
         // Internet quando alguma interface que não a de loopback está ativa.
         public static NetworkAccess NetworkAccess => Interfaces().Any() ? NetworkAccess.Internet : NetworkAccess.None;
@@ -52,7 +40,6 @@ namespace Xamarin.Essentials
                     if (assinantes == null)
                     {
                         ultimoAcesso = NetworkAccess;
-                        ultimosPerfis = Perfis();
                         NetworkChange.NetworkAddressChanged += RedeMudou;
                         NetworkChange.NetworkAvailabilityChanged += RedeMudou;
                     }
@@ -79,31 +66,7 @@ namespace Xamarin.Essentials
                 .Where(i => i.OperationalStatus == OperationalStatus.Up && i.NetworkInterfaceType != NetworkInterfaceType.Loopback);
         }
 
-        static ConnectionProfile[] Perfis()
-        {
-            return Interfaces().Select(i =>
-            {
-                switch (i.NetworkInterfaceType)
-                {
-                    case NetworkInterfaceType.Ethernet:
-                    case NetworkInterfaceType.GigabitEthernet:
-                    case NetworkInterfaceType.FastEthernetT:
-                    case NetworkInterfaceType.FastEthernetFx:
-                    case NetworkInterfaceType.Ethernet3Megabit:
-                        return ConnectionProfile.Ethernet;
-                    case NetworkInterfaceType.Wireless80211:
-                        return ConnectionProfile.WiFi;
-                    case NetworkInterfaceType.Ppp:
-                    case NetworkInterfaceType.Wwanpp:
-                    case NetworkInterfaceType.Wwanpp2:
-                        return ConnectionProfile.Cellular;
-                    default:
-                        return ConnectionProfile.Unknown;
-                }
-            }).Distinct().OrderBy(p => p).ToArray();
-        }
-
-        // Como no pacote: só avisa quando o acesso ou os perfis mudaram, e avisa na thread da interface.
+        // Como no pacote: só avisa quando o acesso mudou, e avisa na thread da interface.
         static void RedeMudou(object sender, EventArgs e)
         {
             EventHandler<ConnectivityChangedEventArgs> avisar;
@@ -111,13 +74,11 @@ namespace Xamarin.Essentials
             lock (trava)
             {
                 var acesso = NetworkAccess;
-                var perfis = Perfis();
-                if (acesso == ultimoAcesso && perfis.SequenceEqual(ultimosPerfis))
+                if (acesso == ultimoAcesso)
                     return;
                 ultimoAcesso = acesso;
-                ultimosPerfis = perfis;
                 avisar = assinantes;
-                args = new ConnectivityChangedEventArgs(acesso, perfis);
+                args = new ConnectivityChangedEventArgs(acesso);
             }
             if (avisar != null)
                 Xamarin.Forms.Device.BeginInvokeOnMainThread(() => avisar(null, args));
